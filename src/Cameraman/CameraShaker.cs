@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Cameraman
+{
+	public abstract class CameraShaker : CameraModifier
+	{
+		public abstract override CameraTransform Process(CameraTransform transform);
+	}
+}

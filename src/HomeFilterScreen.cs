@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UI;
+
+public class HomeFilterScreen : View {
+}

@@ -1,0 +1,4 @@
+using UI;
+
+public class InformSuccessPrompt : View {
+}

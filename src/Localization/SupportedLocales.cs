@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace Localization
+{
+  public class SupportedLocales :
+    ScriptableObject
+  {
+
+    public string[] locales;
+
+  }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Holds metadata associated with a localization entry.
+/// </summary>
+[System.Serializable]
+public sealed class LocalizationMetadata
+{
+}

@@ -1,0 +1,43 @@
+using UnityEngine;
+using Events;
+using Inspector;
+
+namespace Logic
+{
+  [AddComponentMenu("")]
+  [Descriptor(Name = "Clicked Condition")]
+  public class ClickedCondition :
+    LogicCondition
+  {
+      [SerializeField]
+      [Inspector.Inspect]
+      EventRouter target;
+
+      private bool clicked;
+
+      public override void Enable()
+      {
+          base.Enable();
+          clicked = false;
+          target.MouseUpAsButton += this.Click;
+      }
+
+      public override void Disable()
+      {
+          base.Disable();
+          target.MouseUpAsButton -= this.Click;
+      }
+
+      public override bool Play()
+      {
+          if (target == null)
+              return false;
+          return clicked;
+      }
+
+      void Click(object sender)
+      {
+          clicked = true;
+      }
+  }
+}

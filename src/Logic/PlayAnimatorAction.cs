@@ -1,0 +1,49 @@
+using Logic.Settings;
+using UnityEngine;
+
+namespace Logic
+{
+	[AddComponentMenu("")]
+	[Inspector.Descriptor(Name = "Play Animator")]
+	[Inspector.AdvancedInspector]
+	public class PlayAnimatorAction : LogicAction
+	{
+		[SerializeField][Inspector.Inspect]
+		LogicReference target;
+		[SerializeField][Inspector.Inspect]
+		string stateName;
+		[SerializeField][Inspector.Inspect]
+		bool resolveOnStart;
+
+		bool playing;
+		Animator animator;
+
+		public override void Enable()
+		{
+			playing = false;
+
+			GameObject go = (GameObject)target;
+			
+			if(go != null)
+			{
+				animator = go.GetComponent<Animator>();
+			}
+		}
+
+		public override bool Play()
+		{
+			if(animator == null || string.IsNullOrEmpty(stateName))
+			{
+				return true;
+			}
+			
+			if(!playing)
+			{
+				animator.Play(stateName);
+				playing = true;
+			}
+			
+			return resolveOnStart || !animator.GetNextAnimatorStateInfo(0).IsName(stateName);
+		}
+	}
+}
