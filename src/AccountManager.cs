@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Serialization;
 using Serialization.Json;
 using UI;
-using UI.Legacy;
 
 using UnityEngine;
 

@@ -25,5 +25,8 @@ public enum EBrand
     TRANSFORMERS = 19,
 
     //STAR WARS
-    STAR_WARS = 20
+    STAR_WARS = 20,
+
+    //OBDE_LIA: products shown with the buy action only
+    ObdeLia = 21
 }

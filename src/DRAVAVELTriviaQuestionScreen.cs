@@ -7,7 +7,6 @@ using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Web;
 
 public class DRAVAVELTriviaQuestionScreen : View
 {

@@ -3,7 +3,6 @@ using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Web;
 
 public class DRAVAVELTriviaSelectionScreen : View
 {

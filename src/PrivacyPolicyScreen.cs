@@ -1,7 +1,6 @@
 #region
 
 using Localization;
-using SecuredPlayerPrefs;
 using TMPro;
 using UI;
 using UnityEngine;

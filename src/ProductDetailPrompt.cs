@@ -457,7 +457,7 @@ public class ProductDetailPrompt : View
 
     private void RefreshActionMenu()
     {
-        if (displayedProduct.GetBrand() == Brand.ObdeLia)
+        if (displayedProduct.GetBrand() == EBrand.ObdeLia)
         {
             layoutAvailableForPurchase.SetActive(false);
             layoutAvailableForPurchaseOnly.SetActive(true);

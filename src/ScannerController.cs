@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using BarcodeScanner;
 using BarcodeScanner.Scanner;
-using ImageAndVideoPicker;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using System.Collections;
-using LoadingScreen;
 using UI;
 using UnityEngine;
 
@@ -81,7 +80,7 @@ public class SplashScreen : View
         {
             showOnboarding = !Preference.ActiveProfile.HasKey("INITIAL_ONBOARDING");
         }
-        HomeLoadingScreenInfo viewInfo = new HomeLoadingScreenInfo(showOnboarding ? HomeLoadingScreenInfo.EHomeLoading.HOME_POST_SPLASH : HomeLoadingScreenInfo.EHomeLoading.HOME);
+        HomeLoadingScreenInfo viewInfo = new HomeLoadingScreenInfo(showOnboarding ? HomeLoadingScreenInfo.EHomeLoading.ONBOARDING : HomeLoadingScreenInfo.EHomeLoading.MAIN_FLOW);
         if (clickCount >= 3)
         {
             viewInfo = new HomeLoadingScreenInfo(HomeLoadingScreenInfo.EHomeLoading.ONBOARDING);

@@ -670,7 +670,7 @@ namespace UI
         /// <returns><c>true</c>, if explicit was ised, <c>false</c> otherwise.</returns>
         protected bool IsExplicit()
         {
-            return navigation.mode == Navigation.Mode.Explicit;
+            return navigation.mode == UnityEngine.UI.Navigation.Mode.Explicit;
         }
 
         /// <summary>

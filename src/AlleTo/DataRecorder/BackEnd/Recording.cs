@@ -2,7 +2,7 @@ namespace AlleTo.DataRecorder.BackEnd {
     using UnityEngine;
     using System.Collections.Generic;
     using AlleTo.DataRecorder.FrontEnd;
-    using AlleTo.Utils.LitJson;
+    using Serialization.Json;
     using System.Text;
     public class Recording {
 

@@ -4,7 +4,7 @@ namespace AlleTo.DataRecorder.FrontEnd {
     using System.Collections;
     using System.Collections.Generic;
     using AlleTo.DataRecorder.BackEnd;
-    using AlleTo.Utils.LitJson;
+    using Serialization.Json;
     using System.ComponentModel;
     using AlleTo.Utils.Compression;
     public class Recorder : MonoBehaviour {

@@ -7,7 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 
-namespace AlleTo.Utils.LitJson
+namespace Serialization.Json
 {
     internal class OrderedDictionaryEnumerator : IEnumerator,
                                                  IDictionaryEnumerator

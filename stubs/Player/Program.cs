@@ -1,0 +1,69 @@
+// The start: does the host's part, what the scene and the engine's player would do. It creates the
+// scene's Universe object, sets the serialized settings the scene holds, then runs frames in real
+// time with the device console on standard input.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+    private const float FrameSeconds = 1f / 30f;
+
+    public static int Main(string[] args)
+    {
+        string server = "http://127.0.0.1:5080";
+        for (int i = 0; i + 1 < args.Length; i++)
+        {
+            if (args[i] == "--server")
+                server = args[i + 1];
+        }
+
+        GameObject universe = new GameObject("Universe");
+        universe.AddComponent<Universe>();
+        SetSerialized(Manager<WebService>.Instance, "server", server);
+
+        BlockingCollection<string> lines = new BlockingCollection<string>();
+        Thread reader = new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null)
+                lines.Add(line);
+            lines.Add("quit");
+        });
+        reader.IsBackground = true;
+        reader.Start();
+
+        Stopwatch clock = Stopwatch.StartNew();
+        double last = 0, waitUntil = 0;
+        while (true)
+        {
+            double now = clock.Elapsed.TotalSeconds;
+            Engine.Step((float)(now - last));
+            last = now;
+
+            string command;
+            while (now >= waitUntil && lines.TryTake(out command))
+            {
+                string[] parts = command.Trim().Split(' ', 2);
+                float seconds;
+                if (parts[0] == "wait" && parts.Length > 1 && float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
+                    waitUntil = now + seconds;
+                else if (!DeviceConsole.Execute(command))
+                    return 0;
+            }
+
+            double sleep = FrameSeconds - (clock.Elapsed.TotalSeconds - now);
+            if (sleep > 0)
+                Thread.Sleep(TimeSpan.FromSeconds(sleep));
+        }
+    }
+
+    // The scene holds serialized values on its components; this sets one by its field name.
+    private static void SetSerialized(object component, string field, object value)
+    {
+        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
+    }
+}

@@ -1,0 +1,57 @@
+// Replacement of the app's backend: builds the web application and maps the paths the app calls.
+using System;
+using System.IO;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Routing;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace Server
+{
+    public static class ServerApp
+    {
+        public const string DefaultUrl = "http://127.0.0.1:5080";
+
+        public static WebApplication Build(string[] args)
+        {
+            WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
+            if (string.IsNullOrEmpty(builder.Configuration["urls"]))
+            {
+                builder.WebHost.UseUrls(DefaultUrl);
+            }
+            string dataFile = builder.Configuration["DataFile"] ?? Path.Combine(AppContext.BaseDirectory, "data.json");
+            builder.Services.AddSingleton(Store.Load(dataFile));
+            builder.Services.AddSingleton(new Tokens(builder.Configuration.GetValue<int>("TokenLifetimeSeconds", 3600)));
+
+            WebApplication app = builder.Build();
+            OAuthApi.Map(app);
+            StatusApi.Map(app);
+            return app;
+        }
+
+        // Every failure answers {"error":{"name":..., "message":...}}.
+        public static IResult Error(int status, string name, string message)
+        {
+            return Results.Json(new { error = new { name = name, message = message } }, statusCode: status);
+        }
+
+        public static IResult InvalidToken()
+        {
+            return Error(401, "invalid_token", "The token is missing, unknown or expired.");
+        }
+    }
+
+    public static class StatusApi
+    {
+        public static void Map(IEndpointRouteBuilder app)
+        {
+            app.MapGet("/api/serverstatus", (IConfiguration config) => Results.Json(new
+            {
+                maintenanceMode = config.GetValue<int>("MaintenanceMode", 0),
+                maintenanceMessage = config["MaintenanceMessage"] ?? ""
+            }));
+        }
+    }
+}

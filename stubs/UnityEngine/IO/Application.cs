@@ -1,0 +1,78 @@
+// Stand-in for UnityEngine.Application: network reachability (switchable from the device console), paths, OpenURL, permissions.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        static NetworkReachability reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        static string dataFolder;
+
+        public static NetworkReachability internetReachability
+        {
+            get { return reachability; }
+        }
+
+        /// <summary>Stand-in only (host hook for the device console's `network on|off`, not Unity's).</summary>
+        public static void SetReachable(bool reachable)
+        {
+            reachability = reachable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+        }
+
+        public static bool isPlaying
+        {
+            get { return true; }
+        }
+
+        /// <summary>Env UNITY_PERSISTENT_DATA, or a folder under the temp dir; created at first use.</summary>
+        public static string persistentDataPath
+        {
+            get
+            {
+                if (dataFolder == null)
+                {
+                    string folder = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA");
+                    if (string.IsNullOrEmpty(folder))
+                    {
+                        folder = Path.Combine(Path.GetTempPath(), "unity-standin", "persistent");
+                    }
+                    Directory.CreateDirectory(folder);
+                    dataFolder = folder;
+                }
+                return dataFolder;
+            }
+        }
+
+        public static void OpenURL(string url)
+        {
+            Debug.Log("OpenURL: " + url);
+        }
+
+        /// <summary>Granted at once: the request is already done.</summary>
+        public static AsyncOperation RequestUserAuthorization(UserAuthorization mode)
+        {
+            return new ResourceRequest(null);
+        }
+
+        public static bool HasUserAuthorization(UserAuthorization mode)
+        {
+            return true;
+        }
+    }
+
+    // Stand-in for UnityEngine.NetworkReachability.
+    public enum NetworkReachability
+    {
+        NotReachable,
+        ReachableViaCarrierDataNetwork,
+        ReachableViaLocalAreaNetwork
+    }
+
+    // Stand-in for UnityEngine.UserAuthorization.
+    public enum UserAuthorization
+    {
+        WebCam = 1,
+        Microphone = 2
+    }
+}

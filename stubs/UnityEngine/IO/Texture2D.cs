@@ -1,0 +1,78 @@
+// Stand-in for UnityEngine.Texture2D: real 8-bit RGBA pixels (row 0 at the bottom), PNG load and encode.
+namespace UnityEngine
+{
+    public class Texture2D : Texture
+    {
+        Color32[] pixels;
+
+        public Texture2D(int width, int height)
+        {
+            Resize(width, height);
+        }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain)
+            : this(width, height)
+        {
+        }
+
+        void Resize(int w, int h)
+        {
+            pixelWidth = w;
+            pixelHeight = h;
+            pixels = new Color32[w * h];
+        }
+
+        public Color32[] GetPixels32()
+        {
+            return (Color32[])pixels.Clone();
+        }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            System.Array.Copy(colors, pixels, System.Math.Min(colors.Length, pixels.Length));
+        }
+
+        /// <summary>Nothing is uploaded anywhere; the pixels are already what GetPixels32 returns.</summary>
+        public void Apply()
+        {
+        }
+
+        /// <summary>Copies from RenderTexture.active; nothing is rendered, so the area reads as opaque black.</summary>
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
+        {
+            for (int y = 0; y < (int)source.height; y++)
+            {
+                for (int x = 0; x < (int)source.width; x++)
+                {
+                    int px = destX + x;
+                    int py = destY + y;
+                    if (px >= 0 && py >= 0 && px < pixelWidth && py < pixelHeight)
+                    {
+                        pixels[py * pixelWidth + px] = new Color32(0, 0, 0, 255);
+                    }
+                }
+            }
+        }
+
+        /// <summary>Replaces size and pixels with the decoded PNG; false (texture unchanged) when it is not a PNG this reads.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            int w;
+            int h;
+            Color32[] decoded = Png.Decode(data, out w, out h);
+            if (decoded == null)
+            {
+                return false;
+            }
+            pixelWidth = w;
+            pixelHeight = h;
+            pixels = decoded;
+            return true;
+        }
+
+        public byte[] EncodeToPNG()
+        {
+            return Png.Encode(pixels, pixelWidth, pixelHeight);
+        }
+    }
+}
