@@ -29,4 +29,45 @@ public class StartTests
             Assert.False(string.IsNullOrEmpty(Preference.ActiveProfile.GetValue<string>("ACCOUNT_ADMIN_TOKEN")));
         }
     }
+
+    [Fact]
+    public void MaintenanceShowsTheServersMessageAndTryAgainGoesBackThroughTheSplash()
+    {
+        using (WebApplication server = Harness.StartServer("--MaintenanceMode", "1", "--MaintenanceMessage", "Back at five"))
+        {
+            Harness.Boot(server.Urls.First());
+            Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(MaintenanceScreen)));
+            MaintenanceScreen screen = UIManager.GetInstance<MaintenanceScreen>();
+            Assert.Equal("Back at five", screen.transform.Find("message").GetComponent<TMPro.TextMeshProUGUI>().text);
+
+            List<Type> shown = RecordShownViews();
+            screen.OnTryAgain();
+            Assert.True(Harness.StepUntil(() => shown.Count == 2));
+            Assert.Equal(new[] { typeof(SplashScreen), typeof(MaintenanceScreen) }, shown);
+        }
+    }
+
+    [Fact]
+    public void WithoutNetworkOrServerTheScreensSplashChoosesCarryOnOnceTheyAreBack()
+    {
+        System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        string url = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+
+        Harness.Boot(url);
+        Application.SetReachable(false);
+        Assert.True(Harness.StepUntil(() => UIManager.GetInstance<NetworkUnavailableScreen>() != null));
+
+        Application.SetReachable(true);
+        UIManager.GetInstance<NetworkUnavailableScreen>().TryAgain();
+        Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(MaintenanceScreen)));
+        Assert.Null(UIManager.GetInstance<NetworkUnavailableScreen>());
+
+        using (WebApplication server = Harness.StartServer("--urls", url))
+        {
+            UIManager.GetInstance<MaintenanceScreen>().OnTryAgain();
+            Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(OnboardingScreen)));
+        }
+    }
 }
