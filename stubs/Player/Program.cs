@@ -37,22 +37,20 @@ public static class Program
         reader.Start();
 
         Stopwatch clock = Stopwatch.StartNew();
-        double last = 0, waitUntil = 0;
+        double last = 0;
         while (true)
         {
             double now = clock.Elapsed.TotalSeconds;
             Engine.Step((float)(now - last));
             last = now;
 
+            // A command may run frames itself (wait), so the next frame counts from after it.
             string command;
-            while (now >= waitUntil && lines.TryTake(out command))
+            while (lines.TryTake(out command))
             {
-                string[] parts = command.Trim().Split(' ', 2);
-                float seconds;
-                if (parts[0] == "wait" && parts.Length > 1 && float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
-                    waitUntil = now + seconds;
-                else if (!DeviceConsole.Execute(command))
+                if (!DeviceConsole.Execute(command))
                     return 0;
+                last = clock.Elapsed.TotalSeconds;
             }
 
             double sleep = FrameSeconds - (clock.Elapsed.TotalSeconds - now);
