@@ -288,8 +288,6 @@ public class WebCallManager : Manager<WebCallManager>
         JsonData errorData = data != null ? data[JSON_ERROR] : null;
         if (errorData != null && errorData[JSON_NAME] != null)
             return errorData[JSON_NAME].ToString();
-        if (errorData != null && errorData.Count == 0 && errorData.ToString() != string.Empty)
-            return errorData.ToString();
         return UNEXPECTED_ERROR_EXCEPTION;
     }
 

@@ -375,12 +375,13 @@ namespace UI
                 return;
             }
 
+            if (layer == ViewLayers.Main && blocking != null) { return; }
+
             closingViewInfo = currenViewInfo;
             currenViewInfo = viewInfo;
 
             if (layer == ViewLayers.Main)
             {
-                if (blocking != null) { return; }
                 if(currentMainShowViewInfo != null)
                 {
                     previousMainViewsStack.Push(currentMainShowViewInfo);
