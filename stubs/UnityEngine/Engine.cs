@@ -67,17 +67,5 @@ namespace UnityEngine
         {
             get { return Lifecycle.SceneRoots(); }
         }
-
-        /// <summary>Sends OnApplicationPause(paused) to the scripts of active scene objects, as the device does on leaving and returning.</summary>
-        public static void ApplicationPause(bool paused)
-        {
-            foreach (MonoBehaviour script in Lifecycle.behaviours.ToArray())
-            {
-                if (Lifecycle.Live(script))
-                {
-                    Messages.Send(script, "OnApplicationPause", paused);
-                }
-            }
-        }
     }
 }

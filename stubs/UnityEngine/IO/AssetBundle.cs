@@ -15,12 +15,6 @@ namespace UnityEngine
             this.folder = folder;
         }
 
-        /// <summary>The bundle is a folder here; null when it does not exist.</summary>
-        public static AssetBundle LoadFromFile(string path)
-        {
-            return Directory.Exists(path) ? new AssetBundle(path) : null;
-        }
-
         public Object LoadAsset(string name, Type type)
         {
             foreach (string key in AssetFiles.Keys(folder))

@@ -16,7 +16,6 @@ namespace UnityEngine
         volatile bool done;
         byte[] body = new byte[0];
         string failure;
-        Dictionary<string, string> headers = new Dictionary<string, string>();
         Texture2D decoded;
 
         public WWW(string url)
@@ -68,17 +67,6 @@ namespace UnityEngine
                 using (HttpResponseMessage response = await client.SendAsync(request, cancel.Token))
                 {
                     body = await response.Content.ReadAsByteArrayAsync(cancel.Token);
-                    Dictionary<string, string> received = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                    received["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
-                    foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers)
-                    {
-                        received[h.Key] = string.Join(", ", h.Value);
-                    }
-                    foreach (KeyValuePair<string, IEnumerable<string>> h in response.Content.Headers)
-                    {
-                        received[h.Key] = string.Join(", ", h.Value);
-                    }
-                    headers = received;
                     if (!response.IsSuccessStatusCode)
                     {
                         failure = (int)response.StatusCode + " " + response.ReasonPhrase;
@@ -120,11 +108,6 @@ namespace UnityEngine
         public string text
         {
             get { return Encoding.UTF8.GetString(bytes); }
-        }
-
-        public Dictionary<string, string> responseHeaders
-        {
-            get { return done ? headers : new Dictionary<string, string>(); }
         }
 
         /// <summary>The downloaded bytes decoded as an image (a 2x2 texture when they are not a PNG).</summary>

@@ -145,15 +145,6 @@ namespace UnityEngine
                 m20 * p.x + m21 * p.y + m22 * p.z + m23);
         }
 
-        // Transforms a direction: rotation and scale only, no translation.
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-
         // Applies b first, then a.
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {

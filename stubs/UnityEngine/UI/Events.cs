@@ -35,11 +35,6 @@ namespace UnityEngine.Events
             }
         }
 
-        public void RemoveAllListeners()
-        {
-            listeners = null;
-        }
-
         /// <summary>A copy, so listeners may add or remove listeners while the event runs.</summary>
         protected Delegate[] Snapshot()
         {
