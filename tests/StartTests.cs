@@ -27,6 +27,7 @@ public class StartTests
             Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(OnboardingScreen)), string.Join(",", shown));
             Assert.Equal(new[] { typeof(SplashScreen), typeof(HomeLoadingScreen), typeof(OnboardingScreen) }, shown.Distinct());
             Assert.False(string.IsNullOrEmpty(Preference.ActiveProfile.GetValue<string>("ACCOUNT_ADMIN_TOKEN")));
+            Assert.True(Localization.LocalizationManager.Loaded);
         }
     }
 
