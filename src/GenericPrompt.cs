@@ -13,7 +13,7 @@ public class GenericPrompt : View
 	}
 
     [HideInInspector]
-    public static UEventHandler OnConfirm;
+    public static UEventHandler OnConfirm = new UEventHandler();
 
 
     [SerializeField]

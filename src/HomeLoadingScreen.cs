@@ -136,6 +136,7 @@ public class HomeLoadingScreen : View
 		{
 			NetworkUnavailableScreen.OnReconnect += () =>
 			{
+				WebCallManager.OnGetAccessToken += AttemptGetAccessToken;
 				Manager<WebCallManager>.Instance.GetAccessToken(10f, false);
 			};
 			UIManager.ShowView<NetworkUnavailableScreen>(ViewLayers.Modal);

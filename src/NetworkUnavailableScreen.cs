@@ -36,6 +36,7 @@ public class NetworkUnavailableScreen : View {
             if (OnReconnect != null)
             {
                 OnReconnect.Invoke();
+                OnReconnect.Clear();
             }
 
             UIManager.CloseAllViewOfType<NetworkUnavailableScreen>();

@@ -141,6 +141,11 @@ public class FrameworkTests
         Assert.Same(main, UIManager.GetInstance<UnexpectedErrorScreen>());
         Assert.True(main != null);
 
+        int confirmed = 0;
+        GenericPrompt.OnConfirm += () => confirmed++;
+        UIManager.GetInstance<GenericPrompt>().Confirm();
+        Assert.Equal(1, confirmed);
+
         UIManager.CloseAllViewOfType<GenericPrompt>();
         Assert.True(Harness.StepUntil(() => UIManager.GetInstances<GenericPrompt>().Length == 0 && settled()));
         Assert.False(UIManager.PromptOnScreen);

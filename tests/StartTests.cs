@@ -64,10 +64,30 @@ public class StartTests
         UIManager.GetInstance<NetworkUnavailableScreen>().TryAgain();
         Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(MaintenanceScreen)));
         Assert.Null(UIManager.GetInstance<NetworkUnavailableScreen>());
+        Assert.True(NetworkUnavailableScreen.OnReconnect == null);
 
         using (WebApplication server = Harness.StartServer("--urls", url))
         {
             UIManager.GetInstance<MaintenanceScreen>().OnTryAgain();
+            Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(OnboardingScreen)));
+        }
+    }
+
+    [Fact]
+    public void HomeLoadingAsksAgainForTheAppTokenAfterReconnectingAndCarriesOn()
+    {
+        string data = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllText(data, "{\"clients\": [], \"accounts\": []}");
+        WebApplication refusing = Harness.StartServer("--DataFile", data);
+        string url = refusing.Urls.First();
+        Harness.Boot(url);
+        Assert.True(Harness.StepUntil(() => UIManager.GetInstance<NetworkUnavailableScreen>() != null));
+        Assert.Equal(typeof(SplashScreen), UIManager.CurrentMainViewType);
+        refusing.StopAsync().Wait();
+
+        using (WebApplication server = Harness.StartServer("--urls", url))
+        {
+            UIManager.GetInstance<NetworkUnavailableScreen>().TryAgain();
             Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(OnboardingScreen)));
         }
     }
