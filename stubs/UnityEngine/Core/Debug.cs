@@ -5,42 +5,22 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static void Log(object message)
+        public static void Log(object message, Object context = null)
         {
             Write("", message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write("", message);
-        }
-
-        public static void LogWarning(object message)
+        public static void LogWarning(object message, Object context = null)
         {
             Write("Warning: ", message);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Write("Warning: ", message);
-        }
-
-        public static void LogError(object message)
+        public static void LogError(object message, Object context = null)
         {
             Write("Error: ", message);
         }
 
-        public static void LogError(object message, Object context)
-        {
-            Write("Error: ", message);
-        }
-
-        public static void LogException(Exception exception)
-        {
-            Write("Exception: ", exception);
-        }
-
-        public static void LogException(Exception exception, Object context)
+        public static void LogException(Exception exception, Object context = null)
         {
             Write("Exception: ", exception);
         }
