@@ -94,10 +94,6 @@ namespace Serialization.Json
                 return (int)data.inner;
             if (data.inner.IsLong)
                 return (int)(long)data.inner;
-            if (data.inner.IsDouble)
-                return (int)(double)data.inner;
-            if (data.inner.IsBoolean)
-                return (bool)data.inner ? 1 : 0;
             return int.Parse(data.ToString(), System.Globalization.CultureInfo.InvariantCulture);
         }
     }
