@@ -109,7 +109,7 @@ namespace UnityEngine
         }
 
         /// <summary>Serialized: public or [SerializeField], not static/readonly/[NonSerialized]; stand-in types keep all their fields.</summary>
-        static bool IsSerialized(FieldInfo field)
+        internal static bool IsSerialized(FieldInfo field)
         {
             if (field.IsStatic || field.IsLiteral || field.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(field.FieldType))
             {

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -16,7 +15,6 @@ namespace UnityEngine
         }
 
         static readonly List<Coroutine> running = new List<Coroutine>();
-        static readonly Dictionary<Type, PropertyInfo> isDoneProperties = new Dictionary<Type, PropertyInfo>();
         static bool atEndOfFrame;
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
@@ -180,24 +178,7 @@ namespace UnityEngine
             {
                 return !((CustomYieldInstruction)waitingFor).keepWaiting;
             }
-            return waitingFor == null || IsDone(waitingFor);
-        }
-
-        /// <summary>Any other object with a bool isDone property (a web request) is waited for until it is done.</summary>
-        static bool IsDone(object waitingFor)
-        {
-            Type type = waitingFor.GetType();
-            PropertyInfo property;
-            if (!isDoneProperties.TryGetValue(type, out property))
-            {
-                property = type.GetProperty("isDone", BindingFlags.Instance | BindingFlags.Public);
-                if (property != null && property.PropertyType != typeof(bool))
-                {
-                    property = null;
-                }
-                isDoneProperties[type] = property;
-            }
-            return property == null || (bool)property.GetValue(waitingFor);
+            return true;
         }
     }
 }
