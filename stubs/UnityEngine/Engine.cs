@@ -9,7 +9,7 @@ namespace UnityEngine
     {
         /// <summary>
         /// One frame: Time advances, a queued scene load runs, then pending Start, FixedUpdate, Update, coroutines,
-        /// LateUpdate, end-of-frame coroutines and the destroys that are due.
+        /// LateUpdate, OnGUI, end-of-frame coroutines and the destroys that are due.
         /// </summary>
         public static void Step(float deltaTime)
         {
@@ -37,6 +37,7 @@ namespace UnityEngine
             SendToStarted("Update");
             Coroutines.Run(Coroutines.Phase.Update);
             SendToStarted("LateUpdate");
+            GUIScreen.Run();
             Coroutines.Run(Coroutines.Phase.EndOfFrame);
             Lifecycle.FlushDestroys();
             Lifecycle.Sweep();

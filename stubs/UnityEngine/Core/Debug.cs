@@ -7,27 +7,29 @@ namespace UnityEngine
     {
         public static void Log(object message, Object context = null)
         {
-            Write("", message);
+            Write("", message, LogType.Log);
         }
 
         public static void LogWarning(object message, Object context = null)
         {
-            Write("Warning: ", message);
+            Write("Warning: ", message, LogType.Warning);
         }
 
         public static void LogError(object message, Object context = null)
         {
-            Write("Error: ", message);
+            Write("Error: ", message, LogType.Error);
         }
 
         public static void LogException(Exception exception, Object context = null)
         {
-            Write("Exception: ", exception);
+            Write("Exception: ", exception, LogType.Exception);
         }
 
-        static void Write(string prefix, object message)
+        static void Write(string prefix, object message, LogType type)
         {
-            Console.Out.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
+            string text = message == null ? "Null" : message.ToString();
+            Console.Out.WriteLine(prefix + text);
+            Application.Logged(text, type);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application: network reachability (switchable from the device console), paths, OpenURL, permissions.
+// Stand-in for UnityEngine.Application: network reachability (switchable from the device console), paths, OpenURL, permissions, log messages.
 using System;
 using System.IO;
 
@@ -18,6 +18,20 @@ namespace UnityEngine
         public static void SetReachable(bool reachable)
         {
             reachability = reachable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+        }
+
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        /// <summary>Raised for each Debug log, with the stack of the call that logged.</summary>
+        public static event LogCallback logMessageReceived;
+
+        internal static void Logged(string condition, LogType type)
+        {
+            LogCallback handlers = logMessageReceived;
+            if (handlers != null)
+            {
+                handlers(condition, new System.Diagnostics.StackTrace(3, true).ToString(), type);
+            }
         }
 
         public static bool isPlaying
