@@ -98,8 +98,6 @@ namespace AlleTo.DebugConsole
 
         void Awake()
         {
-            DestroyInstance();
-            
             if (started)
             {
                 DestroyInstance();
@@ -233,7 +231,7 @@ namespace AlleTo.DebugConsole
 
             warningStyle.fontStyle = FontStyle.Bold;
             warningStyle.fontSize = (Screen.height > 800) ? 26 : 16;
-            warningStyle.normal.textColor = normalStyle.hover.textColor = new Color(255f, 100f, 0f);
+            warningStyle.normal.textColor = warningStyle.hover.textColor = new Color(1f, 100f / 255f, 0f);
 
             normalStyle.fontStyle = FontStyle.Bold;
             normalStyle.fontSize = (Screen.height > 800) ? 26 : 16;
@@ -372,7 +370,17 @@ namespace AlleTo.DebugConsole
 
             if (GUILayout.Button("Pause", buttonStyle))
             {
-                pause = !pause;
+                if (pause)
+                {
+                    Time.timeScale = oldTimeScale;
+                    pause = false;
+                }
+                else
+                {
+                    oldTimeScale = Time.timeScale;
+                    Time.timeScale = 0f;
+                    pause = true;
+                }
             }
 
             GUILayout.EndHorizontal();

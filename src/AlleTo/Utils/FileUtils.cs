@@ -199,6 +199,10 @@ namespace AlleTo.Utils
                 return null;
             }
             DirectoryInfo tempDir = Directory.GetParent(path);
+            if (tempDir == null)
+            {
+                return null;
+            }
             if (tempDir.Name.Contains(contains))
             {
                 return tempDir.Name;

@@ -25,7 +25,7 @@ namespace AlleTo.Utils
             /// Real byte count of the last record in Data, so that RemoveEndPadding can tell its
             /// padding from its data.
             /// </summary>
-            private int lastAddressSize;
+            public int lastAddressSize;
             public string Data;
 
             public MemoryBinary(int address, int realSize, string data)
@@ -224,7 +224,7 @@ namespace AlleTo.Utils
         {
             if (!line.StartsWith(":04000005"))
             {
-                Debug.LogError("Illegal Extended Linear Address Record line received: " + line);
+                Debug.LogError("Illegal Start Address Record line received: " + line);
                 return 0;
             }
 
@@ -338,6 +338,7 @@ namespace AlleTo.Utils
                     data += PADDING;
 
                 this.last.Data = lastString + data;
+                this.last.lastAddressSize = MAX_DATABYTE_PER_LINE - remainingBytes + byteCount;
 
                 return null;
             }

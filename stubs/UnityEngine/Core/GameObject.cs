@@ -88,6 +88,22 @@ namespace UnityEngine
             Lifecycle.ActiveChanged(this, was);
         }
 
+        /// <summary>The old API: reads activeInHierarchy, sets activeSelf.</summary>
+        public bool active
+        {
+            get { return activeInHierarchy; }
+            set { SetActive(value); }
+        }
+
+        public void SetActiveRecursively(bool state)
+        {
+            SetActive(state);
+            foreach (Transform child in transform)
+            {
+                child.gameObject.SetActiveRecursively(state);
+            }
+        }
+
         public bool CompareTag(string tag)
         {
             return this.tag == tag;

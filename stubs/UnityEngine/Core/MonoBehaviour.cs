@@ -9,6 +9,20 @@ namespace UnityEngine
         internal bool enableSent;
         internal bool started;
 
+        public bool useGUILayout { get; set; } = true;
+
+        /// <summary>Sends the message after that many seconds of scaled time.</summary>
+        public void Invoke(string methodName, float time)
+        {
+            StartCoroutine(Invoked(methodName, time));
+        }
+
+        IEnumerator Invoked(string methodName, float time)
+        {
+            yield return new WaitForSeconds(time);
+            Messages.Send(this, methodName);
+        }
+
         /// <summary>Runs the routine up to its first yield now; null (with an error) when the object is inactive.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {

@@ -59,6 +59,7 @@ namespace UnityEngine.SceneManagement
                 return;
             }
             active = pending.Value;
+            Time.LevelLoaded();
             AsyncOperation operation = pendingOperation;
             pending = null;
             pendingOperation = null;

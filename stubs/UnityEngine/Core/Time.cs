@@ -19,6 +19,18 @@ namespace UnityEngine
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
+        static float levelLoadTime;
+
+        public static float timeSinceLevelLoad
+        {
+            get { return time - levelLoadTime; }
+        }
+
+        internal static void LevelLoaded()
+        {
+            levelLoadTime = time;
+        }
+
         internal static void Advance(float step)
         {
             frameCount++;
@@ -45,6 +57,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             time = 0f;
+            levelLoadTime = 0f;
             deltaTime = 0f;
             unscaledTime = 0f;
             unscaledDeltaTime = 0f;

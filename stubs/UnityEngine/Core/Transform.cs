@@ -85,6 +85,11 @@ namespace UnityEngine
             localScaleValue = source.localScaleValue;
         }
 
+        public int GetChildCount()
+        {
+            return childCount;
+        }
+
         public int childCount
         {
             get { return children.Count; }

@@ -19,6 +19,10 @@ namespace UnityEngine
         }
     }
 
+    public class AndroidJavaException : System.Exception
+    {
+    }
+
     public class AndroidJavaClass : AndroidJavaObject
     {
         public AndroidJavaClass(string className)

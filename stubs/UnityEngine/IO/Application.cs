@@ -34,6 +34,33 @@ namespace UnityEngine
             }
         }
 
+        public static int targetFrameRate { get; set; } = -1;
+
+        public static string productName
+        {
+            get { return "App"; }
+        }
+
+        public static SystemLanguage systemLanguage
+        {
+            get { return SystemLanguage.English; }
+        }
+
+        public static int loadedLevel
+        {
+            get { return SceneManagement.SceneManager.GetActiveScene().buildIndex; }
+        }
+
+        public static void LoadLevel(int index)
+        {
+            SceneManagement.SceneManager.LoadScene(index);
+        }
+
+        public static void LoadLevel(string name)
+        {
+            SceneManagement.SceneManager.LoadScene(name);
+        }
+
         public static bool isPlaying
         {
             get { return true; }

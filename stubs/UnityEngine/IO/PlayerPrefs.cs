@@ -75,6 +75,11 @@ namespace UnityEngine
             Values[key] = value;
         }
 
+        public static void DeleteAll()
+        {
+            Values.Clear();
+        }
+
         public static void Save()
         {
             string dir = Path.GetDirectoryName(Path.GetFullPath(FilePath));

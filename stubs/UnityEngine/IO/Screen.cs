@@ -12,5 +12,17 @@ namespace UnityEngine
         {
             get { return 1920; }
         }
+
+        public static Resolution currentResolution
+        {
+            get { return new Resolution { width = width, height = height }; }
+        }
+    }
+
+    // Stand-in for UnityEngine.Resolution: a screen size.
+    public struct Resolution
+    {
+        public int width { get; set; }
+        public int height { get; set; }
     }
 }

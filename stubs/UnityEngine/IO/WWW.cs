@@ -49,6 +49,12 @@ namespace UnityEngine
             Task.Run(() => Send(request));
         }
 
+        /// <summary>Form encoding: a space is '+', other reserved bytes of the UTF-8 text are %XX.</summary>
+        public static string EscapeURL(string s)
+        {
+            return System.Net.WebUtility.UrlEncode(s);
+        }
+
         /// <summary>Downloads; nothing is cached here.</summary>
         public static WWW LoadFromCacheOrDownload(string url, int version)
         {

@@ -43,6 +43,11 @@ namespace UnityEngine
             set { h = value; }
         }
 
+        public bool Contains(Vector2 point)
+        {
+            return point.x >= x && point.x < x + width && point.y >= y && point.y < y + height;
+        }
+
         public bool Equals(Rect other)
         {
             return xPos.Equals(other.xPos) && yPos.Equals(other.yPos) && w.Equals(other.w) && h.Equals(other.h);

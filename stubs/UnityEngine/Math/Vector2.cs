@@ -20,6 +20,11 @@ namespace UnityEngine
             get { return new Vector2(0f, 0f); }
         }
 
+        public static Vector2 up
+        {
+            get { return new Vector2(0f, 1f); }
+        }
+
         public static Vector2 one
         {
             get { return new Vector2(1f, 1f); }

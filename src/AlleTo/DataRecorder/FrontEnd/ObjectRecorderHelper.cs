@@ -73,8 +73,8 @@ namespace AlleTo.DataRecorder.FrontEnd {
         public void SetIndex(int index, bool autoDestroy) {
             recordIndex = index;
             for (int i = 0; i < childHelpers.Length; i++) {
-                childHelpers[i].SetIndex(recordIndex - 1 - i, autoDestroy);
                 childHelpers[i].ChangeOnNewRecord(onNewRecord);
+                childHelpers[i].SetIndex(recordIndex - 1 - i, autoDestroy);
             }
             recorder.AddObjectAtPosition(recordIndex, selfTransform, onNewRecord);
             if (autoDestroy) {

@@ -102,7 +102,7 @@ namespace AlleTo.DataRecorder.FrontEnd {
                 if (mode == Mode.Playback) {
                     lastFrame = currentFrame;
                     currentFrame = currentRecording[currentIndex].GetClosestFrame(playbackTime);
-                    if (currentFrame > currentRecording[currentIndex].totalFrames) {
+                    if (currentFrame >= currentRecording[currentIndex].totalFrames) {
                         Stop();
                     }
                     else {
@@ -149,8 +149,8 @@ namespace AlleTo.DataRecorder.FrontEnd {
         public int AddPresyncSingleton(int childCount, Transform obj, bool onNewRecord) {
             for (int i = 0; i < presyncSingletonNames.Length; i++) {
                 if (presyncSingletonNames[i] == obj.name) {
-                    AddObjectAtPosition(i, obj, onNewRecord);
-                    return i;
+                    AddObjectAtPosition(singletons.Length + i, obj, onNewRecord);
+                    return singletons.Length + i;
                 }
             }
             Debug.LogError("Recorder.AddPresyncSingleton: Singleton not found, make sure you added it to the Recorder object!!!");

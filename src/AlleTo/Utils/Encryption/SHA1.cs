@@ -111,7 +111,7 @@ namespace AlleTo.Utils.Encryption
         /// </summary>
         private void R0(uint[] data, uint v, uint w, uint x, uint y, uint z, uint i)
         {
-            data[z] = data[z] + ((data[w] & (data[x] ^ data[y]) ^ data[y]) + Blk(i) + 1518500249u + Rol(data[v], 5));
+            data[z] = data[z] + ((data[w] & (data[x] ^ data[y]) ^ data[y]) + Blk0(i) + 1518500249u + Rol(data[v], 5));
             data[w] = Rol(data[w], 30);
         }
 

@@ -13,14 +13,14 @@ namespace AlleTo.Utils.Encryption
         public StringCrypt() {}
 
         /// <summary>
-        /// The XOR output is turned into bytes by ConversionUtils before encoding.
+        /// The XOR output is turned into UTF-8 bytes before encoding, as Decrypt reads them back.
         /// </summary>
         public static string Encrypt(string unencryptedString, string key, bool base64EncodeFlag = true)
         {
             string encString = Xor(unencryptedString, key);
             if (base64EncodeFlag)
             {
-                Base64Encoder encodedString = new Base64Encoder((byte[]) ConversionUtils.FromByteString(encString, ConversionUtils.ConversionType.BYTES));
+                Base64Encoder encodedString = new Base64Encoder(Encoding.UTF8.GetBytes(encString));
                 encString = new string(encodedString.GetEncoded());
             }
             return encString;
