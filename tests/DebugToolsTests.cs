@@ -39,7 +39,6 @@ public class DebugToolsTests
             foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
                 if (!f.IsLiteral && !f.IsInitOnly)
                     f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-        Time.timeScale = 1f;
     }
 
     // A component whose fields are set before its Awake, as a scene holds it.

@@ -54,13 +54,15 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroys every scene object (OnDestroy runs), drops coroutines and pending work; Time starts again at 0.</summary>
+        /// <summary>Destroys every scene object (OnDestroy runs), drops coroutines and pending work; Time starts again at 0; no input, no GUI controls.</summary>
         public static void Reset()
         {
             Lifecycle.Reset();
             Coroutines.Clear();
             SceneManager.Reset();
             Time.Reset();
+            GUIScreen.Reset();
+            Input.Reset();
         }
 
         /// <summary>The live root objects that are not assets, in creation order.</summary>

@@ -43,6 +43,14 @@ namespace UnityEngine
             return last.FindIndex(c => c.StartsWith(start, StringComparison.Ordinal));
         }
 
+        /// <summary>No controls, clicks or values (Engine.Reset).</summary>
+        internal static void Reset()
+        {
+            last = new List<string>();
+            clicks.Clear();
+            values.Clear();
+        }
+
         /// <summary>One pass: OnGUI to every started, live script (the engine calls it after LateUpdate).</summary>
         internal static void Run()
         {

@@ -60,6 +60,15 @@ namespace UnityEngine
             current = on ?? new Touch[0];
         }
 
+        /// <summary>No key held, no touch, no axis moved, the mouse at 0 (Engine.Reset).</summary>
+        internal static void Reset()
+        {
+            held.Clear();
+            axes.Clear();
+            current = new Touch[0];
+            mousePosition = Vector3.zero;
+        }
+
         /// <summary>Device console: `keys [K ...]` holds exactly those keys; `mouse X Y`; `axis NAME VALUE`; `touches N [X Y DX DY]`.</summary>
         internal static void RegisterCommands()
         {
