@@ -170,7 +170,7 @@ public class DebugToolsTests
         string mail = log.Single(l => l.StartsWith("Log OpenURL: "));
         Assert.StartsWith("Log OpenURL: mailto:dev@example.com?subject=AppDebug%20-%20App&body=DeviceModel%3A%20", mail);
         Assert.Contains("low%20memory", mail);
-        Assert.Empty(Logged(() => Press("Send email")).Where(l => l.Contains("OpenURL")));
+        Assert.DoesNotContain(Logged(() => Press("Send email")), l => l.Contains("OpenURL"));
 
         PlayerPrefs.SetString("k", "v");
         Press("Miscs");
@@ -222,15 +222,25 @@ public class DebugToolsTests
         recorder.LoadLastRecord();
         recorder.Play();
         List<Vector3> played = new List<Vector3>();
+        Action observe = () =>
+        {
+            Engine.Step(Frame);
+            ReplayBall spawned = (ReplayBall)UnityEngine.Object.FindObjectOfType(typeof(ReplayBall));
+            if (spawned != null && (played.Count == 0 || played.Last() != spawned.transform.position))
+                played.Add(spawned.transform.position);
+        };
+        observe();
+        observe();
+        recorder.Pause();
+        int seen = played.Count;
+        for (int i = 0; i < 3; i++)
+            observe();
+        Assert.Equal(seen, played.Count);
+        recorder.Play();
         List<string> log = Logged(() =>
         {
             for (int i = 0; i < 20 && !stopped; i++)
-            {
-                Engine.Step(Frame);
-                ReplayBall spawned = (ReplayBall)UnityEngine.Object.FindObjectOfType(typeof(ReplayBall));
-                if (spawned != null && (played.Count == 0 || played.Last() != spawned.transform.position))
-                    played.Add(spawned.transform.position);
-            }
+                observe();
         });
         Assert.True(stopped);
         Assert.True(Recorder.IsPaused());
