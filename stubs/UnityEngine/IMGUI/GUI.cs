@@ -41,8 +41,8 @@ namespace UnityEngine
 
         public static bool Toggle(Rect position, bool value, string text)
         {
-            string set = GUIScreen.Value("toggle " + (value ? "on" : "off"), null, text);
-            return GUIScreen.Pressed("toggle", text) ? !value : set == null ? value : bool.Parse(set);
+            string set = GUIScreen.Value(value ? "toggle on" : "toggle off", null, text);
+            return GUIScreen.Take(text) ? !value : set == null ? value : bool.Parse(set);
         }
 
         public static bool Toggle(Rect position, bool value, string text, GUIStyle style)

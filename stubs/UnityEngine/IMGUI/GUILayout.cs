@@ -65,10 +65,10 @@ namespace UnityEngine
         /// <summary>A click on one of the texts selects that entry.</summary>
         public static int Toolbar(int selected, string[] texts, GUIStyle style, params GUILayoutOption[] options)
         {
-            GUIScreen.Note("toolbar", string.Join("|", texts));
+            GUIScreen.Note("toolbar " + selected, string.Join("|", texts));
             for (int i = 0; i < texts.Length; i++)
             {
-                if (GUIScreen.Pressed("tab", texts[i]))
+                if (GUIScreen.Take(texts[i]))
                 {
                     selected = i;
                 }

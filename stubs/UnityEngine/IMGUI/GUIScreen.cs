@@ -71,7 +71,13 @@ namespace UnityEngine
 
         internal static bool Pressed(string kind, string text)
         {
-            pass.Add(kind + " '" + text + "'");
+            Note(kind, text);
+            return Take(text);
+        }
+
+        /// <summary>Whether a click on this text waits (it is used up).</summary>
+        internal static bool Take(string text)
+        {
             return GUI.enabled && clicks.Remove(text);
         }
 
