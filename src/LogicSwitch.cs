@@ -1,7 +1,7 @@
 /*
  * Each frame this plays the onTrue actions when the condition's result turns true and the onFalse
- * actions when it turns false. Start enables the condition and every action once before any of
- * them are played.
+ * actions when it turns false. Start initialises and enables the condition and every action once
+ * before any of them are played.
  */
 using UnityEngine;
 using Inspector;
@@ -22,15 +22,18 @@ public class LogicSwitch : MonoBehaviour {
 	
 	void Start () {
 		if (condition) {
+			condition.Init();
 			condition.Enable();
 		}
 		foreach (Logic.LogicAction a in onTrue) {
 			if (a) {
+				a.Init();
 				a.Enable();
 			}
 		}
 		foreach (Logic.LogicAction a in onFalse) {
 			if (a) {
+				a.Init();
 				a.Enable();
 			}
 		}

@@ -204,6 +204,9 @@ public class TimeManager : Manager<TimeManager>
         timer = time;
         delay = time;
         targetScale = scale;
+        // The ease starts from the scale in force now; while paused that scale is kept for resume.
+        if (!paused)
+            previousScale = Time.timeScale;
     }
 
     /// <summary>

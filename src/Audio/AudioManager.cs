@@ -1,33 +1,51 @@
 /*
- * Plays sounds for code that has no AudioSource of its own, through one shared source on an object
- * that survives scene loads and is created at the first sound.
+ * Plays sounds for code that has no AudioSource of its own. Each sound gets an AudioObject at the
+ * asked place, optionally parented; an object whose sound has ended is reused.
  */
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Audio
 {
     public static class AudioManager
     {
-        private static AudioSource source;
+        private static List<AudioObject> objects = new List<AudioObject>();
+
+        public static AudioObject Play(AudioItem item)
+        {
+            return Play(item, Vector3.zero, null);
+        }
+
+        public static AudioObject Play(AudioItem item, Transform parent)
+        {
+            return Play(item, parent.position, parent);
+        }
+
+        public static AudioObject Play(AudioItem item, Vector3 worldPosition)
+        {
+            return Play(item, worldPosition, null);
+        }
 
         /// <summary>
-        /// Plays the item's clip once, over any sound already playing; an item without a clip is
-        /// silent.
+        /// Plays the item's clip at the position; an item without a clip is silent and gives null.
         /// </summary>
-        public static AudioSource Play(AudioItem item)
+        public static AudioObject Play(AudioItem item, Vector3 worldPosition, Transform parent)
         {
             if (item == null || item.clip == null)
                 return null;
 
-            if (source == null)
+            objects.RemoveAll(o => o == null);
+            AudioObject audio = objects.Find(o => !o.IsPlaying);
+            if (audio == null)
             {
-                GameObject holder = new GameObject("AudioManager");
-                Object.DontDestroyOnLoad(holder);
-                source = holder.AddComponent<AudioSource>();
+                audio = new GameObject("AudioObject").AddComponent<AudioObject>();
+                objects.Add(audio);
             }
 
-            source.PlayOneShot(item.clip, item.volume);
-            return source;
+            audio.transform.parent = parent;
+            audio.transform.position = worldPosition;
+            audio.Play(item);
+            return audio;
         }
     }
 }

@@ -23,6 +23,9 @@ namespace Logic
 
       public override bool Play()
       {
+          if (type == DebugType.Error) Debug.LogError(message);
+          else if (type == DebugType.Warning) Debug.LogWarning(message);
+          else Debug.Log(message);
           return true;
       }
   }

@@ -58,7 +58,7 @@ namespace Logic
           for (var i = 0; i < targets.Length; i++) {
               var target = (GameObject)targets[i];
               if (target == null)
-                  return true;
+                  continue;
               var components = target.GetComponents(type.Type);
               foreach (var component in components) {
                   PropertyInfo pi = component.GetType().GetProperty("enabled");

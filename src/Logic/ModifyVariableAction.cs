@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Logic;
-using Logic.Settings;
 using System.Collections.Generic;
 
 namespace Logic

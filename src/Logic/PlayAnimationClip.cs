@@ -1,4 +1,3 @@
-using Logic.Settings;
 using UnityEngine;
 
 namespace Logic

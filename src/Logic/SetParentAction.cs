@@ -1,6 +1,5 @@
 using UnityEngine;
 using Logic;
-using Logic.Settings;
 
 namespace Logic
 {

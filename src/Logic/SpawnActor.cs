@@ -15,6 +15,7 @@ namespace Logic
         [Inspect]
         public bool unspawnOnEnd = true;
 
+        [SerializeField]
         private GameObject template;
 
         [Inspect]

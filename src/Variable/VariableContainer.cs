@@ -1,6 +1,5 @@
 using Inspector;
 using System;
-using Tools;
 using UnityEngine;
 using UnityEngine.Serialization;
 
@@ -288,7 +287,7 @@ namespace Variable
             switch(a.type)
             {
                 default: return false;
-                case VariableType.Boolean: return !(bool)a.Value && !(b == 0);
+                case VariableType.Boolean: return (bool)a.Value && b == 0;
                 case VariableType.Float: return (float)a.Value > b;
                 case VariableType.Integer: return (int)a.Value > b;
             }
@@ -298,7 +297,7 @@ namespace Variable
             switch (a.type)
             {
                 default: return false;
-                case VariableType.Boolean: return !(bool)a.Value && b != 0;
+                case VariableType.Boolean: return (bool)a.Value && b == 0;
                 case VariableType.Float: return (float)a.Value > b;
                 case VariableType.Integer: return (int)a.Value > b;
             }
@@ -370,7 +369,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Boolean: c.Value = (bool)a.Value || b; break;
                 case VariableType.Float: c.Value = (float)a.Value + (b ? 1 : 0); break;
                 case VariableType.Integer: c.Value = (int)a.Value + (b ? 1 : 0); break;
@@ -386,7 +385,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.String: c.Value = ((string)a.Value) + b.ToString(); break;
             }
             return c;
@@ -398,7 +397,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Color:  c.Value = ((Color)a.Value)+b; break;
                 case VariableType.Vector4: c.Value = ((Vector4)a.Value) + (Vector4)b; break;
                 case VariableType.String: c.Value = ((string)a.Value) + b.ToString(); break;
@@ -412,10 +411,10 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Boolean: c.Value = (bool)a.Value || ! (b == 0); break;
                 case VariableType.Float: c.Value = (float)a.Value + b; break;
-                case VariableType.Integer: c.Value = (int)a.Value + b; break;
+                case VariableType.Integer: c.Value = (int)((int)a.Value + b); break;
                 case VariableType.String: c.Value = ((string)a.Value) + b.ToString(); break;
             }
             return c;
@@ -427,7 +426,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Boolean: c.Value = (bool)a.Value || b != 0; break;
                 case VariableType.Float: c.Value = (float)a.Value + b; break;
                 case VariableType.Integer: c.Value = (int)a.Value + b; break;
@@ -442,7 +441,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.String: c.Value = ((string)a.Value) + b.ToString(); break;
             }
             return c;
@@ -466,7 +465,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Vector2: c.Value = ((Vector2)a.Value) + b; break;
                 case VariableType.String: c.Value = ((string)a.Value) + b.ToString(); break;
             }
@@ -479,7 +478,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Vector3: c.Value = ((Vector3)a.Value) + b; break;
                 case VariableType.String: c.Value = ((string)a.Value) + b.ToString(); break;
             }
@@ -492,7 +491,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Color: c.Value = ((Color)a.Value) + (Color)b; break;
                 case VariableType.Vector4: c.Value = ((Vector4)a.Value) + b; break;
                 case VariableType.String: c.Value = ((string)a.Value) + b.ToString(); break;
@@ -526,7 +525,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Boolean: c.Value = (bool)a.Value && !b; break;
                 case VariableType.Float: c.Value = (float)a.Value - (b ? 1 : 0); break;
                 case VariableType.Integer: c.Value = (int)a.Value - (b ? 1 : 0); break;
@@ -545,7 +544,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Color: c.Value = ((Color)a.Value) - b; break;
                 case VariableType.Vector4: c.Value = ((Vector4)a.Value) - (Vector4)b; break;
             }
@@ -558,10 +557,10 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Boolean: c.Value = (bool)a.Value && b == 0; break;
                 case VariableType.Float: c.Value = (float)a.Value - b; break;
-                case VariableType.Integer: c.Value = (int)a.Value - b; break;
+                case VariableType.Integer: c.Value = (int)((int)a.Value - b); break;
             }
             return c;
         }
@@ -572,7 +571,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Boolean: c.Value = (bool)a.Value && b == 0; break;
                 case VariableType.Float: c.Value = (float)a.Value - b; break;
                 case VariableType.Integer: c.Value = (int)a.Value - b; break;
@@ -594,7 +593,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Vector2: c.Value = ((Vector2)a.Value) - b; break;
                 case VariableType.Vector3: c.Value = ((Vector3)a.Value) - (Vector3)b; break;
             }
@@ -607,7 +606,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Vector2: c.Value = ((Vector2)a.Value) - (Vector2)b; break;
                 case VariableType.Vector3: c.Value = ((Vector3)a.Value) - b; break;
             }
@@ -620,7 +619,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Color: c.Value = ((Color)a.Value) - (Color)b; break;
                 case VariableType.Vector4: c.Value = ((Vector4)a.Value) - b; break;
             }
@@ -653,7 +652,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Boolean: c.Value = (bool)a.Value && b; break;
                 case VariableType.Float: c.Value = (float)a.Value * (b ? 1 : 0); break;
                 case VariableType.Integer: c.Value = (int)a.Value * (b ? 1 : 0); break;
@@ -672,7 +671,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Color: c.Value = ((Color)a.Value) * b; break;
             }
             return c;
@@ -684,11 +683,11 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Boolean: c.Value = (bool)a.Value && !(b == 0); break;
                 case VariableType.Color: c.Value = (Color)a.Value * b; break;
                 case VariableType.Float: c.Value = (float)a.Value * b; break;
-                case VariableType.Integer: c.Value = (int)a.Value * b; break;
+                case VariableType.Integer: c.Value = (int)((int)a.Value * b); break;
                 case VariableType.Vector2: c.Value = ((Vector2)a.Value) * b; break;
                 case VariableType.Vector3: c.Value = ((Vector3)a.Value) * b; break;
                 case VariableType.Vector4: c.Value = ((Vector4)a.Value) * b; break;
@@ -702,7 +701,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Boolean: c.Value = (bool)a.Value && b != 0; break;
                 case VariableType.Float: c.Value = (float)a.Value * b; break;
                 case VariableType.Integer: c.Value = (int)a.Value * b; break;
@@ -727,7 +726,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Float: c.Value = (float)a.Value * b; break;
                 case VariableType.Integer: c.Value = (int)a.Value * b; break;
             }
@@ -740,7 +739,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Float: c.Value = (float)a.Value * b; break;
                 case VariableType.Integer: c.Value = (int)a.Value * b; break;
             }
@@ -753,7 +752,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Float: c.Value = (float)a.Value * b; break;
                 case VariableType.Integer: c.Value = (int)a.Value * b; break;
             }
@@ -786,7 +785,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Boolean: c.Value = (bool)a.Value || !b; break;
             }
             return c;
@@ -806,10 +805,10 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Color: c.Value = (Color)a.Value / b; break;
                 case VariableType.Float: c.Value = (float)a.Value / b; break;
-                case VariableType.Integer: c.Value = (int)a.Value / b; break;
+                case VariableType.Integer: c.Value = (int)((int)a.Value / b); break;
                 case VariableType.Vector2: c.Value = ((Vector2)a.Value) / b; break;
                 case VariableType.Vector3: c.Value = ((Vector3)a.Value) / b; break;
                 case VariableType.Vector4: c.Value = ((Vector4)a.Value) / b; break;
@@ -823,7 +822,7 @@ namespace Variable
 
             switch (a.type)
             {
-                default: c.Value = a; break;
+                default: c.Value = a.Value; break;
                 case VariableType.Color: c.Value = (Color)a.Value / b; break;
                 case VariableType.Float: c.Value = (float)a.Value / b; break;
                 case VariableType.Integer: c.Value = (int)a.Value / b; break;

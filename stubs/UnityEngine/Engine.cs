@@ -8,7 +8,7 @@ namespace UnityEngine
     public static class Engine
     {
         /// <summary>
-        /// One frame: Time advances, a queued scene load runs, then pending Start, FixedUpdate, Update, coroutines,
+        /// One frame: Time advances, a queued scene load runs, then pending Start, FixedUpdate (then trigger stays), Update, coroutines,
         /// LateUpdate, end-of-frame coroutines and the destroys that are due.
         /// </summary>
         public static void Step(float deltaTime)
@@ -31,6 +31,7 @@ namespace UnityEngine
             {
                 float frameDelta = Time.BeginFixed();
                 SendToStarted("FixedUpdate");
+                Physics.SendTriggerStays();
                 Coroutines.Run(Coroutines.Phase.Fixed);
                 Time.EndFixed(frameDelta);
             }

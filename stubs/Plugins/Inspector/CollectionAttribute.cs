@@ -12,5 +12,9 @@ namespace Inspector
         {
             EnumType = enumType;
         }
+
+        public CollectionAttribute(int size, bool sortable)
+        {
+        }
     }
 }

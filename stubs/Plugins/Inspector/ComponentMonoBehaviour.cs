@@ -45,4 +45,33 @@ public abstract class ComponentMonoBehaviour : MonoBehaviour
         }
         return copy;
     }
+
+    /// <summary>
+    /// The same copy, owned by the given behaviour.
+    /// </summary>
+    public ComponentMonoBehaviour Instantiate(MonoBehaviour owner)
+    {
+        ComponentMonoBehaviour copy = Instantiate();
+        copy.Owner = owner;
+        return copy;
+    }
+
+    /// <summary>
+    /// Destroys this sub-component now, with the sub-components it owns.
+    /// </summary>
+    public void Erase()
+    {
+        for (Type type = GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+        {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                ComponentMonoBehaviour owned = field.GetValue(this) as ComponentMonoBehaviour;
+                if (owned != null && owned.Owner == this)
+                {
+                    owned.Erase();
+                }
+            }
+        }
+        DestroyImmediate(this);
+    }
 }

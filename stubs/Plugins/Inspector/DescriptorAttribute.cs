@@ -8,5 +8,13 @@ namespace Inspector
     {
         public string Name { get; set; }
         public string Description { get; set; }
+
+        public DescriptorAttribute()
+        {
+        }
+
+        public DescriptorAttribute(float r, float g, float b)
+        {
+        }
     }
 }

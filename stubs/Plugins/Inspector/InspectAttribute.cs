@@ -24,6 +24,11 @@ namespace Inspector
             MethodName = methodName;
         }
 
+        public InspectAttribute(string methodName, bool condition)
+        {
+            MethodName = methodName;
+        }
+
         public InspectAttribute(string methodName, int priority)
         {
             MethodName = methodName;

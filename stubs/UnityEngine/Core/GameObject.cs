@@ -189,6 +189,11 @@ namespace UnityEngine
             return found.ToArray();
         }
 
+        public Component[] GetComponents(Type type)
+        {
+            return components.FindAll(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+        }
+
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);

@@ -238,6 +238,11 @@ namespace UnityEngine
             get { return rotation * Vector3.forward; }
         }
 
+        public Vector3 TransformPoint(Vector3 position)
+        {
+            return localToWorldMatrix.MultiplyPoint3x4(position);
+        }
+
         /// <summary>Rotates by Euler angles about the object's own axes.</summary>
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {

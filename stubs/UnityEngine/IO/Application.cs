@@ -20,6 +20,11 @@ namespace UnityEngine
             reachability = reachable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
         }
 
+        public static string loadedLevelName
+        {
+            get { return SceneManagement.SceneManager.GetActiveScene().name; }
+        }
+
         public static bool isPlaying
         {
             get { return true; }

@@ -39,6 +39,47 @@ namespace UnityEngine
             get { return new Color(0f, 0f, 0f, 0f); }
         }
 
+        public static Color black
+        {
+            get { return new Color(0f, 0f, 0f, 1f); }
+        }
+
+        public static Color operator +(Color a, Color b)
+        {
+            return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
+        }
+
+        public static Color operator -(Color a, Color b)
+        {
+            return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
+        }
+
+        public static Color operator *(Color a, Color b)
+        {
+            return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
+        }
+
+        public static Color operator *(Color a, float d)
+        {
+            return new Color(a.r * d, a.g * d, a.b * d, a.a * d);
+        }
+
+        public static Color operator /(Color a, float d)
+        {
+            return new Color(a.r / d, a.g / d, a.b / d, a.a / d);
+        }
+
+        // Equal when they are near, as Unity compares colours through Vector4.
+        public static bool operator ==(Color a, Color b)
+        {
+            return (Vector4)a == (Vector4)b;
+        }
+
+        public static bool operator !=(Color a, Color b)
+        {
+            return !(a == b);
+        }
+
         public bool Equals(Color other)
         {
             return r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a);

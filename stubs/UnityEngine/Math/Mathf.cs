@@ -24,6 +24,21 @@ namespace UnityEngine
             return a > b ? a : b;
         }
 
+        public static float Max(float a, float b)
+        {
+            return a > b ? a : b;
+        }
+
+        public static float Max(params float[] values)
+        {
+            float max = values.Length > 0 ? values[0] : 0f;
+            foreach (float v in values)
+            {
+                max = Max(max, v);
+            }
+            return max;
+        }
+
         public static float Clamp(float value, float min, float max)
         {
             return value < min ? min : value > max ? max : value;

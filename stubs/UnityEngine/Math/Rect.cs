@@ -43,6 +43,16 @@ namespace UnityEngine
             set { h = value; }
         }
 
+        public static bool operator ==(Rect a, Rect b)
+        {
+            return a.Equals(b);
+        }
+
+        public static bool operator !=(Rect a, Rect b)
+        {
+            return !a.Equals(b);
+        }
+
         public bool Equals(Rect other)
         {
             return xPos.Equals(other.xPos) && yPos.Equals(other.yPos) && w.Equals(other.w) && h.Equals(other.h);

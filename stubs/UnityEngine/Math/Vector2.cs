@@ -40,6 +40,21 @@ namespace UnityEngine
             return new Vector2(a.x * d, a.y * d);
         }
 
+        public static Vector2 operator *(float d, Vector2 a)
+        {
+            return a * d;
+        }
+
+        public static Vector2 operator /(Vector2 a, float d)
+        {
+            return new Vector2(a.x / d, a.y / d);
+        }
+
+        public float magnitude
+        {
+            get { return (float)System.Math.Sqrt(x * x + y * y); }
+        }
+
         // Equal when the squared distance is below 1e-10, as Unity compares vectors.
         public static bool operator ==(Vector2 a, Vector2 b)
         {
