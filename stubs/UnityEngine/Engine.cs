@@ -8,8 +8,8 @@ namespace UnityEngine
     public static class Engine
     {
         /// <summary>
-        /// One frame: Time advances, a queued scene load runs, then pending Start, FixedUpdate (then trigger stays), Update, coroutines,
-        /// LateUpdate, end-of-frame coroutines and the destroys that are due.
+        /// One frame: Time advances, a queued scene load runs, then pending Start, FixedUpdate (then trigger stays), Update,
+        /// coroutines, LateUpdate, OnGUI, end-of-frame coroutines and the destroys that are due.
         /// </summary>
         public static void Step(float deltaTime)
         {
@@ -38,6 +38,7 @@ namespace UnityEngine
             SendToStarted("Update");
             Coroutines.Run(Coroutines.Phase.Update);
             SendToStarted("LateUpdate");
+            GUIScreen.Run();
             Coroutines.Run(Coroutines.Phase.EndOfFrame);
             Lifecycle.FlushDestroys();
             Lifecycle.Sweep();
