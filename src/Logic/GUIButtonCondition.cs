@@ -55,11 +55,11 @@ namespace Logic
 
             if (useStyle)
             {
-                pressed = GUI.Button(position, message, style);
+                if (GUI.Button(position, message, style)) pressed = true;
             }
             else
             {
-                pressed = GUI.Button(position, message);
+                if (GUI.Button(position, message)) pressed = true;
             }
 
             GUI.color = oldColor;

@@ -8,6 +8,11 @@ namespace Inspector
     {
         public bool Expandable { get; private set; }
 
+        public ExpandableAttribute()
+        {
+            Expandable = true;
+        }
+
         public ExpandableAttribute(bool expandable)
         {
             Expandable = expandable;
