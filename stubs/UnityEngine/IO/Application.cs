@@ -20,6 +20,11 @@ namespace UnityEngine
             reachability = reachable ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
         }
 
+        public static string loadedLevelName
+        {
+            get { return SceneManagement.SceneManager.GetActiveScene().name; }
+        }
+
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         /// <summary>Raised for each Debug log, with the stack of the call that logged.</summary>

@@ -48,6 +48,16 @@ namespace UnityEngine
             return point.x >= x && point.x < x + width && point.y >= y && point.y < y + height;
         }
 
+        public static bool operator ==(Rect a, Rect b)
+        {
+            return a.Equals(b);
+        }
+
+        public static bool operator !=(Rect a, Rect b)
+        {
+            return !a.Equals(b);
+        }
+
         public bool Equals(Rect other)
         {
             return xPos.Equals(other.xPos) && yPos.Equals(other.yPos) && w.Equals(other.w) && h.Equals(other.h);
