@@ -128,13 +128,15 @@ namespace Social {
             }
 
             if(iAchievements.Length < iDescriptions.Length) {
-                iAchievements = new IAchievement[iDescriptions.Length];
+                List<IAchievement> created = new List<IAchievement>(iAchievements);
                 for(int i = 0; i < iDescriptions.Length; ++i) {
                     IAchievementDescription description = iDescriptions[i];
+                    if(created.Exists(loaded => loaded.id == description.id)) continue;
                     IAchievement achievement = Social.Active.CreateAchievement();
-                    iAchievements[i] = achievement;
+                    created.Add(achievement);
                     achievement.id = description.id;
                 }
+                iAchievements = created.ToArray();
             }
 
             List<AchievementBase> loadedAchievements = new List<AchievementBase>(Resources.LoadAll<AchievementBase>("Achievements/"));

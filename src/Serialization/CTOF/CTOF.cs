@@ -95,7 +95,7 @@ namespace Serialization.CTOF
                 if (value == null) continue;
                 if (unwrapped.Contains(value)) continue;
                 type = value.GetType();
-                if (type.IsPrimitive) continue;
+                if (type.IsPrimitive || type.IsEnum) continue;
                 if (typeof(IDictionary).IsAssignableFrom(type))
                 {
                     var dict = value as IDictionary;
@@ -147,8 +147,8 @@ namespace Serialization.CTOF
                             continue;
                         }
                         type = GetType(line);
-                        if (type == null) continue;
                         typeList.Add(type);
+                        if (type == null) continue;
                         types.Add(type, GetFields(type));
                         continue;
                     }
@@ -181,8 +181,15 @@ namespace Serialization.CTOF
                         if (typeIndex >= typeList.Count) continue;
 
                         type = typeList[typeIndex];
+                        if (type == null)
+                        {
+                            // An object of an unknown type reads as null; its field lines are skipped.
+                            type = typeof(object);
+                            value = null;
+                            values.Add(null);
+                            continue;
+                        }
                         fields = types[type];
-                        if (type == null) continue;
 
                         try
                         {
@@ -202,7 +209,7 @@ namespace Serialization.CTOF
 
                     var sub = line.Split(new char[] { Property }, 2);
                     if (sub.Length != 2) continue;
-                    var field = fields.First(x => x.Name == sub[0]);
+                    var field = fields.FirstOrDefault(x => x.Name == sub[0]);
                     if (field == null) continue;
                     bindings.Add(new Binding(sub[1], field));
                 }
@@ -293,6 +300,8 @@ namespace Serialization.CTOF
             Type type = value.GetType();
             if (type.IsPrimitive)
                 return value.ToString();
+            if (type.IsEnum)
+                return ((Enum)value).ToString("D");
 
             StringBuilder builder = new StringBuilder();
             if (type.IsArray)
@@ -362,10 +371,38 @@ namespace Serialization.CTOF
             if (data[0] == String) return data.Substring(1, data.Length - 2);
             if (data[0] == ArrayOpen)
             {
+                Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                List<string> rows = Split(data.Substring(1, data.Length - 2), ArrayDimension);
+                List<object> items = new List<object>();
+                foreach (string row in rows)
+                    foreach (string item in Split(row, ItemEnumeration))
+                        items.Add(StringToValue(item, element));
+                if (!type.IsArray)
+                {
+                    IList list = (IList)Activator.CreateInstance(type);
+                    foreach (object item in items) list.Add(item);
+                    return list;
+                }
+                // A two-dimensional array is written row by row, rows separated by ArrayDimension.
+                Array array = type.GetArrayRank() == 1 ? Array.CreateInstance(element, items.Count)
+                    : Array.CreateInstance(element, rows.Count, rows.Count == 0 ? 0 : items.Count / rows.Count);
+                for (int i = 0; i < items.Count; i++)
+                {
+                    if (array.Rank == 1) array.SetValue(items[i], i);
+                    else array.SetValue(items[i], i / array.GetLength(1), i % array.GetLength(1));
+                }
+                return array;
             }
             else if (data[0] == DictionaryOpen)
             {
-                
+                Type[] arguments = type.GetGenericArguments();
+                IDictionary dictionary = (IDictionary)Activator.CreateInstance(type);
+                foreach (string entry in Split(data.Substring(1, data.Length - 2), ItemEnumeration))
+                {
+                    List<string> pair = Split(entry, Property);
+                    dictionary.Add(StringToValue(pair[0], arguments[0]), StringToValue(pair[1], arguments[1]));
+                }
+                return dictionary;
             }
             else if (data[0] == Object)
             {
@@ -380,6 +417,10 @@ namespace Serialization.CTOF
                 }
                 if (index == -1 || index >= sortedValues.Length) throw new SerializationException("Object index is out of range.");
                 return sortedValues[index];
+            }
+            else if (type.IsEnum)
+            {
+                return Enum.Parse(type, data);
             }
             else if (type.IsPrimitive)
             {
@@ -399,6 +440,30 @@ namespace Serialization.CTOF
 
             return null;
         }
+        // Splits at the separators that are outside strings and nested brackets.
+        private static List<string> Split(string data, char separator)
+        {
+            List<string> parts = new List<string>();
+            if (data.Length == 0) return parts;
+            int depth = 0, start = 0;
+            bool quoted = false;
+            for (int i = 0; i < data.Length; i++)
+            {
+                char c = data[i];
+                if (c == String) quoted = !quoted;
+                else if (quoted) continue;
+                else if (c == ArrayOpen || c == DictionaryOpen) depth++;
+                else if (c == ArrayClose || c == DictionaryClose) depth--;
+                else if (c == separator && depth == 0)
+                {
+                    parts.Add(data.Substring(start, i - start));
+                    start = i + 1;
+                }
+            }
+            parts.Add(data.Substring(start));
+            return parts;
+        }
+
         private void ArrayIteration(StringBuilder builder, Array array, int current, int dimension, int[] indices, bool[] end)
         {
             int lower = array.GetLowerBound(current);

@@ -12,6 +12,11 @@ namespace UnityEngine
 
         public static int vSyncCount { get; set; }
 
+        public static int GetQualityLevel()
+        {
+            return level;
+        }
+
         public static void SetQualityLevel(int index)
         {
             level = index;
