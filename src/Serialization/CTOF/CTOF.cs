@@ -144,6 +144,7 @@ namespace Serialization.CTOF
                         if (line.Length == 0)
                         {
                             declarations = false;
+                            type = null;
                             continue;
                         }
                         type = GetType(line);
