@@ -199,6 +199,7 @@ namespace UnityEngine
     public enum HideFlags
     {
         None = 0,
-        HideInInspector = 2
+        HideInInspector = 2,
+        HideAndDontSave = 61
     }
 }

@@ -248,6 +248,22 @@ namespace UnityEngine
             return localToWorldMatrix.MultiplyPoint3x4(position);
         }
 
+        public Vector3 InverseTransformPoint(Vector3 position)
+        {
+            return worldToLocalMatrix.MultiplyPoint3x4(position);
+        }
+
+        public Vector3 TransformDirection(Vector3 direction)
+        {
+            return rotation * direction;
+        }
+
+        /// <summary>Unity 5's older name of Find.</summary>
+        public Transform FindChild(string n)
+        {
+            return Find(n);
+        }
+
         /// <summary>Rotates by Euler angles about the object's own axes.</summary>
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {

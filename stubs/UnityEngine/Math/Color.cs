@@ -54,6 +54,18 @@ namespace UnityEngine
             get { return new Color(0f, 0f, 0f, 1f); }
         }
 
+        public static Color cyan
+        {
+            get { return new Color(0f, 1f, 1f, 1f); }
+        }
+
+        // t is clamped to [0, 1].
+        public static Color Lerp(Color a, Color b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+        }
+
         public static Color operator +(Color a, Color b)
         {
             return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);

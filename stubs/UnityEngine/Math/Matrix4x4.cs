@@ -136,6 +136,20 @@ namespace UnityEngine
             }
         }
 
+        // Transforms a point with the full matrix, dividing by w.
+        public Vector3 MultiplyPoint(Vector3 p)
+        {
+            Vector3 v = MultiplyPoint3x4(p);
+            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
+            return w == 1f || w == 0f ? v : v / w;
+        }
+
+        // Transforms a direction: no translation.
+        public Vector3 MultiplyVector(Vector3 v)
+        {
+            return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
+        }
+
         // Transforms a point, ignoring the projective bottom row.
         public Vector3 MultiplyPoint3x4(Vector3 p)
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Random: an integer range from one shared System.Random.
+// Stand-in for UnityEngine.Random: ranges, values and points from one shared System.Random.
 using System;
 
 namespace UnityEngine
@@ -15,6 +15,32 @@ namespace UnityEngine
                 return minInclusive;
             }
             return generator.Next(minInclusive, maxExclusive);
+        }
+
+        public static float Range(float minInclusive, float maxInclusive)
+        {
+            return minInclusive + (maxInclusive - minInclusive) * value;
+        }
+
+        public static float value
+        {
+            get { return (float)generator.NextDouble(); }
+        }
+
+        // A point inside the sphere of radius 1, by rejection.
+        public static Vector3 insideUnitSphere
+        {
+            get
+            {
+                while (true)
+                {
+                    Vector3 p = new Vector3(value * 2f - 1f, value * 2f - 1f, value * 2f - 1f);
+                    if (p.sqrMagnitude <= 1f)
+                    {
+                        return p;
+                    }
+                }
+            }
         }
     }
 }

@@ -42,6 +42,16 @@ namespace UnityEngine
             get { return new Vector3(0f, 0f, 1f); }
         }
 
+        public static Vector3 back
+        {
+            get { return new Vector3(0f, 0f, -1f); }
+        }
+
+        public float sqrMagnitude
+        {
+            get { return x * x + y * y + z * z; }
+        }
+
         public float magnitude
         {
             get { return MathF.Sqrt(x * x + y * y + z * z); }
@@ -55,6 +65,92 @@ namespace UnityEngine
                 float length = magnitude;
                 return length > 1e-5f ? this / length : zero;
             }
+        }
+
+        public void Normalize()
+        {
+            this = normalized;
+        }
+
+        public static Vector3 Normalize(Vector3 v)
+        {
+            return v.normalized;
+        }
+
+        public static float Magnitude(Vector3 v)
+        {
+            return v.magnitude;
+        }
+
+        public static float SqrMagnitude(Vector3 v)
+        {
+            return v.sqrMagnitude;
+        }
+
+        public static float Distance(Vector3 a, Vector3 b)
+        {
+            return (a - b).magnitude;
+        }
+
+        // The unsigned angle in degrees between the two directions.
+        public static float Angle(Vector3 from, Vector3 to)
+        {
+            float d = MathF.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+            return d < 1e-15f ? 0f : MathF.Acos(Math.Clamp(Dot(from, to) / d, -1f, 1f)) * Mathf.Rad2Deg;
+        }
+
+        public static Vector3 Project(Vector3 v, Vector3 onNormal)
+        {
+            float sqr = Dot(onNormal, onNormal);
+            return sqr < float.Epsilon ? zero : onNormal * (Dot(v, onNormal) / sqr);
+        }
+
+        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
+        {
+            return a + (b - a) * t;
+        }
+
+        // Turns a toward b along the arc and blends their lengths; t is clamped to [0, 1].
+        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            float la = a.magnitude, lb = b.magnitude;
+            if (la < 1e-6f || lb < 1e-6f)
+            {
+                return Lerp(a, b, t);
+            }
+            Vector3 axis = Cross(a, b);
+            if (axis.sqrMagnitude < 1e-12f)
+            {
+                return Lerp(a, b, t);
+            }
+            return Quaternion.AngleAxis(Angle(a, b) * t, axis) * (a / la) * (la + (lb - la) * t);
+        }
+
+        // Critically damped spring toward target, as Mathf.SmoothDamp per component on the distance.
+        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
+        {
+            smoothTime = Mathf.Max(0.0001f, smoothTime);
+            float omega = 2f / smoothTime;
+            float x = omega * deltaTime;
+            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+            Vector3 change = current - target;
+            Vector3 originalTo = target;
+            float maxChange = maxSpeed * smoothTime;
+            if (change.sqrMagnitude > maxChange * maxChange)
+            {
+                change = change.normalized * maxChange;
+            }
+            target = current - change;
+            Vector3 temp = (currentVelocity + omega * change) * deltaTime;
+            currentVelocity = (currentVelocity - omega * temp) * exp;
+            Vector3 output = target + (change + temp) * exp;
+            if (Dot(originalTo - current, output - originalTo) > 0f)
+            {
+                output = originalTo;
+                currentVelocity = (output - originalTo) / deltaTime;
+            }
+            return output;
         }
 
         public static float Dot(Vector3 a, Vector3 b)
@@ -82,6 +178,16 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b)
         {
             return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+        }
+
+        public static Vector3 operator -(Vector3 a)
+        {
+            return new Vector3(-a.x, -a.y, -a.z);
+        }
+
+        public static implicit operator Vector3(Vector4 v)
+        {
+            return new Vector3(v.x, v.y, v.z);
         }
 
         public static Vector3 operator *(Vector3 a, float d)
