@@ -96,8 +96,8 @@ public class Loft : Modifier {
                 float pos = (float)i / ((float)segs - 1);
 
                 Vector2 tmpVec2 = new Vector2();
-                tmpVec2.x = (float)j / (float)curveLength;
-                tmpVec2.y = (float)i / (float)segs;
+                tmpVec2.x = (float)j / ((float)curveLength - 1);
+                tmpVec2.y = pos;
                 modifiableMesh.UvBuffer.Add(tmpVec2);
             }
         }
@@ -106,13 +106,13 @@ public class Loft : Modifier {
             // Caps sit at distance 0 and at TotalLength, which are the same positions as the first
             // and last rings.
             Matrix4x4 matrixCapStart = Spline.GetMatrixLocal(0);
-            Cap(ref modifiableMesh, matrixCapStart);
+            Cap(ref modifiableMesh, matrixCapStart, false);
             Matrix4x4 matrixCapEnd = Spline.GetMatrixLocal(Spline.TotalLength);
-            Cap(ref modifiableMesh, matrixCapEnd);
+            Cap(ref modifiableMesh, matrixCapEnd, true);
         }
     }
 
-    private void Cap(ref ModifiableMesh modifiableMesh, Matrix4x4 matrixCap) {
+    private void Cap(ref ModifiableMesh modifiableMesh, Matrix4x4 matrixCap, bool reverse) {
 
         ToRemoveFrom.Clear();
 
@@ -205,9 +205,9 @@ public class Loft : Modifier {
         }
 
         // Indices are sequential, so the cap is a plain triangle list over its own vertices, each
-        // with the UV (0.5, 0.5).
+        // with the UV (0.5, 0.5); the end cap reverses each triangle to face the other way.
         for (int i = 0; i < counter; i++) {
-            modifiableMesh.IndexBuffer.Add(lastVertexAmount + i);
+            modifiableMesh.IndexBuffer.Add(lastVertexAmount + (reverse ? i - i % 3 + 2 - i % 3 : i));
             modifiableMesh.UvBuffer.Add(new Vector2(.5f, .5f));
         }
     }

@@ -18,6 +18,7 @@ public class Scatter : Modifier {
     public override void Modify(ref ModifiableMesh modifiableMesh) {
         Vector3[] verts = modifiableMesh.VertexBuffer.ToArray();
         int[] tris = modifiableMesh.IndexBuffer.ToArray();
+        Vector2[] uvs = modifiableMesh.UvBuffer.ToArray();
 
         for (int i = 0; i < Count; i++) {
             int triCount = DistributionMesh.triangles.Length / 3;
@@ -35,6 +36,7 @@ public class Scatter : Modifier {
             for (int j = 0; j < verts.Length; j++) {
                 modifiableMesh.VertexBuffer.Add(verts[j] + center);
             }
+            modifiableMesh.UvBuffer.AddRange(uvs);
 
             for (int j = 0; j < tris.Length; j++) {
                 modifiableMesh.IndexBuffer.Add(tris[j] + (verts.Length * (i + 1)));

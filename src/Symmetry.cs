@@ -19,6 +19,7 @@ public class Symmetry : Modifier {
     public override void Modify(ref ModifiableMesh modifiableMesh) {
         Vector3[] verts = modifiableMesh.VertexBuffer.ToArray();
         int[] tris = modifiableMesh.IndexBuffer.ToArray();
+        Vector2[] uvs = modifiableMesh.UvBuffer.ToArray();
 
         if (axis == Axis.X) {
             for (int c = 0; c < verts.Length; c++) {
@@ -29,6 +30,7 @@ public class Symmetry : Modifier {
                 tmpVec3.z = verts[c].z;
                 modifiableMesh.VertexBuffer.Add(tmpVec3 + Offset);
             }
+            modifiableMesh.UvBuffer.AddRange(uvs);
 
             // Mirroring flips handedness, so each triangle's order is reversed to keep the copy
             // facing the same way as the original. Triangle 0, 1, 2 in a 4-vertex mesh becomes 6,
@@ -50,6 +52,7 @@ public class Symmetry : Modifier {
                 tmpVec3.z = verts[c].z;
                 modifiableMesh.VertexBuffer.Add(tmpVec3 + Offset);
             }
+            modifiableMesh.UvBuffer.AddRange(uvs);
 
             for (int i = 0; i < tris.Length; i += 3) {
                 modifiableMesh.IndexBuffer.Add(tris[i + 2] + verts.Length);
@@ -67,6 +70,7 @@ public class Symmetry : Modifier {
                 tmpVec3.z = verts[c].z * -1;
                 modifiableMesh.VertexBuffer.Add(tmpVec3 + Offset);
             }
+            modifiableMesh.UvBuffer.AddRange(uvs);
 
             for (int i = 0; i < tris.Length; i += 3) {
                 modifiableMesh.IndexBuffer.Add(tris[i + 2] + verts.Length);

@@ -51,6 +51,8 @@ namespace Cameraman
 		public CameraContext Copy()
 		{
 			CameraContext copy = new CameraContext();
+			copy.positionnersWeight = positionnersWeight;
+			copy.orientersWeight = orientersWeight;
 
 			if (banker)
 				copy.banker = (CameraBanker)banker.Instantiate();

@@ -95,7 +95,7 @@ namespace Cameraman
 			Vector3 center = ori * new Vector3((xMin + xMax) * .5f, (yMin + yMax) * .5f, 0f);
 				
 			// Find the depth based on the camera FOV.
-			transform.position = center - forward * (distance / Mathf.Tan(transform.fieldOfView * 2) + offset);
+			transform.position = center - forward * (distance / Mathf.Tan(transform.fieldOfView * 0.5f * Mathf.Deg2Rad) + offset);
 			
 			return transform;
 		}

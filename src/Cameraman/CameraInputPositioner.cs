@@ -135,6 +135,8 @@ namespace Cameraman
 			orientation *= Quaternion.Euler(	Input.GetAxis("Mouse Y") * yAxisSpeed,
 												Input.GetAxis("Mouse X") * xAxisSpeed,
 												0f);
+			Vector3 euler = orientation.eulerAngles;
+			orientation = Quaternion.Euler(Mathf.Clamp(Mathf.DeltaAngle(0f, euler.x), minimumAngle, maximumAngle), euler.y, euler.z);
 				
 			// Forward times distance is rotated by the accumulated orientation, then by the
 			// target's orientation, then moved to the target; for example, identity rotations,

@@ -61,9 +61,9 @@ namespace Cameraman
 			// through the origin facing +z and a target at (1,2,5) miss forward but hit at
 			// distance 5 backward, giving (1,2,0) before offset.
 			if (plane.Raycast(ray, out enter))
-				result = ray.origin + ray.direction * enter + offset;
+				result = ray.origin + ray.direction * enter;
 			else if (plane.Raycast(rayInverse, out enter))
-				result = rayInverse.origin + rayInverse.direction * enter + offset;
+				result = rayInverse.origin + rayInverse.direction * enter;
 			else
 				result = Vector3.zero;
 			

@@ -64,8 +64,8 @@ namespace Cameraman
 		/// </summary>
 		public override CameraTransform Process (CameraTransform transform)
 		{
-			if (target != null)
-				transform.position = target.GetPosition();
+			if (target == null)
+				return transform;
 
 			// Calculate angle.
 			angle += speed * Time.deltaTime;

@@ -79,8 +79,8 @@ namespace Cameraman
 
 		public override void Init()
 		{
-			if (target != null)
-				previousPosition = target.GetPosition();
+			if (deadZoneTarget != null)
+				previousPosition = deadZoneTarget.GetPosition();
 			
 			previousDirection = Vector3.zero;
 

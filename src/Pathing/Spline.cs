@@ -1288,6 +1288,7 @@ namespace Pathing
 			{
 				Node node = new Node();
 				node.Position = this.Position;
+				node.Orientation = this.Orientation;
 				node.HandleA = new Handle(this.HandleA.Position); // needed due to link mechanic in Property UI
 				node.HandleB = new Handle(this.HandleB.Position);
                 if (this.Data != null)

@@ -79,8 +79,9 @@ namespace UnityEngine
             Vector3 r = Vector3.Cross(upwards, f).normalized;
             if (r == Vector3.zero)
             {
-                // upwards is parallel to forward: any perpendicular right axis will do.
-                r = Vector3.Cross(MathF.Abs(f.x) < 0.9f ? Vector3.right : Vector3.up, f).normalized;
+                // upwards is parallel to forward: the shortest turn from +z to forward, as Unity gives.
+                Vector3 axis = Vector3.Cross(Vector3.forward, f);
+                return axis == Vector3.zero ? (f.z > 0f ? identity : AngleAxis(180f, Vector3.up)) : AngleAxis(Vector3.Angle(Vector3.forward, f), axis);
             }
             Vector3 u = Vector3.Cross(f, r);
             return FromBasis(r, u, f);
