@@ -1,0 +1,204 @@
+// The camera rig (contexts, blends, additive layers, transitions on conditions and from the logic graph, dampers,
+// colliders, targets and modifiers) and the FX components, built in code as a scene holds them.
+using Cameraman;
+using Logic;
+using UnityEngine;
+using Variable;
+using Xunit;
+
+public class CameraTests
+{
+    static CameraBehaviour rig;
+
+    // A main camera with its rig; the default context is set before Awake, as the scene holds it.
+    static CameraBehaviour NewRig(System.Func<GameObject, CameraContext> context)
+    {
+        GameObject go = new GameObject("Camera") { tag = "MainCamera" };
+        go.SetActive(false);
+        go.AddComponent<Camera>();
+        rig = go.AddComponent<CameraBehaviour>();
+        rig.defaultContext = context(go);
+        go.SetActive(true);
+        return rig;
+    }
+
+    static CameraTransformTarget Follow(Transform target, Vector3 offset)
+    {
+        CameraTransformTarget t = rig == null ? null : rig.gameObject.AddComponent<CameraTransformTarget>();
+        t.target = target;
+        t.offset = offset;
+        return t;
+    }
+
+    static CameraContext At(GameObject host, Vector3 point, CameraOrienter orienter = null)
+    {
+        CameraValueTarget value = host.AddComponent<CameraValueTarget>();
+        value.value = point;
+        CameraFixedPositioner positioner = host.AddComponent<CameraFixedPositioner>();
+        positioner.target = value;
+        return new CameraContext { positionerA = positioner, orienterA = orienter };
+    }
+
+    static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++)
+            Engine.Step(Harness.Frame);
+    }
+
+    static Vector3 Position
+    {
+        get { return rig.transform.position; }
+    }
+
+    [Fact]
+    public void RigFollowsAndLooksAtAMovingObjectAndBlendsToAnotherContext()
+    {
+        Engine.Reset();
+        GameObject player = new GameObject("Player");
+        NewRig(go =>
+        {
+            rig = go.GetComponent<CameraBehaviour>();
+            CameraFixedPositioner follow = go.AddComponent<CameraFixedPositioner>();
+            follow.target = Follow(player.transform, new Vector3(0, 2, -5));
+            CameraLookAtOrienter look = go.AddComponent<CameraLookAtOrienter>();
+            look.target = Follow(player.transform, Vector3.zero);
+            return new CameraContext { positionerA = follow, orienterA = look };
+        });
+        SplineTests.Near(new Vector3(0, 2, -5), Position);
+        player.transform.position = new Vector3(3, 0, 1);
+        Frames(1);
+        SplineTests.Near(new Vector3(3, 2, -4), Position);
+        SplineTests.Near(new Vector3(0, -2, 5).normalized, rig.transform.forward);
+        Assert.Equal(0f, rig.transform.right.y, 3);
+
+        CameraContext far = At(rig.gameObject, new Vector3(13, 2, -4));
+        rig.Transition(far, 1f);
+        Frames(10);
+        Assert.True(rig.IsInTransition);
+        SplineTests.Near(new Vector3(8, 2, -4), Position, 0.05f);
+        Frames(11);
+        Assert.False(rig.IsInTransition);
+        SplineTests.Near(new Vector3(13, 2, -4), Position);
+        Assert.Same(far, rig.CurrentContext);
+
+        // An additive layer fades in on top, holds, then fades out and is dropped.
+        rig.AdditiveTransition(At(rig.gameObject, Vector3.up), 0.5f);
+        Frames(5);
+        Assert.InRange(Position.y, 2.4f, 2.6f);
+        Frames(6);
+        SplineTests.Near(new Vector3(13, 3, -4), Position);
+        rig.RemoveAdditive(0.5f);
+        Frames(11);
+        Assert.Null(rig.AdditiveContext);
+        SplineTests.Near(new Vector3(13, 2, -4), Position);
+
+        // FixedUpdate rigs run once per frame with the fixed step; a zero time cuts at once.
+        rig.updateType = UpdateType.FixedUpdate;
+        rig.TransitionToPrevious(0f);
+        SplineTests.Near(new Vector3(3, 2, -4), Position);
+        player.transform.position = Vector3.zero;
+        Frames(1);
+        SplineTests.Near(new Vector3(0, 2, -5), Position);
+    }
+
+    [Fact]
+    public void TransitionsFollowTheirConditionAndTheLogicAction()
+    {
+        Engine.Reset();
+        NewRig(go => At(go, Vector3.zero));
+        CameraContext high = At(rig.gameObject, new Vector3(0, 10, 0));
+        GameObject zone = new GameObject("Zone");
+        VariableBehaviour inside = LogicTests.Var(zone, VariableType.Integer, 0);
+        CompareVariableCondition entered = zone.AddComponent<CompareVariableCondition>();
+        entered.Variable = inside;
+        entered.Condition = VariableCompare.Bigger;
+        entered.Reference = VariableReference.Value;
+        entered.Container = LogicTests.Value(VariableType.Integer, 0);
+        CameraTransition transition = zone.AddComponent<CameraTransition>();
+        transition.condition = entered;
+        transition.cameraBehaviour = rig;
+        transition.inContext = Command(CameraTransitionContext.CameraTransitionType.TransitionToContext, 0f, high);
+        transition.outContext = Command(CameraTransitionContext.CameraTransitionType.TransitionToDefault, 0.5f, null);
+        Frames(2);
+        SplineTests.Near(Vector3.zero, Position);
+        inside.Value = 1;
+        Frames(1);
+        SplineTests.Near(new Vector3(0, 10, 0), Position);
+        inside.Value = 0;
+        Frames(5);
+        Assert.InRange(Position.y, 4.9f, 5.1f);
+        Frames(6);
+        SplineTests.Near(Vector3.zero, Position);
+
+        CameraTransitionAction action = zone.AddComponent<CameraTransitionAction>();
+        LogicTests.Set(action, "context", Command(CameraTransitionContext.CameraTransitionType.TransitionToPrevious, 0f, null));
+        Assert.True(action.Play());
+        SplineTests.Near(new Vector3(0, 10, 0), Position);
+    }
+
+    static CameraTransitionContext Command(CameraTransitionContext.CameraTransitionType type, float time, CameraContext context)
+    {
+        CameraTransitionContext c = new CameraTransitionContext();
+        LogicTests.Set(c, "type", type);
+        LogicTests.Set(c, "time", time);
+        LogicTests.Set(c, "context", context);
+        return c;
+    }
+
+    [Fact]
+    public void DampersConvergeAndCollidersKeepTheCameraBeforeWalls()
+    {
+        Engine.Reset();
+        NewRig(go => At(go, Vector3.zero));
+        CameraContext damped = At(rig.gameObject, new Vector3(0, 0, 10));
+        CameraSmoothDamper smooth = rig.gameObject.AddComponent<CameraSmoothDamper>();
+        smooth.reachTime = 0.3f;
+        damped.positionDamper = smooth;
+        CameraLerpDamper lerp = rig.gameObject.AddComponent<CameraLerpDamper>();
+        lerp.strength = 4f;
+        damped.orientationDamper = lerp;
+        damped.orienterA = rig.gameObject.AddComponent<CameraReferenceOrienter>();
+        CameraValueTarget turned = rig.gameObject.AddComponent<CameraValueTarget>();
+        ((CameraReferenceOrienter)damped.orienterA).target = turned;
+        // A cut skips the dampers; later moves of the rig's targets are damped.
+        rig.Transition(damped, 0f);
+        Assert.Equal(10f, Position.z, 3);
+        ((CameraValueTarget)((CameraFixedPositioner)damped.positionerA).target).value = new Vector3(0, 0, 20);
+        turned.value = new Vector3(0, 90, 0);
+        Frames(1);
+        Assert.InRange(Position.z, 10.1f, 15f);
+        Assert.InRange(rig.transform.eulerAngles.y, 10f, 30f);
+        Frames(60);
+        SplineTests.Near(new Vector3(0, 0, 20), Position);
+        Assert.Equal(90f, rig.transform.eulerAngles.y, 1);
+
+        // A wall between the target (origin) and the camera's place (z = -10), its near face at z = -2.
+        GameObject wall = new GameObject("Wall");
+        wall.AddComponent<BoxCollider>().size = new Vector3(10, 10, 1);
+        wall.transform.position = new Vector3(0, 0, -2.5f);
+        CameraValueTarget origin = rig.gameObject.AddComponent<CameraValueTarget>();
+        CameraSphereCollider sphere = rig.gameObject.AddComponent<CameraSphereCollider>();
+        sphere.target = origin;
+        sphere.mask = -1;
+        CameraContext behind = At(rig.gameObject, new Vector3(0, 0, -10));
+        behind.collider = sphere;
+        rig.Transition(behind, 0f);
+        SplineTests.Near(new Vector3(0, 0, -1.5f), Position);
+        CameraZoomCollider zoom = rig.gameObject.AddComponent<CameraZoomCollider>();
+        zoom.target = origin;
+        zoom.offset = 0.2f;
+        zoom.mask = -1;
+        behind.collider = zoom;
+        rig.ContextReset();
+        SplineTests.Near(new Vector3(0, 0, -1.8f), Position);
+        // Off the mask's layers, or turned away, the wall is not seen.
+        zoom.mask = ~1;
+        rig.ContextReset();
+        SplineTests.Near(new Vector3(0, 0, -10f), Position);
+        wall.transform.rotation = Quaternion.Euler(0, 90, 0);
+        wall.transform.position = new Vector3(6f, 0, -2.5f);
+        zoom.mask = -1;
+        rig.ContextReset();
+        SplineTests.Near(new Vector3(0, 0, -10f), Position);
+    }
+}
