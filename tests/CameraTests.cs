@@ -201,4 +201,122 @@ public class CameraTests
         rig.ContextReset();
         SplineTests.Near(new Vector3(0, 0, -10f), Position);
     }
+
+    static T Value<T>(GameObject host, Vector3 value) where T : CameraValueTarget
+    {
+        T t = host.AddComponent<T>();
+        t.value = value;
+        return t;
+    }
+
+    [Fact]
+    public void TargetsAndModifiersPlaceThePoseAsTheirCodeSays()
+    {
+        Engine.Reset();
+        GameObject host = new GameObject("Rig");
+        CameraTransform pose = new CameraTransform(60f, Vector3.zero, Quaternion.identity);
+        // Framing two points 8 apart at a 60 degree field of view backs off until they fill it: 4 / tan(30).
+        CameraFramePositioner frame = host.AddComponent<CameraFramePositioner>();
+        frame.frameTargets = new CameraTarget[] { Value<CameraValueTarget>(host, new Vector3(-4, 0, 0)), Value<CameraValueTarget>(host, new Vector3(4, 0, 0)) };
+        frame.direction = Value<CameraValueTarget>(host, Vector3.zero);
+        frame.offset = 0f;
+        SplineTests.Near(new Vector3(0, 0, -4f / Mathf.Tan(30f * Mathf.Deg2Rad)), frame.Process(pose).position);
+        // A target projected on a plane (through the origin, facing +z) gets its offset once.
+        CameraPlanarTarget planar = host.AddComponent<CameraPlanarTarget>();
+        planar.target = Value<CameraValueTarget>(host, new Vector3(1, 2, 5));
+        planar.planeReference = Value<CameraValueTarget>(host, Vector3.zero);
+        planar.offset = new Vector3(0, 0, 1);
+        SplineTests.Near(new Vector3(1, 2, 1), planar.GetPosition());
+        // Orbiting without a target leaves the pose; with one it turns about the axis at its speed.
+        CameraRotationPositioner orbit = host.AddComponent<CameraRotationPositioner>();
+        orbit.axis = Vector3.up;
+        orbit.speed = 90f;
+        orbit.offset = new Vector3(0, 0, -2);
+        SplineTests.Near(Vector3.zero, orbit.Process(pose).position);
+        orbit.target = Value<CameraValueTarget>(host, new Vector3(5, 0, 0));
+        Engine.Step(1f);
+        SplineTests.Near(new Vector3(3, 0, 0), orbit.Process(pose).position);
+        // Mouse orbit: the pitch stops at its limit however far the mouse goes.
+        CameraInputPositioner input = host.AddComponent<CameraInputPositioner>();
+        input.target = Value<CameraValueTarget>(host, Vector3.zero);
+        input.defaultOrientation = Vector3.zero;
+        input.Init();
+        Input.SetAxis("Mouse Y", 4f);
+        for (int i = 0; i < 5; i++)
+            input.Process(pose);
+        Input.SetAxis("Mouse Y", 0f);
+        Vector3 seen = -input.Process(pose).position.normalized;
+        Assert.Equal(75f, Vector3.Angle(seen, new Vector3(seen.x, 0, seen.z)), 1);
+        // A bank sets the roll only; the field of view is set by its component.
+        CameraValueBanker bank = host.AddComponent<CameraValueBanker>();
+        bank.angle = 20f;
+        SplineTests.Near(new Vector3(0, 0, 20), bank.Process(new CameraTransform(60f, Vector3.zero, Quaternion.identity)).rotation.eulerAngles);
+        CameraFixedFieldOfView fov = host.AddComponent<CameraFixedFieldOfView>();
+        fov.fieldOfView = 35f;
+        Assert.Equal(35f, fov.Process(pose).fieldOfView);
+
+        // A copied context keeps its weights and gets its own sub-components.
+        CameraContext both = new CameraContext { positionerA = frame, positionerB = orbit, positionnersWeight = 0.2f, orientersWeight = 0.9f };
+        CameraContext copy = both.Copy();
+        Assert.Equal(0.2f, copy.positionnersWeight);
+        Assert.Equal(0.9f, copy.orientersWeight);
+        Assert.NotSame(orbit, copy.positionerB);
+    }
+
+    [Fact]
+    public void FxComponentsDestroyActivateAndRotate()
+    {
+        Engine.Reset();
+        GameObject spark = new GameObject("Spark");
+        spark.SetActive(false);
+        spark.AddComponent<SelfDestruct>().delay = 1f;
+        spark.SetActive(true);
+        Frames(19);
+        Assert.True(spark != null);
+        Frames(2);
+        Assert.True(spark == null);
+
+        // A pooled copy goes back to its pool, and starts its delay again when taken out.
+        GameObject prefab = new GameObject("Puff");
+        prefab.SetActive(false);
+        prefab.AddComponent<PoolableObject>();
+        prefab.AddComponent<SelfDestruct>().delay = 0.5f;
+        GameObject puff = ObjectPoolController.Instantiate(prefab);
+        Frames(11);
+        Assert.True(puff != null && !puff.activeSelf);
+        Assert.Same(puff, ObjectPoolController.Instantiate(prefab));
+        Frames(5);
+        Assert.True(puff.activeSelf);
+
+        GameObject smoke = new GameObject("Smoke");
+        GameObject emitter = new GameObject("Emitter");
+        emitter.transform.parent = smoke.transform;
+        ParticleSystem particles = emitter.AddComponent<ParticleSystem>();
+        particles.Play();
+        smoke.AddComponent<SelfDestructFX>();
+        Frames(3);
+        Assert.True(smoke != null);
+        particles.Stop();
+        Frames(1);
+        Assert.True(smoke == null);
+
+        new GameObject("Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        GameObject torch = new GameObject("Torch");
+        torch.transform.position = new Vector3(0, 0, 20);
+        ParticleSystem flame = torch.AddComponent<ParticleSystem>();
+        SelfActivateFX near = torch.AddComponent<SelfActivateFX>();
+        near.systems = new[] { flame };
+        near.distance = 10f;
+        Frames(2);
+        Assert.False(flame.enableEmission);
+        torch.transform.position = new Vector3(0, 0, 5);
+        Frames(1);
+        Assert.True(flame.enableEmission && near.enabled);
+
+        SelfRotate spin = torch.AddComponent<SelfRotate>();
+        spin.Speed = 90f;
+        spin.VectorRot = Vector3.up;
+        Frames(20);
+        Assert.Equal(90f, torch.transform.eulerAngles.y, 1);
+    }
 }

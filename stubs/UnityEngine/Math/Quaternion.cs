@@ -31,7 +31,9 @@ namespace UnityEngine
             {
                 // Rotation matrix entries; the matrix is Ry * Rx * Rz.
                 float m12 = 2f * (y * z - w * x);
-                float ex = MathF.Asin(Math.Clamp(-m12, -1f, 1f));
+                float m10 = 2f * (x * y + w * z);
+                float m11 = 1f - 2f * (x * x + z * z);
+                float ex = MathF.Atan2(-m12, MathF.Sqrt(m10 * m10 + m11 * m11));
                 float ey;
                 float ez;
                 if (MathF.Abs(m12) < 0.99999f)
