@@ -264,6 +264,70 @@ public class CameraTests
     }
 
     [Fact]
+    public void DeadZoneSplineTargetsAndShakersMoveWithTimeAndInput()
+    {
+        Engine.Reset();
+        GameObject host = new GameObject("Rig");
+        CameraTransform pose = new CameraTransform(60f, Vector3.zero, Quaternion.identity);
+        // The camera point trails the player by 5; a sharp turn of the player freezes it until the player is 5 away.
+        CameraValueTarget follow = Value<CameraValueTarget>(host, new Vector3(0, 0, -5));
+        CameraValueTarget player = Value<CameraValueTarget>(host, Vector3.zero);
+        CameraWorldDeadZonePositioner zone = host.AddComponent<CameraWorldDeadZonePositioner>();
+        zone.target = follow;
+        zone.deadZoneTarget = player;
+        zone.Init();
+        SplineTests.Near(new Vector3(0, 0, -5), zone.Process(pose).position);
+        follow.value += Vector3.right;
+        player.value += Vector3.right;
+        SplineTests.Near(new Vector3(1, 0, -5), zone.Process(pose).position);
+        follow.value += Vector3.forward * 3f;
+        player.value += Vector3.forward * 3f;
+        SplineTests.Near(new Vector3(1, 0, -5), zone.Process(pose).position);
+        follow.value += Vector3.forward * 3f;
+        player.value += Vector3.forward * 3f;
+        // Leaving, it eases from where the camera is (the held point) toward the target over reachTime.
+        Engine.Step(zone.reachTime / 2f);
+        SplineTests.Near(new Vector3(1, 0, -2), zone.Process(new CameraTransform(60f, new Vector3(1, 0, -5), Quaternion.identity)).position);
+
+        // A mover runs along its spline at its speed; a zoom target slides by the scroll wheel within its limits.
+        Pathing.Spline line = SplineTests.NewSpline(Pathing.Spline.PathType.Linear, false, Vector3.zero, new Vector3(0, 0, 10));
+        CameraSplineMoverTarget mover = host.AddComponent<CameraSplineMoverTarget>();
+        LogicTests.Set(mover, "spline", line);
+        LogicTests.Set(mover, "speed", 4f);
+        Engine.Step(0.5f);
+        SplineTests.Near(new Vector3(0, 0, 2), mover.GetPosition());
+        CameraZoomTarget zoom = host.AddComponent<CameraZoomTarget>();
+        zoom.linearPosition = player;
+        zoom.linearDirection = Value<CameraValueTarget>(host, new Vector3(0, 90, 0));
+        zoom.speed = 2f;
+        zoom.max = 3f;
+        Input.SetAxis("Mouse ScrollWheel", 1f);
+        SplineTests.Near(player.value + new Vector3(2, 0, 0), zoom.GetPosition());
+        SplineTests.Near(player.value + new Vector3(3, 0, 0), zoom.GetPosition());
+
+        // Shakers: Perlin moves smoothly with time, the random one stays within its sphere, recoil kicks back then settles.
+        CameraPerlinShaker perlin = host.AddComponent<CameraPerlinShaker>();
+        Vector3 a = perlin.Process(pose).position;
+        Engine.Step(0.01f);
+        Vector3 b = perlin.Process(pose).position;
+        Assert.True(a != b && (a - b).magnitude < 0.05f);
+        CameraRandomShaker random = host.AddComponent<CameraRandomShaker>();
+        Engine.Step(0.6f);
+        Vector3 shake = random.Process(pose).position;
+        Assert.True(shake != Vector3.zero && shake.magnitude <= random.intensity);
+        CameraRecoilShaker recoil = host.AddComponent<CameraRecoilShaker>();
+        recoil.time = 0.5f;
+        recoil.Push();
+        Engine.Step(0.1f);
+        SplineTests.Near(Vector3.zero, recoil.Process(pose).position);
+        CameraTransform kicked = recoil.Process(pose);
+        Assert.True(kicked.position.z < 0f && kicked.rotation.eulerAngles.x > 180f);
+        for (int i = 0; i < 5; i++)
+            recoil.Process(pose);
+        SplineTests.Near(Vector3.zero, recoil.Process(pose).position);
+    }
+
+    [Fact]
     public void FxComponentsDestroyActivateAndRotate()
     {
         Engine.Reset();
