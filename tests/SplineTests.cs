@@ -101,8 +101,19 @@ public class SplineTests
         line.Reduction = false;
         Assert.Equal(2 * line.Precision, line.CachedPosition.Length);
 
+        // A copied node keeps its orientation and gets its own copy of its data.
         node.Orientation = Quaternion.Euler(0, 90, 0);
-        Assert.True(node.Copy().Orientation == node.Orientation);
+        node.Data = spline.gameObject.AddComponent<Marker>();
+        ((Marker)node.Data).id = 7;
+        Spline.Node copy = node.Copy();
+        Assert.True(copy.Orientation == node.Orientation);
+        Assert.NotSame(node.Data, copy.Data);
+        Assert.Equal(7, ((Marker)copy.Data).id);
+    }
+
+    class Marker : SplineData
+    {
+        public int id;
     }
 
     [Fact]
