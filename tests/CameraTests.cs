@@ -24,7 +24,7 @@ public class CameraTests
 
     static CameraTransformTarget Follow(Transform target, Vector3 offset)
     {
-        CameraTransformTarget t = rig == null ? null : rig.gameObject.AddComponent<CameraTransformTarget>();
+        CameraTransformTarget t = rig.gameObject.AddComponent<CameraTransformTarget>();
         t.target = target;
         t.offset = offset;
         return t;
