@@ -31,7 +31,9 @@ namespace UnityEngine
             {
                 // Rotation matrix entries; the matrix is Ry * Rx * Rz.
                 float m12 = 2f * (y * z - w * x);
-                float ex = MathF.Asin(Math.Clamp(-m12, -1f, 1f));
+                float m10 = 2f * (x * y + w * z);
+                float m11 = 1f - 2f * (x * x + z * z);
+                float ex = MathF.Atan2(-m12, MathF.Sqrt(m10 * m10 + m11 * m11));
                 float ey;
                 float ez;
                 if (MathF.Abs(m12) < 0.99999f)
@@ -79,8 +81,9 @@ namespace UnityEngine
             Vector3 r = Vector3.Cross(upwards, f).normalized;
             if (r == Vector3.zero)
             {
-                // upwards is parallel to forward: any perpendicular right axis will do.
-                r = Vector3.Cross(MathF.Abs(f.x) < 0.9f ? Vector3.right : Vector3.up, f).normalized;
+                // upwards is parallel to forward: the shortest turn from +z to forward, as Unity gives.
+                Vector3 axis = Vector3.Cross(Vector3.forward, f);
+                return axis == Vector3.zero ? (f.z > 0f ? identity : AngleAxis(180f, Vector3.up)) : AngleAxis(Vector3.Angle(Vector3.forward, f), axis);
             }
             Vector3 u = Vector3.Cross(f, r);
             return FromBasis(r, u, f);
@@ -122,6 +125,25 @@ namespace UnityEngine
                 wb = MathF.Sin(t * angle) / sin;
             }
             return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
+        }
+
+        // Normalized straight blend along the shorter arc; t is clamped to [0, 1].
+        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            float sign = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w < 0f ? -1f : 1f;
+            return Normalize(new Quaternion(a.x + (sign * b.x - a.x) * t, a.y + (sign * b.y - a.y) * t, a.z + (sign * b.z - a.z) * t, a.w + (sign * b.w - a.w) * t));
+        }
+
+        // Same rotation (up to float error), as Unity compares with a dot product near 1.
+        public static bool operator ==(Quaternion a, Quaternion b)
+        {
+            return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w > 0.999999f;
+        }
+
+        public static bool operator !=(Quaternion a, Quaternion b)
+        {
+            return !(a == b);
         }
 
         // Applies b first, then a.
