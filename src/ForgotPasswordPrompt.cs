@@ -35,6 +35,7 @@ public class ForgotPasswordPrompt : View
 		{
 			ForgotPasswordViewInfo fpvi = info as ForgotPasswordViewInfo;
 			emailField.CurrentText = fpvi.Email;
+			emailOk = true;
 		}
 	}
 

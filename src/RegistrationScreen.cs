@@ -347,7 +347,7 @@ public class RegistrationScreen : View
 			if (string.Equals(error, "LocaleNotSupportedException"))
 			{
 				AccountManager.OnRegularRegistration += AttemptRegister;
-				Manager<AccountManager>.Instance.RegisterAccount(firstNameField.Input.text, lastNameField.Input.text, emailField.Input.text, passwordField.Input.text, subscribeToggle.ToggleState, "en", 10.0f);       
+				Manager<AccountManager>.Instance.RegisterAccount(firstNameField.Input.text, lastNameField.Input.text, emailField.Input.text, passwordField.CurrentText, subscribeToggle.ToggleState, "en", 10.0f);       
 			}
 			else if (string.Equals(error, "EmailAlreadyTakenException"))
 			{

@@ -78,6 +78,8 @@ public class Universe : MonoBehaviour
             }
         }
 
+        // What the scene held on this manager's object.
+        PlaceholderPrefab.ApplyFile(go, "Managers/" + type.Name);
         manager.Deserialize();
         return manager;
     }

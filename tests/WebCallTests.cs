@@ -17,7 +17,7 @@ public class WebCallTests
     private const string PlayerPassword = "secret1";
 
     // The replacement server plus the user paths AccountManager.GetCountryStates and GetProfileInfo
-    // call, answered by the test's handler; every hit is counted per path.
+    // call, answered by the test's handler (before the server's own); every hit is counted per path.
     private static WebApplication StartProbe(Func<HttpRequest, Server.Tokens, Task<IResult>> handler, Dictionary<string, int> hits)
     {
         WebApplication app = Server.ServerApp.Build(new[] { "--urls", "http://127.0.0.1:0" });
@@ -28,7 +28,7 @@ public class WebCallTests
                 lock (hits)
                     hits[path] = hits.GetValueOrDefault(path) + 1;
                 return handler(request, tokens);
-            });
+            }).WithOrder(-1);
         }
         app.StartAsync().Wait();
         using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())

@@ -21,9 +21,15 @@ public static class Program
                 server = args[i + 1];
         }
 
+        // The scene's camera (the app's code reads Camera.main).
+        GameObject camera = new GameObject("Main Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+
         GameObject universe = new GameObject("Universe");
         universe.AddComponent<Universe>();
         SetSerialized(Manager<WebService>.Instance, "server", server);
+        SetPageAddresses(server);
 
         BlockingCollection<string> lines = new BlockingCollection<string>();
         Thread reader = new Thread(() =>
@@ -57,6 +63,18 @@ public static class Program
             if (sleep > 0)
                 Thread.Sleep(TimeSpan.FromSeconds(sleep));
         }
+    }
+
+    // The web pages the app links to (WebCallManager's fields), served under the server address.
+    public static void SetPageAddresses(string server)
+    {
+        WebCallManager web = Manager<WebCallManager>.Instance;
+        web.frontPage = server + "/";
+        web.privacyPolicy = server + "/privacy";
+        web.privacyPolicy_what = server + "/privacy#what";
+        web.privacyPolicy_why = server + "/privacy#why";
+        web.privacyPolicy_whom = server + "/privacy#whom";
+        web.privacyPolicy_contact = server + "/privacy#contact";
     }
 
     // The scene holds serialized values on its components; this sets one by its field name.

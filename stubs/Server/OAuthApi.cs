@@ -39,11 +39,7 @@ namespace Server
             if (grant == "password")
             {
                 Account account = store.FindAccount(form["username"]);
-                if (account == null)
-                {
-                    return ServerApp.Error(401, "account_not_registered", "No account is registered with this email.");
-                }
-                if (account.Password != form["password"])
+                if (account == null || account.Password != form["password"])
                 {
                     return ServerApp.Error(401, "invalid_credentials", "The email or password is wrong.");
                 }
@@ -51,7 +47,7 @@ namespace Server
                 {
                     error = new { name = "account_not_activated", message = "The account is not activated yet." };
                 }
-                owner = account.Email;
+                owner = account.Key;
             }
             else
             {

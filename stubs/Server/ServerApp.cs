@@ -28,6 +28,7 @@ namespace Server
             WebApplication app = builder.Build();
             OAuthApi.Map(app);
             StatusApi.Map(app);
+            AccountApi.Map(app);
             return app;
         }
 

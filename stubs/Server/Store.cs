@@ -12,18 +12,14 @@ namespace Server
         public string Secret { get; set; }
     }
 
-    public class Account
-    {
-        public string Email { get; set; }
-        public string Password { get; set; }
-        public bool Activated { get; set; }
-    }
-
     public class Store
     {
         private readonly object gate = new object();
         public List<Client> Clients { get; set; } = new List<Client>();
         public List<Account> Accounts { get; set; } = new List<Account>();
+        public List<string> Locales { get; set; } = new List<string>();
+        // Each mail the server would send: "kind to recipient".
+        public List<string> Mails { get; } = new List<string>();
 
         public static Store Load(string path)
         {
@@ -43,7 +39,35 @@ namespace Server
         {
             lock (gate)
             {
-                return Accounts.Find(a => string.Equals(a.Email, email, StringComparison.OrdinalIgnoreCase));
+                return Accounts.Find(a => a.Email != null && string.Equals(a.Email, email, StringComparison.OrdinalIgnoreCase));
+            }
+        }
+
+        // The account a token's owner names (Account.Key).
+        public Account FindByKey(string key)
+        {
+            return key != null && key.StartsWith("social:") ? FindSocialAccount(key.Substring(7)) : FindAccount(key);
+        }
+
+        public Account FindSocialAccount(string socialId)
+        {
+            lock (gate)
+            {
+                return Accounts.Find(a => a.SocialId != null && a.SocialId == socialId);
+            }
+        }
+
+        // Adds the account unless one has its email or social identity already; false then.
+        public bool AddAccount(Account account)
+        {
+            lock (gate)
+            {
+                if ((account.Email != null && FindAccount(account.Email) != null) || (account.SocialId != null && FindSocialAccount(account.SocialId) != null))
+                {
+                    return false;
+                }
+                Accounts.Add(account);
+                return true;
             }
         }
     }

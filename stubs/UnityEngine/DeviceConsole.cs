@@ -19,12 +19,13 @@ namespace UnityEngine
     /// </summary>
     public static class DeviceConsole
     {
-        private const string Help = "commands: show, click NAME|A/B, call Type.Method [ARG], key [TEXT], network on|off, wait SECONDS, quit";
+        private const string Help = "commands: show, click NAME|A/B, drag NAME|A/B DX [DY], call Type.Method [ARG], key [TEXT], network on|off, wait SECONDS, quit";
 
         private static readonly Dictionary<string, Action<string>> commands = new Dictionary<string, Action<string>>
         {
             { "show", Show },
             { "click", Click },
+            { "drag", Drag },
             { "call", Call },
             { "key", Key },
             { "network", Network },
@@ -116,7 +117,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Texts (any public string property `text`, so components compiled elsewhere show too), buttons,
-        /// toggles (any public bool property `isOn`), input fields (components named *InputField) and images.
+        /// toggles (any public bool property `isOn` or `ToggleState`), input fields (components named *InputField) and images.
         /// </summary>
         static string Describe(GameObject go)
         {
@@ -130,7 +131,7 @@ namespace UnityEngine
                 }
                 Type type = component.GetType();
                 PropertyInfo text = type.GetProperty("text", BindingFlags.Public | BindingFlags.Instance);
-                PropertyInfo isOn = type.GetProperty("isOn", BindingFlags.Public | BindingFlags.Instance);
+                PropertyInfo isOn = type.GetProperty("isOn", BindingFlags.Public | BindingFlags.Instance) ?? type.GetProperty("ToggleState", BindingFlags.Public | BindingFlags.Instance);
                 Selectable selectable = component as Selectable;
                 string disabled = selectable != null && !selectable.IsInteractable() ? ", disabled" : string.Empty;
                 if (text != null && text.PropertyType == typeof(string) && text.CanRead)
@@ -184,6 +185,35 @@ namespace UnityEngine
             {
                 Console.WriteLine("'" + path + "' takes no click");
             }
+        }
+
+        /// <summary>`drag NAME DX [DY]`: a swipe on the object (or its parents) that takes drags, moving DX, DY points over a few frames.</summary>
+        static void Drag(string argument)
+        {
+            string[] parts = argument.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            float dx, dy = 0f;
+            if (parts.Length < 2 || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
+                || (parts.Length > 2 && !float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out dy)))
+            {
+                Console.WriteLine("usage: drag NAME DX [DY]");
+                return;
+            }
+            GameObject target = Find(parts[0]);
+            GameObject handler = target == null ? null : ExecuteEvents.ExecuteHierarchy(target, new PointerEventData(EventSystem.current), ExecuteEvents.beginDragHandler);
+            if (handler == null)
+            {
+                Console.WriteLine(target == null ? "no active object '" + parts[0] + "'" : "'" + parts[0] + "' takes no drag");
+                return;
+            }
+            const int Steps = 5;
+            for (int i = 0; i < Steps; i++)
+            {
+                Engine.Step(1f / 30f);
+                PointerEventData data = new PointerEventData(EventSystem.current);
+                data.delta = new Vector2(dx / Steps, dy / Steps);
+                ExecuteEvents.Execute(handler, data, ExecuteEvents.dragHandler);
+            }
+            ExecuteEvents.Execute(handler, new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
         }
 
         /// <summary>The first active object, depth first in creation order, whose name and parents' names end with the path's parts.</summary>

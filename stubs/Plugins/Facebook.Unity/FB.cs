@@ -1,4 +1,5 @@
-// Stand-in for the Facebook SDK's FB: signs in a local user with a generated token, no network.
+// Stand-in for the Facebook SDK's FB: signs in a local user, no network; the token ("fb:<user id>") names the user, and the
+// replacement server takes it as that user's identity. The device console's `facebook NAME` switches the local user.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -7,6 +8,14 @@ namespace Facebook.Unity
 {
     public static class FB
     {
+        /// <summary>The local social user that logs in (FACEBOOK_USER, default "local-" and the account running the app).</summary>
+        public static string LocalUserId = Environment.GetEnvironmentVariable("FACEBOOK_USER") ?? "local-" + Environment.UserName;
+
+        static FB()
+        {
+            DeviceConsole.Register("facebook", name => Console.WriteLine("social user: " + (LocalUserId = name.Length > 0 ? name : LocalUserId)));
+        }
+
         public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn
@@ -27,13 +36,11 @@ namespace Facebook.Unity
         {
         }
 
-        /// <summary>
-        /// Logs in the local user (named after the account running the app) with a new token.
-        /// </summary>
+        /// <summary>Logs in the local user with its token.</summary>
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            string userId = "local-" + Environment.UserName;
-            AccessToken.CurrentAccessToken = new AccessToken(Guid.NewGuid().ToString("N"), userId);
+            string userId = LocalUserId;
+            AccessToken.CurrentAccessToken = new AccessToken("fb:" + userId, userId);
             Debug.Log("Facebook login: user " + userId + ", token " + AccessToken.CurrentAccessToken.TokenString);
             if (callback != null)
             {

@@ -51,7 +51,7 @@ namespace UnityEngine
             }
             else
             {
-                asset = file.EndsWith(".json", StringComparison.OrdinalIgnoreCase) ? DataAsset.Read(bytes) : null;
+                asset = file.EndsWith(".json", StringComparison.OrdinalIgnoreCase) ? DataAsset.Read(bytes) ?? PlaceholderPrefab.FromFile(name, bytes) : null;
                 if (asset == null)
                 {
                     asset = new TextAsset(bytes);

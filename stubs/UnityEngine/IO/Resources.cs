@@ -10,7 +10,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
         static string root;
 
-        static string Root
+        internal static string Root
         {
             get
             {

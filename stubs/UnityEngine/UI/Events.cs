@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners (no persistent wiring).
+// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners and the prefab's persistent calls.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -8,15 +9,58 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
+    /// <summary>A call wired in the prefab: a public or private method of the target (a component, or any component of a GameObject).</summary>
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string method;
+    }
+
     /// <summary>
     /// Holds the listeners added at run time. They are not serialized, so an instantiated copy starts
-    /// without them, as in Unity.
+    /// without them, as in Unity; the persistent calls are serialized and run first.
     /// </summary>
     [Serializable]
     public abstract class UnityEventBase
     {
         [NonSerialized]
         private List<Delegate> listeners;
+
+        [SerializeField]
+        private List<PersistentCall> calls = new List<PersistentCall>();
+
+        /// <summary>Runs the persistent calls: a method taking the event's arguments, or none.</summary>
+        protected void InvokePersistent(params object[] args)
+        {
+            foreach (PersistentCall call in calls.ToArray())
+            {
+                GameObject go = call.target as GameObject;
+                Object[] targets = go != null ? (Object[])go.GetComponents<Component>() : new[] { call.target };
+                foreach (Object target in targets)
+                {
+                    MethodInfo method = target == null ? null : FindMethod(target.GetType(), call.method, args.Length);
+                    if (method != null)
+                    {
+                        method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : args, null);
+                        break;
+                    }
+                }
+            }
+        }
+
+        static MethodInfo FindMethod(Type type, string name, int argCount)
+        {
+            foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                int count = method.GetParameters().Length;
+                if (method.Name == name && (count == 0 || count == argCount))
+                {
+                    return method;
+                }
+            }
+            return null;
+        }
 
         protected void Add(Delegate listener)
         {
@@ -57,6 +101,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistent();
             foreach (Delegate call in Snapshot())
             {
                 ((UnityAction)call)();
@@ -79,6 +124,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            InvokePersistent(arg0);
             foreach (Delegate call in Snapshot())
             {
                 ((UnityAction<T0>)call)(arg0);
@@ -101,6 +147,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1)
         {
+            InvokePersistent(arg0, arg1);
             foreach (Delegate call in Snapshot())
             {
                 ((UnityAction<T0, T1>)call)(arg0, arg1);

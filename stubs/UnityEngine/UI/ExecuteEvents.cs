@@ -23,6 +23,21 @@ namespace UnityEngine.EventSystems
             get { return (handler, data) => handler.OnPointerClick((PointerEventData)data); }
         }
 
+        public static EventFunction<IBeginDragHandler> beginDragHandler
+        {
+            get { return (handler, data) => handler.OnBeginDrag((PointerEventData)data); }
+        }
+
+        public static EventFunction<IDragHandler> dragHandler
+        {
+            get { return (handler, data) => handler.OnDrag((PointerEventData)data); }
+        }
+
+        public static EventFunction<IEndDragHandler> endDragHandler
+        {
+            get { return (handler, data) => handler.OnEndDrag((PointerEventData)data); }
+        }
+
         /// <summary>
         /// Calls the function on every component of target that is a T and, for a Behaviour, is enabled
         /// (target active in the hierarchy). A handler's exception is logged and the others still run.

@@ -1,0 +1,22 @@
+// Replacement of the app's backend: one user account (regular, or signed up through the social SDK).
+namespace Server
+{
+    public class Account
+    {
+        public string Email { get; set; }
+        public string Password { get; set; }
+        public bool Activated { get; set; }
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public bool Newsletter { get; set; }
+        public string Locale { get; set; }
+        // The social user's identity (the social token names it); null for a regular account.
+        public string SocialId { get; set; }
+
+        // The owner name its tokens carry.
+        public string Key
+        {
+            get { return Email ?? "social:" + SocialId; }
+        }
+    }
+}
