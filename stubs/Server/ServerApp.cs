@@ -22,10 +22,16 @@ namespace Server
                 builder.WebHost.UseUrls(DefaultUrl);
             }
             string dataFile = builder.Configuration["DataFile"] ?? Path.Combine(AppContext.BaseDirectory, "data.json");
-            builder.Services.AddSingleton(Store.Load(dataFile));
-            builder.Services.AddSingleton(new Tokens(builder.Configuration.GetValue<int>("TokenLifetimeSeconds", 3600)));
+            Store store = Store.Load(dataFile);
+            Tokens tokens = new Tokens(builder.Configuration.GetValue<int>("TokenLifetimeSeconds", 3600));
+            builder.Services.AddSingleton(store);
+            builder.Services.AddSingleton(tokens);
 
             WebApplication app = builder.Build();
+            if (!string.IsNullOrEmpty(builder.Configuration["StateFile"]))
+            {
+                StateFile.Use(app, builder.Configuration["StateFile"], store, tokens);
+            }
             OAuthApi.Map(app);
             StatusApi.Map(app);
             AccountApi.Map(app);

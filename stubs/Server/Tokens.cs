@@ -1,6 +1,7 @@
 // Replacement of the app's backend: issued bearer and refresh tokens, kept in memory.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Security.Cryptography;
 using Microsoft.AspNetCore.Http;
 
@@ -67,6 +68,28 @@ namespace Server
                 return null;
             }
             return token;
+        }
+
+        public List<Token> Access
+        {
+            get { return new List<Token>(access.Values); }
+        }
+
+        public Dictionary<string, string> Refresh
+        {
+            get { return new Dictionary<string, string>(refresh); }
+        }
+
+        public void Restore(List<Token> accessTokens, Dictionary<string, string> refreshTokens)
+        {
+            foreach (Token token in accessTokens)
+            {
+                access[token.Value] = token;
+            }
+            foreach (KeyValuePair<string, string> pair in refreshTokens)
+            {
+                refresh[pair.Key] = pair.Value;
+            }
         }
 
         private static string NewValue()

@@ -261,7 +261,7 @@ namespace UnityEngine
 
         /// <summary>
         /// Calls a public method of the first active, enabled component whose type (or a base type) has that
-        /// simple name, as a prefab's button wired to it would; the argument is converted to the parameter type.
+        /// simple name, as a prefab's button wired to it would; the argument is converted to the parameter type; optional parameters not given take their defaults.
         /// </summary>
         static void Call(string argument)
         {
@@ -286,11 +286,17 @@ namespace UnityEngine
             foreach (MethodInfo method in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
             {
                 ParameterInfo[] parameters = method.GetParameters();
-                if (method.Name != methodName || parameters.Length != count)
+                int required = Array.FindAll(parameters, p => !p.IsOptional).Length;
+                if (method.Name != methodName || count < required || count > parameters.Length)
                 {
                     continue;
                 }
-                object[] args = count == 0 ? new object[0] : new object[] { Convert(value, parameters[0].ParameterType) };
+                // Optional parameters not given take their defaults.
+                object[] args = Array.ConvertAll(parameters, p => p.IsOptional ? p.DefaultValue : null);
+                if (count == 1)
+                {
+                    args[0] = Convert(value, parameters[0].ParameterType);
+                }
                 object result;
                 try
                 {
