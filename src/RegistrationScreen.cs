@@ -346,6 +346,7 @@ public class RegistrationScreen : View
 		{
 			if (string.Equals(error, "LocaleNotSupportedException"))
 			{
+				WebCallManager.IsProcessingRequest = false;
 				AccountManager.OnRegularRegistration += AttemptRegister;
 				Manager<AccountManager>.Instance.RegisterAccount(firstNameField.Input.text, lastNameField.Input.text, emailField.Input.text, passwordField.CurrentText, subscribeToggle.ToggleState, "en", 10.0f);       
 			}
