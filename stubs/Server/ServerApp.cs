@@ -23,12 +23,14 @@ namespace Server
             }
             string dataFile = builder.Configuration["DataFile"] ?? Path.Combine(AppContext.BaseDirectory, "data.json");
             builder.Services.AddSingleton(Store.Load(dataFile));
+            builder.Services.AddSingleton(Catalogue.Load(builder.Configuration["CatalogueFile"] ?? Path.Combine(AppContext.BaseDirectory, "catalogue.json")));
             builder.Services.AddSingleton(new Tokens(builder.Configuration.GetValue<int>("TokenLifetimeSeconds", 3600)));
 
             WebApplication app = builder.Build();
             OAuthApi.Map(app);
             StatusApi.Map(app);
             AccountApi.Map(app);
+            CatalogueApi.Map(app);
             return app;
         }
 
