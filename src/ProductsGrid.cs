@@ -281,7 +281,7 @@ public class ProductsGrid : MonoBehaviour {
         }
         if (itemToRemove != null) {
             Destroy(itemToRemove);
-            totalCount--;
+            TotalCount--;
         }
     }
 
@@ -340,10 +340,10 @@ public class ProductsGrid : MonoBehaviour {
 
     private void ClearWavePage(string hierarchy) {
         ProcessingModal.ShowLoadingBg(true);
-        ProductsManager.PauseImagesLoading();
         //Destroy only wave w/ right hierarchy
         if (!waveContainer.ContainsKey(hierarchy))
             return;
+        ProductsManager.PauseImagesLoading();
 
         //DESTROY PRODUCTS OF THE WAVE
         for (int i = 0; i < waveContainer[hierarchy].GetComponent<Wave>().GetProductContainer().childCount; i++) {

@@ -200,10 +200,7 @@ public class ProductsManager : Manager<ProductsManager>
                 filters = JSONDataArrayToFilterList(data);
             } catch (Exception) {
                 filterInfos = null;
-                if (OnFilterToys != null)
-                {
-                    OnFilterToys(filterInfos, "UnexpectedErrorException");
-                }
+                error = "UnexpectedErrorException";
             }
 
         }
@@ -224,6 +221,7 @@ public class ProductsManager : Manager<ProductsManager>
     /// <param name="timeout">Timeout.</param>
     public void GetBrandCollection(EBrand brand = EBrand.NONE, SearchOffset offset = null, List<string> filters = null, float timeout = 10f)
     {
+        offset = offset ?? new SearchOffset();
         if (!WebCallManager.IsProcessingRequest || WebCallManager.IsChainingRequests)
         {
             WebCallManager.OnRefreshToken += (error) =>
@@ -469,6 +467,7 @@ public class ProductsManager : Manager<ProductsManager>
     /// <param name="timeout">Timeout.</param>
     public void GetWishlist(bool totalCount = false, SearchOffset offset = null, float timeout = 10f)
     {
+        offset = offset ?? new SearchOffset();
 
         if (!WebCallManager.IsProcessingRequest || WebCallManager.IsChainingRequests)
         {
@@ -1238,7 +1237,7 @@ public class ProductsManager : Manager<ProductsManager>
                         }
                     }
                 }
-                if (isComplete)
+                if (isComplete && childFiltersFound.Count > 0)
                 {
                     foreach (string childFilter in childFiltersFound)
                     {
