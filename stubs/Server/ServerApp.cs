@@ -22,11 +22,17 @@ namespace Server
                 builder.WebHost.UseUrls(DefaultUrl);
             }
             string dataFile = builder.Configuration["DataFile"] ?? Path.Combine(AppContext.BaseDirectory, "data.json");
-            builder.Services.AddSingleton(Store.Load(dataFile));
+            Store store = Store.Load(dataFile);
+            Tokens tokens = new Tokens(builder.Configuration.GetValue<int>("TokenLifetimeSeconds", 3600));
+            builder.Services.AddSingleton(store);
+            builder.Services.AddSingleton(tokens);
             builder.Services.AddSingleton(Catalogue.Load(builder.Configuration["CatalogueFile"] ?? Path.Combine(AppContext.BaseDirectory, "catalogue.json")));
-            builder.Services.AddSingleton(new Tokens(builder.Configuration.GetValue<int>("TokenLifetimeSeconds", 3600)));
 
             WebApplication app = builder.Build();
+            if (!string.IsNullOrEmpty(builder.Configuration["StateFile"]))
+            {
+                StateFile.Use(app, builder.Configuration["StateFile"], store, tokens);
+            }
             OAuthApi.Map(app);
             StatusApi.Map(app);
             AccountApi.Map(app);
