@@ -201,8 +201,8 @@ public class ProductsGrid : MonoBehaviour {
 
     private void ToggleWave() {
         foreach (var wave in waveContainer) {
-            wave.Value.GetComponentInChildren<Wave>().LoadedAll = searchRequests[wave.Key].totalCount <= wave.Value.GetComponentInChildren<Wave>().GetProductContainer().childCount;
-            wave.Value.SetActive(wave.Value.GetComponentInChildren<Wave>().GetProductContainer().childCount > 0);
+            wave.Value.GetComponentInChildren<Wave>(true).LoadedAll = searchRequests[wave.Key].totalCount <= wave.Value.GetComponentInChildren<Wave>(true).GetProductContainer().childCount;
+            wave.Value.SetActive(wave.Value.GetComponentInChildren<Wave>(true).GetProductContainer().childCount > 0);
         }
     }
 
