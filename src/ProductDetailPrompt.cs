@@ -199,7 +199,7 @@ public class ProductDetailPrompt : View
 
     private void TurnOnPageDots(int index)
     {
-        if (index >= PageDotsList.Count)
+        if (index < 0 || index >= PageDotsList.Count)
         {
             return;
         }

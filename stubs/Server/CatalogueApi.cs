@@ -21,8 +21,9 @@ namespace Server
             app.MapGet("/api/searchToy", Search);
             app.MapGet("/api/getBrandToys/{brand}", BrandToys);
             app.MapGet("/api/getWishList", Wishlist);
-            app.MapGet("/api/addToy/{id}", (HttpRequest r, string id, Catalogue c, Store s, Tokens t) => Change(r, id, c, s, t, l => Add(l.Collection, id)));
-            app.MapGet("/api/addToyWishlist/{id}", (HttpRequest r, string id, Catalogue c, Store s, Tokens t) => Change(r, id, c, s, t, l => Add(l.Wishlist, id)));
+            // As the app shows it, a toy is in the collection or in the wishlist, not both.
+            app.MapGet("/api/addToy/{id}", (HttpRequest r, string id, Catalogue c, Store s, Tokens t) => Change(r, id, c, s, t, l => Add(l.Collection, id) | l.Wishlist.Remove(id)));
+            app.MapGet("/api/addToyWishlist/{id}", (HttpRequest r, string id, Catalogue c, Store s, Tokens t) => Change(r, id, c, s, t, l => Add(l.Wishlist, id) | l.Collection.Remove(id)));
             app.MapGet("/api/deleteToy/{id}", (HttpRequest r, string id, Catalogue c, Store s, Tokens t) => Change(r, id, c, s, t, l => l.Collection.Remove(id) | l.Wishlist.Remove(id)));
             app.MapGet("/api/getBrands", Brands);
             app.MapGet("/images/{name}", () => Results.Bytes(BlankPng, "image/png"));
