@@ -65,7 +65,7 @@ public class NavigationMenu : View
         {
             for (int i = 0; i < navigationTabs.Count; i++)
             {
-                if (navigationTabs[i].NavigationData.ScreensFromThisCategory.Contains(UIManager.CurrentMainViewType.ToString()) && !navigationTabs[i].ToggleButton.ToggleState)
+                if (navigationTabs[i].NavigationData.ScreensFromThisCategory.Contains(UIManager.CurrentMainViewType.AssemblyQualifiedName) && !navigationTabs[i].ToggleButton.ToggleState)
                 {
                     ForceAllToggles(false);
                     navigationTabs[i].ToggleButton.ToggleState = true;

@@ -15,6 +15,8 @@ namespace UnityEngine.Events
     {
         public Object target;
         public string method;
+        // The object the prefab passes to a method that takes one (Unity's object argument); null for none.
+        public Object argument;
     }
 
     /// <summary>
@@ -39,10 +41,11 @@ namespace UnityEngine.Events
                 Object[] targets = go != null ? (Object[])go.GetComponents<Component>() : new[] { call.target };
                 foreach (Object target in targets)
                 {
-                    MethodInfo method = target == null ? null : FindMethod(target.GetType(), call.method, args.Length);
+                    object[] callArgs = call.argument != null ? new object[] { call.argument } : args;
+                    MethodInfo method = target == null ? null : FindMethod(target.GetType(), call.method, callArgs.Length);
                     if (method != null)
                     {
-                        method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : args, null);
+                        method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : callArgs, null);
                         break;
                     }
                 }
