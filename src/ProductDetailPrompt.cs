@@ -107,7 +107,7 @@ public class ProductDetailPrompt : View
 
         set
         {
-            activePictureIndex = value;
+            activePictureIndex = Mathf.Max(0, value);
             TurnOnPageDots(activePictureIndex);
         }
     }
