@@ -33,7 +33,7 @@ public class CatalogueTests
         Harness.Boot(server.Urls.First());
         Harness.SignIn();
         Assert.True(Harness.StepUntil(() => Titles().Count > 0));
-        Harness.Step(1f);
+        Click("nothing", 0.5f);
         return server;
     }
 
@@ -41,6 +41,8 @@ public class CatalogueTests
     {
         DeviceConsole.Execute(path.StartsWith("clickn ") ? path : "click " + path);
         Harness.Step(settle);
+        // Then until the requests and page loads that the tap started are answered.
+        Assert.True(Harness.StepUntil(() => !ProcessingModal.ForceDisplay && !ProcessingModal.IsProcessingRequest && !WebCallManager.IsProcessingRequest));
     }
 
     // The titles of the active tiles under the object (the whole canvas when none), in screen order.
@@ -68,8 +70,14 @@ public class CatalogueTests
             Click("nextPage");
             Assert.Equal("Starscream Figure", Titles()[0]);
             Assert.Equal("2/3", Harness.Field<TMPro.TextMeshProUGUI>(Harness.Field<ProductsGrid>(UIManager.GetInstance<HomeScreen>(), "toysGrid"), "pagesLabel").text);
+            Click("nextPage");
+            Click("nextPage");
+            Assert.Equal(new[] { "Jango Fett Figure", "ObdeLia Dream Castle" }, Titles().Skip(3));
+            Click("previousPage");
+            Click("previousPage");
             Click("previousPage");
             Assert.Equal("Iron Man Figure", Titles()[0]);
+            Assert.Equal("1/3", Harness.Field<TMPro.TextMeshProUGUI>(Harness.Field<ProductsGrid>(UIManager.GetInstance<HomeScreen>(), "toysGrid"), "pagesLabel").text);
 
             Click("clickn 1 filterCategory(Clone)/checkBox", 0);
             Click("clickn 5 filterCategory(Clone)/checkBox", 0);
@@ -162,12 +170,97 @@ public class CatalogueTests
         {
             Func<string[]> highlighted = () => NavigationMenu.Instance.GetComponentsInChildren<NavigationTab>().Where(t => t.ToggleButton.ToggleState).Select(t => t.name).ToArray();
             Assert.Equal(new[] { "home" }, highlighted());
-            Click("tabs/wishlist", 2f);
+            DeviceConsole.Execute("click tabs/wishlist");
+            Harness.Step(2f);
             Assert.Equal(typeof(WishlistScreen), UIManager.CurrentMainViewType);
             Assert.Equal(new[] { "wishlist" }, highlighted());
-            Click("tabs/home", 2f);
+            DeviceConsole.Execute("click tabs/home");
+            Harness.Step(2f);
             Assert.Equal(typeof(HomeScreen), UIManager.CurrentMainViewType);
             Assert.Equal(new[] { "home" }, highlighted());
+        }
+    }
+
+    [Fact]
+    public void FilterTreeKeepsParentsAndChildrenInStep()
+    {
+        using (WebApplication server = SignedIn())
+        {
+            FilterCategory marvel = UIManager.GetInstance<HomeScreen>().GetComponentsInChildren<FilterCategory>()[1];
+            Func<bool[]> children = () => marvel.GetSubCategoryPanel().GetComponentsInChildren<FilterSubcategory>().Select(c => c.isOn()).ToArray();
+            Click("clickn 2 filterCategory(Clone)/openButton", 0);
+            Click("clickn 1 filterSubcategory(Clone)/checkBox", 0);
+            Assert.True(marvel.isOn());
+            Assert.Equal(new[] { true, false }, children());
+            Click("clickn 1 filterSubcategory(Clone)/checkBox", 0);
+            Assert.False(marvel.isOn());
+            Click("clickn 2 filterCategory(Clone)/checkBox", 0);
+            Assert.Equal(new[] { true, true }, children());
+            Click("clickn 2 filterSubcategory(Clone)/checkBox", 0);
+            Assert.True(marvel.isOn());
+
+            // Both Marvel lines ticked but one: the request names that line; all of them: the brand.
+            Assert.Equal(new[] { "marvel:avengers" }, ProductsManager.ReplaceByMainBrand(new List<string> { "marvel", "marvel:avengers" }));
+            Assert.Equal(new[] { "marvel" }, ProductsManager.ReplaceByMainBrand(new List<string> { "marvel:avengers", "marvel:spiderman" }));
+            Assert.Equal(new[] { "obdelia" }, ProductsManager.ReplaceByMainBrand(new List<string> { "obdelia" }));
+            Assert.Empty(ProductsManager.ReplaceByMainBrand(new List<string>()));
+        }
+    }
+
+    [Fact]
+    public void SearchRequestsSendWordsAndBrandLinesAndAMissingOffsetStartsAtZero()
+    {
+        using (WebApplication server = SignedIn())
+        {
+            List<Product> found = null;
+            int total = -1;
+            ProductsManager.OnSearchToys += (products, count, error) => { found = products; total = count; };
+            Manager<ProductsManager>.Instance.SearchToys(new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), null, "darth vader");
+            Assert.True(Harness.StepUntil(() => found != null));
+            Assert.Equal(new[] { "Darth Vader Figure" }, found.Select(p => p.title));
+            found = null;
+            Manager<ProductsManager>.Instance.SearchToys(new SearchOffset(1, SearchOffset.EOffsetType.PAGE, 2), new List<string> { "starwars:vintage", "gijoe" }, "");
+            Assert.True(Harness.StepUntil(() => found != null));
+            Assert.Equal(13, total);
+            Assert.Equal(new[] { "Cobra Commander Figure", "Lando Calrissian Figure" }, found.Select(p => p.title));
+
+            Manager<ProductsManager>.Instance.AddToyToWishlist("1002");
+            Harness.Step(1f);
+            ProductsManager.OnGetWishlist += (products, count, error) => { found = products; total = count; };
+            found = null;
+            Manager<ProductsManager>.Instance.GetWishlist(false, null);
+            Assert.True(Harness.StepUntil(() => found != null));
+            Assert.Equal("1002", found.Single().id);
+            Assert.True(found[0].isWishlisted);
+        }
+    }
+
+    [Fact]
+    public void ProductsParseWithMissingFieldsAndABadFilterListIsReportedOnce()
+    {
+        using (WebApplication server = SignedIn())
+        {
+            MethodInfo parse = typeof(ProductsManager).GetMethod("JSONDataArrayToProductList", BindingFlags.NonPublic | BindingFlags.Instance);
+            JsonData data = JsonMapper.ToObject(new JsonReader("{\"data\":[{\"Id\":\"7\",\"Images\":\"Undefined\",\"Brand\":\"Nobody\"},{\"Title\":\"no id\"},"
+                + "{\"Id\":\"8\",\"Brand\":\"STAR WARS\",\"Title\":\" Rey \",\"alreadyOwned\":1,\"Hierarchy\":{\"/starwars/vintage\":{}},\"Images\":{\"thumbnail\":{\"main\":\"http://x/t.png\"}}}]}"));
+            List<Product> products = (List<Product>)parse.Invoke(Manager<ProductsManager>.Instance, new object[] { data });
+            Assert.Equal(new[] { "7", "8" }, products.Select(p => p.id));
+            Assert.Equal(EBrand.NONE, products[0].brand);
+            Assert.Equal("Nobody", products[0].segment);
+            Assert.Null(products[0].title);
+            Assert.Empty(products[0].thumbnailImages);
+            Assert.Equal(EBrand.STAR_WARS, products[1].brand);
+            Assert.Equal("Rey", products[1].title);
+            Assert.True(products[1].isInCollection);
+            Assert.Equal(new[] { "starwars:vintage" }, products[1].subBrands);
+            Assert.Equal(new[] { "http://x/t.png" }, products[1].thumbnailImages);
+
+            List<string> raised = new List<string>();
+            ProductsManager.OnFilterToys += (filters, error) => raised.Add(error);
+            typeof(ProductsManager).GetMethod("OnFilterToysProcessed", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Manager<ProductsManager>.Instance, new object[] { "", JsonMapper.ToObject(new JsonReader("{\"data\":[{\"children\":{\"x\":{\"data\":{\"count\":\"many\"}}}}]}")) });
+            Assert.Equal(new[] { "UnexpectedErrorException" }, raised);
+            Assert.Null(ProductsManager.filterInfos);
         }
     }
 }
