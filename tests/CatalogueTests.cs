@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Builder;
 using Serialization.Json;
 using UI;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class CatalogueTests
@@ -66,6 +67,10 @@ public class CatalogueTests
         {
             Assert.Equal(18, Titles().Count);
             Assert.Equal("Iron Man Figure", Titles()[0]);
+            // The tile's picture: the thumbnail the image queue downloads into the tile's texture.
+            ProductDisplay tile = UIManager.GetInstance<HomeScreen>().GetComponentsInChildren<ProductDisplay>()[0];
+            Assert.True(Harness.StepUntil(() => tile.GetProduct().IsMainImageLoaded()));
+            Assert.Equal(8, Harness.Field<RawImage>(tile, "productImage").texture.width);
             Assert.False(Harness.Field<GameObject>(UIManager.GetInstance<HomeScreen>(), "onboardingPrompt").activeSelf);
             Click("nextPage");
             Assert.Equal("Starscream Figure", Titles()[0]);
