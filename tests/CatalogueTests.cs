@@ -213,7 +213,7 @@ public class CatalogueTests
     }
 
     [Fact]
-    public void SearchRequestsSendWordsAndBrandLinesAndAMissingOffsetStartsAtZero()
+    public void CatalogueCallsSendWordsBarcodesBrandLinesAndOffsetsAndReadTheUsersLists()
     {
         using (WebApplication server = SignedIn())
         {
@@ -228,6 +228,24 @@ public class CatalogueTests
             Assert.True(Harness.StepUntil(() => found != null));
             Assert.Equal(13, total);
             Assert.Equal(new[] { "Cobra Commander Figure", "Lando Calrissian Figure" }, found.Select(p => p.title));
+
+            found = null;
+            Manager<ProductsManager>.Instance.SearchGTINToys(new SearchOffset(), null, "5010993000020");
+            Assert.True(Harness.StepUntil(() => found != null));
+            Assert.Equal("1020", found.Single().id);
+
+            Manager<ProductsManager>.Instance.AddToyToCollection("1020");
+            Harness.Step(1f);
+            Dictionary<EBrand, int> brands = null;
+            ProductsManager.OnGetBrands += (counts, error) => brands = counts;
+            Manager<ProductsManager>.Instance.GetBrands();
+            Assert.True(Harness.StepUntil(() => brands != null));
+            Assert.Equal(1, brands.Single(b => b.Key == EBrand.STAR_WARS).Value);
+            ProductsManager.OnGetCollection += (products, count, error) => found = products;
+            found = null;
+            Manager<ProductsManager>.Instance.GetBrandCollection(EBrand.STAR_WARS);
+            Assert.True(Harness.StepUntil(() => found != null));
+            Assert.True(found.Single().isInCollection);
 
             Manager<ProductsManager>.Instance.AddToyToWishlist("1002");
             Harness.Step(1f);
