@@ -107,7 +107,7 @@ public class ProductDetailPrompt : View
 
         set
         {
-            activePictureIndex = value;
+            activePictureIndex = Mathf.Max(0, value);
             TurnOnPageDots(activePictureIndex);
         }
     }
@@ -199,7 +199,7 @@ public class ProductDetailPrompt : View
 
     private void TurnOnPageDots(int index)
     {
-        if (index >= PageDotsList.Count)
+        if (index < 0 || index >= PageDotsList.Count)
         {
             return;
         }

@@ -26,6 +26,7 @@ namespace Server
             Tokens tokens = new Tokens(builder.Configuration.GetValue<int>("TokenLifetimeSeconds", 3600));
             builder.Services.AddSingleton(store);
             builder.Services.AddSingleton(tokens);
+            builder.Services.AddSingleton(Catalogue.Load(builder.Configuration["CatalogueFile"] ?? Path.Combine(AppContext.BaseDirectory, "catalogue.json")));
 
             WebApplication app = builder.Build();
             if (!string.IsNullOrEmpty(builder.Configuration["StateFile"]))
@@ -35,6 +36,7 @@ namespace Server
             OAuthApi.Map(app);
             StatusApi.Map(app);
             AccountApi.Map(app);
+            CatalogueApi.Map(app);
             return app;
         }
 
