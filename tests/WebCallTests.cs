@@ -200,7 +200,7 @@ public class WebCallTests
             BootApp(server);
             List<string> reports = RecordCountryStates();
 
-            // 0.5 s of game time is about 20 ms of real time here, well before the answer.
+            // 0.5 s of game time is about 0.5 s of real time here (a request is in flight), before the answer.
             Manager<AccountManager>.Instance.GetCountryStates(0.5f);
 
             Assert.True(Harness.StepUntil(() => reports.Count > 0, 2f));

@@ -11,6 +11,13 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient();
+        static int pending;
+
+        /// <summary>Host API: requests still in flight (a host stepping frames faster than real time slows down meanwhile).</summary>
+        public static int Pending
+        {
+            get { return pending; }
+        }
 
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         volatile bool done;
@@ -46,6 +53,7 @@ namespace UnityEngine
                     }
                 }
             }
+            Interlocked.Increment(ref pending);
             Task.Run(() => Send(request));
         }
 
@@ -87,6 +95,7 @@ namespace UnityEngine
             {
                 request.Dispose();
                 done = true;
+                Interlocked.Decrement(ref pending);
             }
         }
 
