@@ -330,7 +330,7 @@ public class ProfileScreen : View
 		DisplayIfNotNull(nameField, profile.firstName+" "+profile.lastName);
 		if (Manager<AccountManager>.Instance.CountriesInfo.Count > 0)
 		{
-   			if (Manager<AccountManager>.Instance.CountriesInfo.ContainsKey(profile.country))
+   			if (!String.IsNullOrEmpty(profile.country) && Manager<AccountManager>.Instance.CountriesInfo.ContainsKey(profile.country))
 			{
 				DisplayIfNotNull(countryField, Manager<AccountManager>.Instance.CountriesInfo[profile.country].Name, countryTextID);
 			}

@@ -12,6 +12,11 @@ namespace Server
         public string Locale { get; set; }
         // The social user's identity (the social token names it); null for a regular account.
         public string SocialId { get; set; }
+        // Set on the profile: country and state codes, the picture (a base64 PNG) and the name of its address.
+        public string Country { get; set; }
+        public string State { get; set; }
+        public string Picture { get; set; }
+        public string PictureId { get; set; }
 
         // The owner name its tokens carry.
         public string Key

@@ -125,7 +125,8 @@ namespace Server
             }
             Dictionary<string, object> all = new Dictionary<string, object>
             {
-                { "email", account.Email }, { "firstname", account.FirstName }, { "lastname", account.LastName }
+                { "email", account.Email }, { "firstname", account.FirstName }, { "lastname", account.LastName },
+                { "country", account.Country }, { "state", account.State }, { "profilepicture", ProfileApi.PictureAddress(account) }
             };
             string asked = request.Query["fields"];
             Dictionary<string, object> data = new Dictionary<string, object>();

@@ -35,6 +35,7 @@ namespace Server
             OAuthApi.Map(app);
             StatusApi.Map(app);
             AccountApi.Map(app);
+            ProfileApi.Map(app);
             return app;
         }
 

@@ -18,6 +18,7 @@ namespace Server
         public List<Client> Clients { get; set; } = new List<Client>();
         public List<Account> Accounts { get; set; } = new List<Account>();
         public List<string> Locales { get; set; } = new List<string>();
+        public Dictionary<string, Country> Countries { get; set; } = new Dictionary<string, Country>();
         // Each mail the server would send: "kind to recipient".
         public List<string> Mails { get; } = new List<string>();
 

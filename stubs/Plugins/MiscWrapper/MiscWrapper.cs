@@ -1,5 +1,7 @@
-// Stand-in for the native device bridge MiscWrapper: permission questions are answered on the device console (`allow yes|no`).
+// Stand-in for the native device bridge MiscWrapper: permission questions are answered on the device console (`allow yes|no`),
+// the date picker by `date YYYY-MM-DD` (`date` alone cancels it).
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -8,6 +10,11 @@ public static class MiscWrapper
     private static string pendingObject;
     private static string pendingMethod;
     private static bool commandRegistered;
+    private static string dateObject;
+    private static string dateMethod;
+    private static DateTime minDate;
+    private static DateTime maxDate;
+    private static bool dateCommandRegistered;
 
     public static void HasCameraAccess(string callbackObjectName, string callbackMethodName)
     {
@@ -38,6 +45,50 @@ public static class MiscWrapper
             Debug.LogWarning("Camera roll: " + e.Message);
         }
         Answer(callbackObjectName, callbackMethodName, done);
+    }
+
+    /// <summary>
+    /// Opens the date picker (the default date is where its wheels start); the date chosen on the console goes back as
+    /// "yyyy-MM-dd" to the named object's method. A minimum or maximum with year 0 is no limit.
+    /// </summary>
+    public static void ShowDatePicker(string submitText, string cancelText, int defaultYear, int defaultMonth, int defaultDay, int minYear, int minMonth, int minDay, int maxYear, int maxMonth, int maxDay, string callbackObjectName, string callbackMethodName)
+    {
+        if (!dateCommandRegistered)
+        {
+            dateCommandRegistered = true;
+            DeviceConsole.Register("date", OnDateCommand);
+        }
+        dateObject = callbackObjectName;
+        dateMethod = callbackMethodName;
+        minDate = minYear > 0 ? new DateTime(minYear, Math.Max(minMonth, 1), Math.Max(minDay, 1)) : DateTime.MinValue;
+        maxDate = maxYear > 0 ? new DateTime(maxYear, Math.Max(maxMonth, 1), Math.Max(maxDay, 1)) : DateTime.MaxValue;
+        Debug.Log("Date picker open at " + defaultYear + "-" + defaultMonth + "-" + defaultDay + " (" + submitText + " / " + cancelText + "): answer with `date YYYY-MM-DD`, or `date` to cancel");
+    }
+
+    private static void OnDateCommand(string answer)
+    {
+        DateTime date;
+        if (dateObject == null)
+        {
+            Debug.Log("date: no date picker is open");
+        }
+        else if (answer.Length == 0)
+        {
+            dateObject = null;
+        }
+        else if (!DateTime.TryParseExact(answer, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out date) || date < minDate || date > maxDate)
+        {
+            Debug.Log("date: give a date YYYY-MM-DD from " + minDate.ToString("yyyy-MM-dd") + " to " + maxDate.ToString("yyyy-MM-dd"));
+        }
+        else
+        {
+            GameObject target = GameObject.Find(dateObject);
+            dateObject = null;
+            if (target != null)
+            {
+                target.SendMessage(dateMethod, date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
+            }
+        }
     }
 
     private static void Ask(string what, string callbackObjectName, string callbackMethodName)

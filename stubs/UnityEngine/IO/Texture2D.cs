@@ -37,7 +37,7 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>Copies from RenderTexture.active; nothing is rendered, so the area reads as opaque black.</summary>
+        /// <summary>Copies from RenderTexture.active: what a Blit put there, else (nothing is rendered) opaque black.</summary>
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
         {
             for (int y = 0; y < (int)source.height; y++)
@@ -46,9 +46,13 @@ namespace UnityEngine
                 {
                     int px = destX + x;
                     int py = destY + y;
+                    int sx = (int)source.x + x;
+                    int sy = (int)source.y + y;
+                    RenderTexture rt = RenderTexture.active;
                     if (px >= 0 && py >= 0 && px < pixelWidth && py < pixelHeight)
                     {
-                        pixels[py * pixelWidth + px] = new Color32(0, 0, 0, 255);
+                        bool inside = rt != null && rt.pixels != null && sx >= 0 && sy >= 0 && sx < rt.width && sy < rt.height;
+                        pixels[py * pixelWidth + px] = inside ? rt.pixels[sy * rt.width + sx] : new Color32(0, 0, 0, 255);
                     }
                 }
             }
@@ -73,6 +77,49 @@ namespace UnityEngine
         public byte[] EncodeToPNG()
         {
             return Png.Encode(pixels, pixelWidth, pixelHeight);
+        }
+
+        static Texture2D white;
+
+        /// <summary>A 4x4 white texture, one for the whole run.</summary>
+        public static Texture2D whiteTexture
+        {
+            get
+            {
+                if (white == null)
+                {
+                    white = new Texture2D(4, 4);
+                    white.SetPixels32(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Repeat(new Color32(255, 255, 255, 255), 16)));
+                }
+                return white;
+            }
+        }
+
+        public Color[] GetPixels()
+        {
+            return GetPixels(0, 0, pixelWidth, pixelHeight);
+        }
+
+        /// <summary>The block's pixels row by row from its bottom left.</summary>
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            Color[] block = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++)
+            {
+                for (int i = 0; i < blockWidth; i++)
+                {
+                    block[j * blockWidth + i] = pixels[(y + j) * pixelWidth + x + i];
+                }
+            }
+            return block;
+        }
+
+        public void SetPixels(Color[] colors)
+        {
+            for (int i = 0; i < System.Math.Min(colors.Length, pixels.Length); i++)
+            {
+                pixels[i] = colors[i];
+            }
         }
     }
 }
