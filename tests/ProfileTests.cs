@@ -214,4 +214,128 @@ public class ProfileTests
             Assert.Equal("secret1", Account(server).Password);
         }
     }
+
+    // A 400x200 PNG: black side bands around a centre square of red (bottom left), green (bottom right), blue (top left), white (top right).
+    private static string QuadrantPng()
+    {
+        Color32[] pixels = new Color32[400 * 200];
+        for (int y = 0; y < 200; y++)
+            for (int x = 0; x < 400; x++)
+                pixels[y * 400 + x] = x < 100 || x >= 300 ? new Color32(0, 0, 0, 255)
+                    : y < 100 ? (x < 200 ? new Color32(255, 0, 0, 255) : new Color32(0, 255, 0, 255))
+                    : (x < 200 ? new Color32(0, 0, 255, 255) : new Color32(255, 255, 255, 255));
+        Texture2D texture = new Texture2D(400, 200);
+        texture.SetPixels32(pixels);
+        string path = Path.Combine(Path.GetTempPath(), "pick-" + Guid.NewGuid().ToString("N") + ".png");
+        File.WriteAllBytes(path, texture.EncodeToPNG());
+        return path;
+    }
+
+    // Bottom left, bottom right, top left, top right of a 250x250 picture.
+    private static Color32[] Corners(Texture2D picture)
+    {
+        Color32[] pixels = picture.GetPixels32();
+        return new[] { pixels[20 * 250 + 20], pixels[20 * 250 + 229], pixels[229 * 250 + 20], pixels[229 * 250 + 229] };
+    }
+
+    private static Texture2D ServerPicture(WebApplication server)
+    {
+        Texture2D picture = new Texture2D(2, 2);
+        Assert.True(picture.LoadImage(Convert.FromBase64String(Account(server).Picture)));
+        return picture;
+    }
+
+    [Fact]
+    public void APickedPictureIsUploadedAndShownAndACancelChangesNothing()
+    {
+        using (WebApplication server = Harness.StartServer())
+        {
+            Harness.Boot(server.Urls.First());
+            Harness.SignIn();
+            ProfileScreen screen = OpenProfile();
+            UButton pictureBtn = Harness.Field<UButton>(screen, "pictureBtn");
+            screen.ChangePicture();
+            Assert.False(pictureBtn.enabled);
+            Assert.True(ProcessingModal.ForceDisplay);
+            Assert.True(DeviceConsole.Execute("pick"));
+            Assert.True(pictureBtn.enabled);
+            Assert.False(ProcessingModal.ForceDisplay);
+            Assert.Null(Account(server).Picture);
+
+            screen.ChangePicture();
+            Assert.True(DeviceConsole.Execute("pick " + QuadrantPng()));
+            UnityEngine.UI.RawImage shown = Harness.Field<UnityEngine.UI.RawImage>(screen, "profilePicture");
+            Assert.True(Harness.StepUntil(() => shown.texture != null && shown.texture.width == 250));
+            Assert.True(pictureBtn.enabled);
+            Assert.Equal(Corners(ServerPicture(server)), Corners((Texture2D)shown.texture));
+            Assert.Equal("/api/profile/picture/" + Account(server).PictureId + ".png", Manager<ProfileInfoManager>.Instance.cachedProfile.encodedProfilePicture);
+        }
+    }
+
+    [Fact]
+    public void ThePictureIsTheCentreSquareTurnedAsItsOrientationSays()
+    {
+        using (WebApplication server = Harness.StartServer())
+        {
+            Harness.Boot(server.Urls.First());
+            Harness.SignIn();
+            ProfileScreen screen = OpenProfile();
+            string png = QuadrantPng();
+            Color32 red = new Color32(255, 0, 0, 255), green = new Color32(0, 255, 0, 255), blue = new Color32(0, 0, 255, 255), white = new Color32(255, 255, 255, 255);
+            var cases = new[]
+            {
+                Tuple.Create(ImageOrientation.Unknown, new[] { red, green, blue, white }),
+                Tuple.Create(ImageOrientation.Portrait, new[] { white, blue, green, red }),
+                Tuple.Create(ImageOrientation.LandscapeLeft, new[] { blue, red, white, green }),
+                Tuple.Create(ImageOrientation.LandscapeRight, new[] { green, white, red, blue }),
+            };
+            foreach (var c in cases)
+            {
+                string before = Account(server).PictureId;
+                screen.ChangePicture();
+                Assert.True(DeviceConsole.Execute("pick " + png + " " + c.Item1));
+                Assert.True(Harness.StepUntil(() => Account(server).PictureId != before && !WebCallManager.IsProcessingRequest));
+                Texture2D picture = ServerPicture(server);
+                Assert.Equal(250, picture.width);
+                Assert.Equal(c.Item2, Corners(picture));
+            }
+        }
+    }
+
+    [Fact]
+    public void TheDatePickerShowsTheDateGivenOnTheDeviceConsole()
+    {
+        using (WebApplication server = Harness.StartServer())
+        {
+            Harness.Boot(server.Urls.First());
+            UDatePicker picker = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("UDatePicker")).GetComponent<UDatePicker>();
+            Harness.Tap(Harness.Field<UButton>(picker, "button"));
+            Assert.True(DeviceConsole.Execute("date 2023-02-30"));
+            Assert.Equal("", picker.CurrentText);
+            Assert.True(DeviceConsole.Execute("date 2024-05-17"));
+            Assert.Equal("2024-05-17", picker.Input.text);
+            Assert.True(picker.HasChanged);
+        }
+    }
+
+    [Fact]
+    public void LogOutFromTheProfileShowsSignInAndTheNextStartStaysSignedOut()
+    {
+        using (WebApplication server = Harness.StartServer())
+        {
+            Harness.Boot(server.Urls.First());
+            Harness.SignIn();
+            Assert.NotNull(UIManager.GetInstance<NavigationMenu>());
+            OpenProfile().LogOut();
+            Shown<SignInScreen>();
+            Assert.Null(UIManager.GetInstance<NavigationMenu>());
+            Assert.False(Preference.ActiveProfile.HasKey("ACCOUNT_TOKEN"));
+            Assert.False(Preference.ActiveProfile.HasKey("CACHED_PROFILE"));
+            Assert.Null(Manager<ProfileInfoManager>.Instance.cachedProfile);
+            Harness.Step(1f);
+
+            Harness.Boot(server.Urls.First(), Harness.Prefs);
+            Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(SignInScreen)));
+        }
+    }
 }
