@@ -32,10 +32,10 @@ namespace Server
             {
                 StateFile.Use(app, builder.Configuration["StateFile"], store, tokens);
             }
+            ProfileApi.Map(app);
             OAuthApi.Map(app);
             StatusApi.Map(app);
             AccountApi.Map(app);
-            ProfileApi.Map(app);
             return app;
         }
 
