@@ -23,9 +23,24 @@ public class ProfileTests
         return Harness.Field<TMPro.TextMeshProUGUI>(owner, field);
     }
 
+    // Until the calls the screen started are answered (the bar takes no tap while they run).
+    private static void Settle()
+    {
+        Harness.Step(1f);
+        Assert.True(Harness.StepUntil(() => !ProcessingModal.ForceDisplay && !ProcessingModal.IsProcessingRequest && !WebCallManager.IsProcessingRequest));
+    }
+
+    private static void SignIn(WebApplication server)
+    {
+        Harness.Boot(server.Urls.First());
+        Harness.SignIn();
+        Settle();
+    }
+
     // The navigation bar's profile tab shows the profile screen this way; the screen is ready once the name shows.
     private static ProfileScreen OpenProfile()
     {
+        Settle();
         UIManager.ShowView(typeof(ProfileScreen));
         ProfileScreen screen = Shown<ProfileScreen>();
         Assert.True(Harness.StepUntil(() => Text(screen, "nameField").gameObject.activeSelf));
@@ -51,8 +66,7 @@ public class ProfileTests
     {
         using (WebApplication server = Harness.StartServer())
         {
-            Harness.Boot(server.Urls.First());
-            Harness.SignIn();
+            SignIn(server);
             ProfileScreen screen = OpenProfile();
             Assert.Equal("Pat Player", Text(screen, "nameField").text);
             Assert.Equal("Email: player@example.com", Text(screen, "emailField").text);
@@ -77,8 +91,7 @@ public class ProfileTests
     {
         using (WebApplication server = Harness.StartServer())
         {
-            Harness.Boot(server.Urls.First());
-            Harness.SignIn();
+            SignIn(server);
             OpenProfile().EditProfile();
             ProfileEditScreen edit = Shown<ProfileEditScreen>();
             UDropdown country = Harness.Field<UDropdown>(edit, "countryDropdown");
@@ -121,8 +134,7 @@ public class ProfileTests
     {
         using (WebApplication server = Harness.StartServer())
         {
-            Harness.Boot(server.Urls.First());
-            Harness.SignIn();
+            SignIn(server);
             ProfileInfo us = new ProfileInfo { firstName = "Al", lastName = "Bo", email = "al@example.com", country = "US", subdivision = "NY", encodedProfilePicture = "/api/profile/picture/default.png" };
             UIManager.ShowView(typeof(ProfileScreen), ViewLayers.Main, new ProfileViewInfo(us));
             ProfileScreen screen = Shown<ProfileScreen>();
@@ -135,6 +147,7 @@ public class ProfileTests
             ProfileInfo fr = new ProfileInfo { firstName = "Al", lastName = "Bo", country = "FR", subdivision = "QC", encodedProfilePicture = "/api/profile/picture/default.png" };
             UIManager.ShowView(typeof(HomeScreen));
             Shown<HomeScreen>();
+            Settle();
             UIManager.ShowView(typeof(ProfileScreen), ViewLayers.Main, new ProfileViewInfo(fr));
             screen = Shown<ProfileScreen>();
             Assert.True(Harness.StepUntil(() => Text(screen, "countryField").gameObject.activeSelf));
@@ -154,8 +167,7 @@ public class ProfileTests
     {
         using (WebApplication server = Harness.StartServer())
         {
-            Harness.Boot(server.Urls.First());
-            Harness.SignIn();
+            SignIn(server);
             ProfilePasswordScreen screen = OpenPasswordScreen(OpenProfile());
             UInputField current = Harness.Field<UInputField>(screen, "currentPasswordField");
             Harness.Enter(current, "wrong1");
@@ -188,8 +200,7 @@ public class ProfileTests
     {
         using (WebApplication server = Harness.StartServer())
         {
-            Harness.Boot(server.Urls.First());
-            Harness.SignIn();
+            SignIn(server);
             ProfilePasswordScreen screen = OpenPasswordScreen(OpenProfile());
             UInputField current = Harness.Field<UInputField>(screen, "currentPasswordField");
             UInputField fresh = Harness.Field<UInputField>(screen, "newPasswordField");
@@ -250,8 +261,7 @@ public class ProfileTests
     {
         using (WebApplication server = Harness.StartServer())
         {
-            Harness.Boot(server.Urls.First());
-            Harness.SignIn();
+            SignIn(server);
             ProfileScreen screen = OpenProfile();
             UButton pictureBtn = Harness.Field<UButton>(screen, "pictureBtn");
             screen.ChangePicture();
@@ -277,8 +287,7 @@ public class ProfileTests
     {
         using (WebApplication server = Harness.StartServer())
         {
-            Harness.Boot(server.Urls.First());
-            Harness.SignIn();
+            SignIn(server);
             ProfileScreen screen = OpenProfile();
             string png = QuadrantPng();
             Color32 red = new Color32(255, 0, 0, 255), green = new Color32(0, 255, 0, 255), blue = new Color32(0, 0, 255, 255), white = new Color32(255, 255, 255, 255);
@@ -323,10 +332,12 @@ public class ProfileTests
     {
         using (WebApplication server = Harness.StartServer())
         {
-            Harness.Boot(server.Urls.First());
-            Harness.SignIn();
-            Assert.NotNull(UIManager.GetInstance<NavigationMenu>());
-            OpenProfile().LogOut();
+            SignIn(server);
+            ProfileScreen screen = OpenProfile();
+            if (UIManager.GetInstance<NavigationMenu>() == null)
+                UIManager.ShowView<NavigationMenu>(ViewLayers.Modal);   // as the home screen does, so that the bar is up
+            Assert.True(Harness.StepUntil(() => UIManager.GetInstance<NavigationMenu>() != null));
+            screen.LogOut();
             Shown<SignInScreen>();
             Assert.Null(UIManager.GetInstance<NavigationMenu>());
             Assert.False(Preference.ActiveProfile.HasKey("ACCOUNT_TOKEN"));

@@ -117,7 +117,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Texts (any public string property `text`, so components compiled elsewhere show too), buttons,
-        /// toggles (any public bool property `isOn` or `ToggleState`), input fields (components named *InputField) and images.
+        /// toggles (any public bool property `isOn` or `ToggleState`), input fields (components named *InputField) and images
+        /// (a raw image's texture by name, or by size when it has none, as a downloaded one).
         /// </summary>
         static string Describe(GameObject go)
         {
@@ -159,7 +160,8 @@ namespace UnityEngine
                 }
                 else if (rawImage != null)
                 {
-                    line.Append(" [image").Append(rawImage.texture != null ? " " + rawImage.texture.name : string.Empty).Append(']');
+                    Texture texture = rawImage.texture;
+                    line.Append(" [image").Append(texture == null ? string.Empty : " " + (string.IsNullOrEmpty(texture.name) ? texture.width + "x" + texture.height : texture.name)).Append(']');
                 }
             }
             return line.ToString();
