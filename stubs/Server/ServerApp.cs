@@ -33,6 +33,7 @@ namespace Server
             {
                 StateFile.Use(app, builder.Configuration["StateFile"], store, tokens);
             }
+            ProfileApi.Map(app);
             OAuthApi.Map(app);
             StatusApi.Map(app);
             AccountApi.Map(app);
