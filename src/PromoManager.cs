@@ -135,6 +135,8 @@ public class PromoManager : Manager<PromoManager>
     }
     void GetInterstitialsProcessed(string error, JsonData data)
     {
+        WebCallManager.IsChainingRequests   = false;
+        WebCallManager.IsProcessingRequest  = false;
         if(string.IsNullOrEmpty(error))
         {
             OnGetInterstitials(this.JSONDataArrayToInterstitialList(data), error); 
@@ -143,9 +145,6 @@ public class PromoManager : Manager<PromoManager>
         {
             OnGetInterstitials(null, error);
         }
-
-        WebCallManager.IsChainingRequests   = false;
-        WebCallManager.IsProcessingRequest  = false;
     }
 
     List<Interstitial> JSONDataArrayToInterstitialList(JsonData data)
@@ -268,6 +267,8 @@ public class PromoManager : Manager<PromoManager>
     }
     void GetCampaignProcessed(string error, JsonData data)
     {
+        WebCallManager.IsChainingRequests   = false;
+        WebCallManager.IsProcessingRequest  = false;
         if(string.IsNullOrEmpty(error))
         {
             this.OnGetCampaign(this.JSONDataToCampaign(data), error);
@@ -276,9 +277,6 @@ public class PromoManager : Manager<PromoManager>
         {
             this.OnGetCampaign(null, error);
         }
-        
-        WebCallManager.IsChainingRequests   = false;
-        WebCallManager.IsProcessingRequest  = false;
     }
 
     PromoCampaign JSONDataToCampaign(JsonData data)
@@ -367,7 +365,7 @@ public class PromoManager : Manager<PromoManager>
 
     void OnGetCampaign(PromoCampaign campaign, string error)
     {
-        if(string.IsNullOrEmpty(error))
+        if(string.IsNullOrEmpty(error) && campaign != null)
         {
             this.activeTriviaCampaign       = campaign;
             this.activeTriviaCampaign.id    = this.activeTriviaInterstitial.promoCampaignId;
@@ -413,6 +411,8 @@ public class PromoManager : Manager<PromoManager>
     }
     void GetAvailabilityProcessed(string error, JsonData data)
     {
+        WebCallManager.IsChainingRequests   = false;
+        WebCallManager.IsProcessingRequest  = false;
         if(string.IsNullOrEmpty(error) && data[JSON_VALUE] != null)
         {
             bool isAvailable = data[JSON_VALUE].ToString().ToLower() == "true";
@@ -422,9 +422,6 @@ public class PromoManager : Manager<PromoManager>
         {
             this.DispatchOnGetAvailability(false, error);
         }
-        
-        WebCallManager.IsChainingRequests   = false;
-        WebCallManager.IsProcessingRequest  = false;
     }
 
     void DispatchOnGetAvailability(bool isAvailable, string error)
@@ -476,6 +473,8 @@ public class PromoManager : Manager<PromoManager>
     }
     void PostPreReserveProcessed(string error, JsonData data)
     {
+        WebCallManager.IsChainingRequests   = false;
+        WebCallManager.IsProcessingRequest  = false;
         if(string.IsNullOrEmpty(error))
         {
             this.DispatchOnPostPreReserve(true, error);
@@ -484,9 +483,6 @@ public class PromoManager : Manager<PromoManager>
         {
             this.DispatchOnPostPreReserve(false, error);
         }
-        
-        WebCallManager.IsChainingRequests   = false;
-        WebCallManager.IsProcessingRequest  = false;
     }
 
     void DispatchOnPostPreReserve(bool success, string error)
@@ -538,6 +534,8 @@ public class PromoManager : Manager<PromoManager>
     }
     void PostTriviaStartProcessed(string error, JsonData data)
     {
+        WebCallManager.IsChainingRequests   = false;
+        WebCallManager.IsProcessingRequest  = false;
         if(string.IsNullOrEmpty(error))
         {
             this.DispatchOnPostTriviaStart(true, error);
@@ -546,9 +544,6 @@ public class PromoManager : Manager<PromoManager>
         {
             this.DispatchOnPostTriviaStart(false, error);
         }
-        
-        WebCallManager.IsChainingRequests   = false;
-        WebCallManager.IsProcessingRequest  = false;
     }
 
     void DispatchOnPostTriviaStart(bool success, string error)
@@ -600,6 +595,8 @@ public class PromoManager : Manager<PromoManager>
     }
     void PostTriviaResultProcessed(string error, JsonData data)
     {
+        WebCallManager.IsChainingRequests   = false;
+        WebCallManager.IsProcessingRequest  = false;
         if(string.IsNullOrEmpty(error))
         {
             this.DispatchOnPostTriviaResult(true, error);
@@ -608,9 +605,6 @@ public class PromoManager : Manager<PromoManager>
         {
             this.DispatchOnPostTriviaResult(false, error);
         }
-        
-        WebCallManager.IsChainingRequests   = false;
-        WebCallManager.IsProcessingRequest  = false;
     }
 
     void DispatchOnPostTriviaResult(bool success, string error)

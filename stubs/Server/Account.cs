@@ -12,6 +12,9 @@ namespace Server
         public string Locale { get; set; }
         // The social user's identity (the social token names it); null for a regular account.
         public string SocialId { get; set; }
+        // Promotions (Promo.cs): the play of each campaign by id, and the promo code a won trivia gave.
+        public System.Collections.Generic.Dictionary<string, string> Trivia { get; set; }
+        public string PromoCode { get; set; }
 
         // The owner name its tokens carry.
         public string Key

@@ -127,6 +127,7 @@ namespace Server
             {
                 { "email", account.Email }, { "firstname", account.FirstName }, { "lastname", account.LastName }
             };
+            all["promocode"] = account.PromoCode;
             string asked = request.Query["fields"];
             Dictionary<string, object> data = new Dictionary<string, object>();
             foreach (KeyValuePair<string, object> field in all)

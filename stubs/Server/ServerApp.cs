@@ -27,6 +27,7 @@ namespace Server
             builder.Services.AddSingleton(store);
             builder.Services.AddSingleton(tokens);
             builder.Services.AddSingleton(Catalogue.Load(builder.Configuration["CatalogueFile"] ?? Path.Combine(AppContext.BaseDirectory, "catalogue.json")));
+            builder.Services.AddSingleton(Promo.Load(builder.Configuration["PromoFile"] ?? Path.Combine(AppContext.BaseDirectory, "promo.json")));
 
             WebApplication app = builder.Build();
             if (!string.IsNullOrEmpty(builder.Configuration["StateFile"]))
@@ -37,6 +38,7 @@ namespace Server
             StatusApi.Map(app);
             AccountApi.Map(app);
             CatalogueApi.Map(app);
+            PromoApi.Map(app);
             return app;
         }
 

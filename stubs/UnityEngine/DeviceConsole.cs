@@ -283,11 +283,12 @@ namespace UnityEngine
                 return;
             }
             int count = value == null ? 0 : 1;
-            foreach (MethodInfo method in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
+            // Static methods too (`call UIManager.ShowView BackendTestingScreen` shows a view that only a scene opens).
+            foreach (MethodInfo method in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
             {
                 ParameterInfo[] parameters = method.GetParameters();
                 int required = Array.FindAll(parameters, p => !p.IsOptional).Length;
-                if (method.Name != methodName || count < required || count > parameters.Length)
+                if (method.Name != methodName || method.ContainsGenericParameters || count < required || count > parameters.Length)
                 {
                     continue;
                 }
@@ -295,7 +296,14 @@ namespace UnityEngine
                 object[] args = Array.ConvertAll(parameters, p => p.IsOptional ? p.DefaultValue : null);
                 if (count == 1)
                 {
-                    args[0] = Convert(value, parameters[0].ParameterType);
+                    try
+                    {
+                        args[0] = Convert(value, parameters[0].ParameterType);
+                    }
+                    catch (Exception)
+                    {
+                        continue;   // another overload may take the argument
+                    }
                 }
                 object result;
                 try
@@ -321,6 +329,10 @@ namespace UnityEngine
             if (type.IsEnum)
             {
                 return Enum.Parse(type, value, true);
+            }
+            if (type == typeof(Type))
+            {
+                return AssetFiles.FindType(value, typeof(object), false) ?? throw new ArgumentException("no type " + value);
             }
             return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }

@@ -17,6 +17,8 @@ namespace UnityEngine.Events
         public string method;
         // The object the prefab passes to a method that takes one (Unity's object argument); null for none.
         public Object argument;
+        // A constant the prefab passes instead (Unity's int, float, string or bool argument), as text; null for none.
+        public string value;
     }
 
     /// <summary>
@@ -41,8 +43,12 @@ namespace UnityEngine.Events
                 Object[] targets = go != null ? (Object[])go.GetComponents<Component>() : new[] { call.target };
                 foreach (Object target in targets)
                 {
-                    object[] callArgs = call.argument != null ? new object[] { call.argument } : args;
+                    object[] callArgs = call.argument != null ? new object[] { call.argument } : call.value != null ? new object[] { call.value } : args;
                     MethodInfo method = target == null ? null : FindMethod(target.GetType(), call.method, callArgs.Length);
+                    if (method != null && call.value != null && method.GetParameters().Length == 1)
+                    {
+                        callArgs[0] = Convert.ChangeType(call.value, method.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture);
+                    }
                     if (method != null)
                     {
                         method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, method.GetParameters().Length == 0 ? null : callArgs, null);
