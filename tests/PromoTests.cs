@@ -96,7 +96,7 @@ public class PromoTests
             DRAVAVELRulesPopup rules = Shown<DRAVAVELRulesPopup>();
             Assert.StartsWith("1. One play per account.\n2. ", Text(rules, "ruleTmp"));
             Assert.False(Harness.Field<UButton>(screen, "ctaBtn").enabled);
-            Tap(rules.GetComponentsInChildren<UButton>().Single(b => b.name == "closeButton"));
+            Tap(rules.GetComponentsInChildren<UButton>().Single(b => b.name == "closeRulesButton"));
             Assert.Null(UIManager.GetInstance<DRAVAVELRulesPopup>());
             Assert.True(Harness.Field<UButton>(screen, "ctaBtn").enabled);
             Tap(Harness.Field<UButton>(screen, "closeBtn"));
@@ -194,7 +194,7 @@ public class PromoTests
             Tap(Harness.Field<UButton>(screen, "ctaBtn"));
             DRAVAVELGenericPopup popup = Shown<DRAVAVELGenericPopup>();
             Assert.Equal(new[] { "No passes left", "All passes are taken, or you already played.", "OK" }, new[] { "titleTmp", "msgTmp", "ctaTmp" }.Select(f => Text(popup, f)));
-            Tap(popup.GetComponentsInChildren<UButton>().Single(b => b.name == "ctaButton"));
+            Tap(popup.GetComponentsInChildren<UButton>().Single(b => b.name == "popupCtaButton"));
             Assert.Null(UIManager.GetInstance<DRAVAVELGenericPopup>());
             Assert.Null(UIManager.GetInstance<DRAVAVELInterstitialScreen>());
             Assert.Null(Server.Promo.PlayOf(Account(server), "7"));
