@@ -126,6 +126,14 @@ public class PromoTests
             Assert.Equal("won", Account(server).Trivia["7"]);
             Assert.Equal(Account(server).PromoCode, Manager<ProfileInfoManager>.Instance.cachedProfile.promocode);
 
+            // The way to the profile warns first; "no" stays here.
+            Tap(Harness.Field<UButton>(completed, "profileBtn"));
+            DRAVAVELGenericPopup warning = Shown<DRAVAVELGenericPopup>();
+            Assert.Equal("Leave this screen?", Text(warning, "titleTmp"));
+            Tap(warning.GetComponentsInChildren<UButton>().Single(b => b.name == "popupCloseButton"));
+            Assert.Null(UIManager.GetInstance<DRAVAVELGenericPopup>());
+            Assert.True(Harness.Field<UButton>(completed, "ctaBtn").enabled);
+
             // Saving the pass: the storage permission is asked, then the picture goes to the camera roll.
             DateTime before = DateTime.Now.AddSeconds(-1);
             Harness.Tap(Harness.Field<UButton>(completed, "ctaBtn"));
