@@ -17,6 +17,9 @@ namespace Server
         public string State { get; set; }
         public string Picture { get; set; }
         public string PictureId { get; set; }
+        // Promotions (Promo.cs): the play of each campaign by id, and the promo code a won trivia gave.
+        public System.Collections.Generic.Dictionary<string, string> Trivia { get; set; }
+        public string PromoCode { get; set; }
 
         // The owner name its tokens carry.
         public string Key
