@@ -118,7 +118,7 @@ public class AddAToyResultsScreen : View
 
             ProductsManager.OnSearchToys += AttemptSearchToys;
 
-            Manager<ProductsManager>.Instance.SearchToys(new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), null, searchField.CurrentText);
+            toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), EBrand.NONE, searchField.CurrentText));
 
             brandDropdown.Reset();
         }
@@ -131,10 +131,7 @@ public class AddAToyResultsScreen : View
         ProductsManager.OnSearchToys -= AttemptSearchToys;
 
         // Enables visual feedback for empty search
-        if (totalCount == 0)
-        {
-            noToyFound.SetActive(true);
-        }
+        noToyFound.SetActive(totalCount == 0);
     }
 
     public void OnBackClicked()

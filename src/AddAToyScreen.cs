@@ -211,7 +211,7 @@ public class AddAToyScreen : View
 
         if (string.IsNullOrEmpty(error))
         {
-            UIManager.ShowView<AddAToyResultsScreen>(ViewLayers.Main, new AddAToyResultsViewInfo(products, totalCount, viewInfo, new List<string>(), searchText));
+            UIManager.ShowView<AddAToyResultsScreen>(ViewLayers.Main, new AddAToyResultsViewInfo(products, totalCount, viewInfo, selectedBrand == EBrand.NONE ? new List<string>() : new List<string>() { Manager<BrandManager>.Instance.GetBrand(selectedBrand).BrandSearchId }, searchText));
         }
     }
 }

@@ -20,6 +20,8 @@ public class CollectionScreen : View
         LocalyticsManager.TagScreen("collection_screen");
 
         GetBrands();
+
+        ProcessingModal.IsProcessingRequest = false;
     }
 
 	public void AddAToy()
