@@ -1,5 +1,6 @@
 // Replacement of the app's backend: the toy catalogue (brands with their filter hierarchy, toys) seeded from
-// catalogue.json, and each user's collection and wishlist kept in memory by the user's key (Account.Key).
+// catalogue.json, and each user's collection and wishlist kept in memory by the user's key (Account.Key), and in the
+// state file when there is one.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,7 +56,7 @@ namespace Server
     public class Catalogue
     {
         private readonly object gate = new object();
-        private readonly Dictionary<string, UserLists> lists = new Dictionary<string, UserLists>();
+        private Dictionary<string, UserLists> lists = new Dictionary<string, UserLists>();
         public List<CatalogueBrand> Brands { get; set; } = new List<CatalogueBrand>();
         public List<Toy> Toys { get; set; } = new List<Toy>();
 
@@ -82,6 +83,13 @@ namespace Server
                 }
                 return action(userLists);
             }
+        }
+
+        // Every user's lists: a copy taken under the lock (the state file saves it), or the saved ones put back.
+        public Dictionary<string, UserLists> Lists
+        {
+            get { lock (gate) { return lists.ToDictionary(p => p.Key, p => new UserLists { Collection = p.Value.Collection.ToList(), Wishlist = p.Value.Wishlist.ToList() }); } }
+            set { lock (gate) { lists = value; } }
         }
 
         // Toys whose title, brand or keywords hold every word of the text ('+' or space between words).

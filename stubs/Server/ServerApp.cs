@@ -31,7 +31,7 @@ namespace Server
             WebApplication app = builder.Build();
             if (!string.IsNullOrEmpty(builder.Configuration["StateFile"]))
             {
-                StateFile.Use(app, builder.Configuration["StateFile"], store, tokens);
+                StateFile.Use(app, builder.Configuration["StateFile"], store, tokens, app.Services.GetRequiredService<Catalogue>());
             }
             OAuthApi.Map(app);
             StatusApi.Map(app);
