@@ -32,7 +32,7 @@ namespace Server
             WebApplication app = builder.Build();
             if (!string.IsNullOrEmpty(builder.Configuration["StateFile"]))
             {
-                StateFile.Use(app, builder.Configuration["StateFile"], store, tokens);
+                StateFile.Use(app, builder.Configuration["StateFile"], store, tokens, app.Services.GetRequiredService<Catalogue>());
             }
             ProfileApi.Map(app);
             OAuthApi.Map(app);
