@@ -102,7 +102,7 @@ public class NavigationMenu : View
 
         ForceAllToggles(false);
 
-        if (currentTab != null && currentTab.NavigationData.Category == NavigationData.ENavCategory.SCAN)
+        if (currentTab != null && currentTab.NavigationData.Category == NavigationData.ENavCategory.SCAN && ScanScreen.Instance != null)
         {
             ScanScreen.Instance.DestroyScanner();
             currentTab = selectedTab;

@@ -76,6 +76,7 @@ public class ScanScreen : View
 
 	private void OnDestroy()
 	{
+		DestroyScanner();
 		ProcessingModal.PreventDisplay = false;
 		instance = null;
 	}
