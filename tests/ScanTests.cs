@@ -81,7 +81,7 @@ public class ScanTests
             Scan("4006381333931");
             Assert.NotNull(UIManager.GetInstance<ScanFailedPrompt>());
             DeviceConsole.Execute("click searchButton");
-            Assert.True(Harness.StepUntil(() => Object.FindObjectsOfType(typeof(AddAToyScreen)).Any(), 5f));
+            Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(AddAToyScreen) && !UIManager.Transitioning, 5f));
             Harness.Step(1f);
             Assert.Null(UIManager.GetInstance<ScanFailedPrompt>());
             // Leaving the scan tab this way tears the scanner down too, and the bar still takes a tab.
