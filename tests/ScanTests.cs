@@ -127,4 +127,39 @@ public class ScanTests
             Assert.Equal("Iron Man Figure", UIManager.GetInstance<ProductDetailPrompt>().displayedProduct.title);
         }
     }
+
+    // The controller alone: a read stops the scanner, which restarts a second later; StopScanner ends it for good.
+    [Fact]
+    public void ScannerReadsOnceRestartsAfterASecondAndStopsForGood()
+    {
+        Harness.Boot("http://127.0.0.1:9");
+        Harness.Step(1f);
+        ScannerController scanner = new GameObject("Scanner").AddComponent<ScannerController>();
+        GameObject view = new GameObject("scanTexture");
+        view.AddComponent<RectTransform>();
+        view.AddComponent<AspectRatioFitter>();
+        scanner.Image = view.AddComponent<RawImage>();
+        System.Collections.Generic.List<string> codes = new System.Collections.Generic.List<string>();
+        scanner.OnCodeReceived += (type, code) => codes.Add(code);
+        scanner.Init();
+        Harness.Step(0.2f);
+        DeviceConsole.Execute("scan 111");
+        Harness.Step(0.1f);
+        DeviceConsole.Execute("scan 222");
+        Harness.Step(0.1f);
+        Assert.Equal(new[] { "111" }, codes);
+
+        Harness.Step(1.2f);
+        DeviceConsole.Execute("scan 333");
+        Harness.Step(0.1f);
+        Assert.Equal(new[] { "111", "333" }, codes);
+
+        bool stopped = false;
+        scanner.StopScanner(() => stopped = true);
+        Assert.True(Harness.StepUntil(() => stopped, 1f));
+        Assert.Null(scanner.BarcodeScanner);
+        DeviceConsole.Execute("scan 444");
+        Harness.Step(1.5f);
+        Assert.Equal(new[] { "111", "333" }, codes);
+    }
 }
