@@ -54,6 +54,7 @@ public class ScanTests
             Assert.Same(scanner.BarcodeScanner.Camera.Texture, Harness.Field<RawImage>(ScanScreen.Instance, "scanTexture").texture);
 
             Scan("5010993000002");
+            Assert.NotNull(Object.FindObjectOfType(typeof(Audio.AudioObject)));
             ProductDetailPrompt detail = UIManager.GetInstance<ProductDetailPrompt>();
             Assert.Equal("Captain America Figure", detail.displayedProduct.title);
             DeviceConsole.Execute("click layoutAvailableForPurchase/addToCollection");

@@ -47,6 +47,11 @@ namespace UnityEngine
                 {
                     asset = PlaceholderPrefab.Build(key.Substring(key.LastIndexOf('/') + 1));
                 }
+                else if (asset == null && type == typeof(AudioClip))
+                {
+                    // A sound that no file gives: a blank clip.
+                    asset = AudioClip.Create(key.Substring(key.LastIndexOf('/') + 1), 1, 1, 44100, false);
+                }
                 if (asset == null)
                 {
                     return null;
