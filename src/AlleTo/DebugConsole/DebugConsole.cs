@@ -164,6 +164,22 @@ namespace AlleTo.DebugConsole
             Application.logMessageReceived -= HandleLog;
         }
 
+        // Both Pause buttons (list and copy mode): stops game time, or gives the earlier time scale back.
+        void TogglePause()
+        {
+            if (pause)
+            {
+                Time.timeScale = oldTimeScale;
+                pause = false;
+            }
+            else
+            {
+                oldTimeScale = Time.timeScale;
+                Time.timeScale = 0f;
+                pause = true;
+            }
+        }
+
         void ResetCanActivate()
         {
             canActivate = true;
@@ -370,17 +386,7 @@ namespace AlleTo.DebugConsole
 
             if (GUILayout.Button("Pause", buttonStyle))
             {
-                if (pause)
-                {
-                    Time.timeScale = oldTimeScale;
-                    pause = false;
-                }
-                else
-                {
-                    oldTimeScale = Time.timeScale;
-                    Time.timeScale = 0f;
-                    pause = true;
-                }
+                TogglePause();
             }
 
             GUILayout.EndHorizontal();
@@ -459,17 +465,7 @@ namespace AlleTo.DebugConsole
 
             if (GUILayout.Button("Pause", buttonStyle))
             {
-                if (pause)
-                {
-                    Time.timeScale = oldTimeScale;
-                    pause = false;
-                }
-                else
-                {
-                    oldTimeScale = Time.timeScale;
-                    Time.timeScale = 0f;
-                    pause = true;
-                }
+                TogglePause();
             }
 
             GUILayout.EndHorizontal();
