@@ -123,6 +123,7 @@ public class NavigationMenu : View
             yield return new WaitForSeconds(0.01f);
         }
 
+        ForceAllToggles(false);
         currentTab.ToggleButton.ToggleState = true;
         UIManager.ShowView(currentTab.NavigationData.LaunchedScreen);
     }

@@ -529,6 +529,8 @@ public class ProductsGrid : MonoBehaviour {
 
         if (string.IsNullOrEmpty(error)) {
             searchRequests[requestsToLoad[0]].totalCount = totalCount;
+            if (!useWave)
+                TotalCount = totalCount;
             AddToGrid(products);
             if(onAddProductCallback != null)
                 onAddProductCallback();

@@ -9,6 +9,6 @@ public class RegistrationConfirmationScreen : View
 	public void Explore()
 	{
 		LocalyticsManager.TagEvent("explore_ralrelia_new_products_click");
-		UIManager.ShowView<HomeScreen>(ViewLayers.Main);
+		LoadingScreenManager.ManualTransition(typeof(HomeLoadingScreen), new HomeLoadingScreenInfo(HomeLoadingScreenInfo.EHomeLoading.MAIN_FLOW));
 	}
 }

@@ -77,11 +77,11 @@ public class AccountPromptTests
             UIManager.ShowView<LegacyInfoPrompt>(ViewLayers.Modal);
             Shown<LegacyInfoPrompt>().OnCloseClicked();
             Closed<LegacyInfoPrompt>();
-            UIManager.ShowView<InformPrompt>(ViewLayers.Prompt);
+            Assert.True(DeviceConsole.Execute("call UIManager.ShowView InformPrompt Prompt"));
             Shown<InformPrompt>();
             Assert.True(DeviceConsole.Execute("click CloseButton"));
             Closed<InformPrompt>();
-            UIManager.ShowView<InformSuccessPrompt>(ViewLayers.Prompt);
+            Assert.True(DeviceConsole.Execute("call UIManager.ShowView InformSuccessPrompt Prompt"));
             Shown<InformSuccessPrompt>();
             Assert.True(DeviceConsole.Execute("click CloseButton"));
             Closed<InformSuccessPrompt>();

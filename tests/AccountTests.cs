@@ -180,7 +180,8 @@ public class AccountTests
             screen.Register();
 
             Shown<RegistrationConfirmationScreen>().Explore();
-            Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(HomeScreen)));
+            Assert.True(Harness.StepUntil(() => UIManager.GetInstance<HomeScreen>() != null && UIManager.GetInstance<HomeScreen>().GetComponentsInChildren<ProductDisplay>().Length > 0));
+            Assert.Equal("Ann", Manager<ProfileInfoManager>.Instance.cachedProfile.firstName);
             Server.Account account = ((Server.Store)server.Services.GetService(typeof(Server.Store))).FindAccount("ann@example.com");
             Assert.True(account.Newsletter);
             Assert.Equal("hello5", account.Password);
@@ -251,10 +252,17 @@ public class AccountTests
             Shown<OnboardingScreen>().Register();
             Shown<RegistrationScreen>().RegisterWithFacebook();
             Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(HomeScreen)));
-            Assert.NotNull(((Server.Store)server.Services.GetService(typeof(Server.Store))).FindSocialAccount(FB.LocalUserId));
+            string first = FB.LocalUserId;
+            Assert.NotNull(((Server.Store)server.Services.GetService(typeof(Server.Store))).FindSocialAccount(first));
+
+            // A later start keeps the social session: the user's choices stay under its id.
+            Harness.Boot(server.Urls.First(), Harness.Prefs);
+            Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(HomeScreen) && !UIManager.Transitioning));
+            Assert.Equal(first, Manager<AccountManager>.Instance.GetUserID());
 
             Manager<AccountManager>.Instance.LogOut();
             Assert.False(FB.IsLoggedIn);
+            FB.LocalUserId = "second-" + Guid.NewGuid().ToString("N");
             UIManager.ShowView<SignInScreen>();
             Shown<SignInScreen>().ConnectWithFacebook();
             Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(HomeScreen) && !UIManager.Transitioning));

@@ -71,6 +71,17 @@ public class CollectionTests
             Assert.Equal(new[] { "Marvel 2 toys", "Star Wars 1 toy" }, collection.GetComponentsInChildren<BrandDisplay>().Select(b => Harness.Field<TMPro.TextMeshProUGUI>(b, "brandText").text + " " + Harness.Field<TMPro.TextMeshProUGUI>(b, "nbOfToys").text));
             Click("Brand [MARVEL]");
             Assert.Equal(new[] { "Iron Man Figure", "Spider-Man Figure" }, Titles<CollectionResultsScreen>());
+
+            // Removed from its detail, a toy leaves the brand's grid; the empty state shows only when the last one goes.
+            GameObject empty = Harness.Field<GameObject>(Harness.Field<ProductsGrid>(UIManager.GetInstance<CollectionResultsScreen>(), "toysGrid"), "noProductsWrapper");
+            foreach (string left in new[] { "Spider-Man Figure", null })
+            {
+                Click("productDisplay(Clone)");
+                Click("removeFromCollection");
+                Click("ProductDetailPrompt(Clone)/backButton");
+                Assert.Equal(left == null ? new string[0] : new[] { left }, Titles<CollectionResultsScreen>());
+                Assert.Equal(left == null, empty.activeSelf);
+            }
         }
     }
 

@@ -115,8 +115,9 @@ public class ScanTests
         using (WebApplication server = OnScanTab())
         {
             ScannerController first = Allow();
-            DeviceConsole.Execute("click tabs/home");
-            Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(HomeScreen) && !UIManager.Transitioning));
+            DeviceConsole.Execute("click tabs/wishlist");
+            Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(WishlistScreen) && !UIManager.Transitioning));
+            Assert.Equal(new[] { "wishlist" }, Harness.Field<System.Collections.Generic.List<NavigationTab>>(NavigationMenu.Instance, "navigationTabs").Where(t => t.ToggleButton.ToggleState).Select(t => t.name));
             Assert.True(first == null);
             Assert.Empty(Object.FindObjectsOfType(typeof(ScannerController)));
 

@@ -40,6 +40,10 @@ public class SplineTests
         spline.Project(new Vector3(5, 2, 9), out top);
         Assert.True(Vector3.Dot(spline.GetTangeant(top), Vector3.right) > 0.9f);
         Assert.True(spline.GetTangeant(0f).z > 0.5f && spline.GetTangeant(0f).x > 0f);
+        // On a later segment the tangent is that segment's direction.
+        Spline corner = NewSpline(Spline.PathType.Linear, false, Vector3.zero, new Vector3(4, 0, 0), new Vector3(4, 0, 3));
+        Near(Vector3.forward, corner.GetTangeant(5.5f));
+        Near(Vector3.forward, corner.GetTangeantLocal(5.5f));
         // With orientations along the path, the frame at a distance looks along the tangent and sits on the curve.
         spline.FreeOrientation = true;
         Matrix4x4 frame = spline.GetMatrix(top);

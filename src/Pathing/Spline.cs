@@ -705,7 +705,7 @@ namespace Pathing
             if (index == 0)
                 return Vector3.Normalize((transform.rotation*cachedPosition[1]) - (transform.rotation*cachedPosition[0] ));
             
-            return Vector3.Normalize((transform.rotation*cachedPosition[index]) - (transform.rotation*cachedPosition[index-1] ));
+            return Vector3.Normalize((transform.rotation*cachedPosition[index+1]) - (transform.rotation*cachedPosition[index] ));
         }
 
         public Vector3 GetTangeantLocal(float distance)
@@ -729,7 +729,7 @@ namespace Pathing
             if (index == 0)
                 return Vector3.Normalize(cachedPosition[1] - cachedPosition[0] );
             
-            return Vector3.Normalize(cachedPosition[index] - cachedPosition[index-1]);
+            return Vector3.Normalize(cachedPosition[index+1] - cachedPosition[index]);
         }
 
         public Quaternion GetOrientation(float distance)

@@ -19,7 +19,7 @@ namespace UnityEngine
     /// </summary>
     public static class DeviceConsole
     {
-        private const string Help = "commands: show, click NAME|A/B, drag NAME|A/B DX [DY], call Type.Method [ARG], key [TEXT], network on|off, wait SECONDS, quit";
+        private const string Help = "commands: show, click NAME|A/B, drag NAME|A/B DX [DY], call Type.Method [ARG...], key [TEXT], network on|off, wait SECONDS, quit";
 
         private static readonly Dictionary<string, Action<string>> commands = new Dictionary<string, Action<string>>
         {
@@ -269,11 +269,11 @@ namespace UnityEngine
         {
             int space = argument.IndexOf(' ');
             string spec = space < 0 ? argument : argument.Substring(0, space);
-            string value = space < 0 ? null : argument.Substring(space + 1).Trim();
+            string[] values = space < 0 ? new string[0] : argument.Substring(space + 1).Split(' ', StringSplitOptions.RemoveEmptyEntries);
             int dot = spec.LastIndexOf('.');
             if (dot <= 0)
             {
-                Console.WriteLine("usage: call Type.Method [ARG]");
+                Console.WriteLine("usage: call Type.Method [ARG...]");
                 return;
             }
             string typeName = spec.Substring(0, dot);
@@ -284,7 +284,7 @@ namespace UnityEngine
                 Console.WriteLine("no active " + typeName);
                 return;
             }
-            int count = value == null ? 0 : 1;
+            int count = values.Length;
             // Static methods too (`call UIManager.ShowView BackendTestingScreen` shows a view that only a scene opens).
             foreach (MethodInfo method in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
             {
@@ -294,18 +294,18 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                // Optional parameters not given take their defaults.
+                // The arguments fill the parameters in order; optional parameters not given take their defaults.
                 object[] args = Array.ConvertAll(parameters, p => p.IsOptional ? p.DefaultValue : null);
-                if (count == 1)
+                try
                 {
-                    try
+                    for (int i = 0; i < count; i++)
                     {
-                        args[0] = Convert(value, parameters[0].ParameterType);
+                        args[i] = Convert(values[i], parameters[i].ParameterType);
                     }
-                    catch (Exception)
-                    {
-                        continue;   // another overload may take the argument
-                    }
+                }
+                catch (Exception)
+                {
+                    continue;   // another overload may take the arguments
                 }
                 object result;
                 try

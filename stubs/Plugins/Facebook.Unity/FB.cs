@@ -1,5 +1,6 @@
 // Stand-in for the Facebook SDK's FB: signs in a local user, no network; the token ("fb:<user id>") names the user, and the
 // replacement server takes it as that user's identity. The device console's `facebook NAME` switches the local user.
+// As the SDK keeps its session on the device, the logged-in user is kept in the player's prefs until LogOut.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,6 +17,8 @@ namespace Facebook.Unity
             DeviceConsole.Register("facebook", name => Console.WriteLine("social user: " + (LocalUserId = name.Length > 0 ? name : LocalUserId)));
         }
 
+        const string SessionKey = "FB_SESSION_USER";
+
         public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn
@@ -26,6 +29,11 @@ namespace Facebook.Unity
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
             IsInitialized = true;
+            string userId = PlayerPrefs.GetString(SessionKey);
+            if (userId.Length > 0)
+            {
+                AccessToken.CurrentAccessToken = new AccessToken("fb:" + userId, userId);
+            }
             if (onInitComplete != null)
             {
                 onInitComplete();
@@ -41,6 +49,7 @@ namespace Facebook.Unity
         {
             string userId = LocalUserId;
             AccessToken.CurrentAccessToken = new AccessToken("fb:" + userId, userId);
+            KeepSession(userId);
             Debug.Log("Facebook login: user " + userId + ", token " + AccessToken.CurrentAccessToken.TokenString);
             if (callback != null)
             {
@@ -51,6 +60,13 @@ namespace Facebook.Unity
         public static void LogOut()
         {
             AccessToken.CurrentAccessToken = null;
+            KeepSession(string.Empty);
+        }
+
+        static void KeepSession(string userId)
+        {
+            PlayerPrefs.SetString(SessionKey, userId);
+            PlayerPrefs.Save();
         }
 
         public static class Mobile
