@@ -9,12 +9,6 @@ using Xunit;
 
 public class AccountPromptTests
 {
-    private static T Shown<T>() where T : View
-    {
-        Assert.True(Harness.StepUntil(() => UIManager.GetInstance<T>() != null && !UIManager.Transitioning), typeof(T).Name + " not shown");
-        return UIManager.GetInstance<T>();
-    }
-
     private static void Closed<T>() where T : View
     {
         Assert.True(Harness.StepUntil(() => UIManager.GetInstance<T>() == null, 5f), typeof(T).Name + " not closed");
@@ -45,19 +39,19 @@ public class AccountPromptTests
             Harness.Boot(url);
             Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(OnboardingScreen)));
             UIManager.ShowView<SignInScreen>();
-            Shown<SignInScreen>().OnTermsAndConditionsClicked();
-            Shown<TermsAndConditionsPrompt>().OnPrivacyPolicyClicked();
+            Harness.Shown<SignInScreen>().OnTermsAndConditionsClicked();
+            Harness.Shown<TermsAndConditionsPrompt>().OnPrivacyPolicyClicked();
 
-            PrivacyPolicyScreen privacy = Shown<PrivacyPolicyScreen>();
+            PrivacyPolicyScreen privacy = Harness.Shown<PrivacyPolicyScreen>();
             privacy.OnWhatSectionClicked();
             Assert.True(Harness.Field<GameObject>(privacy, "whatSection").activeSelf);
             Assert.Equal("What information we collect -", Harness.Field<TMPro.TextMeshProUGUI>(privacy, "whatTitle").text);
             privacy.OnWhatMoreClicked();
-            PrivacyPolicyConfirmationScreen confirmation = Shown<PrivacyPolicyConfirmationScreen>();
+            PrivacyPolicyConfirmationScreen confirmation = Harness.Shown<PrivacyPolicyConfirmationScreen>();
             Assert.Contains("OpenURL: " + url + "/privacy#what", Logged(confirmation.OnContinueClicked));
             Closed<PrivacyPolicyConfirmationScreen>();
             privacy.OnFullPrivacyClicked();
-            Assert.Contains("OpenURL: " + url + "/privacy\n", Logged(Shown<PrivacyPolicyConfirmationScreen>().OnContinueClicked).Replace("\r", ""));
+            Assert.Contains("OpenURL: " + url + "/privacy\n", Logged(Harness.Shown<PrivacyPolicyConfirmationScreen>().OnContinueClicked).Replace("\r", ""));
             Closed<PrivacyPolicyConfirmationScreen>();
             privacy.OnBackButtonClicked();
             Closed<PrivacyPolicyScreen>();
@@ -67,7 +61,7 @@ public class AccountPromptTests
             int confirmed = 0;
             GenericPrompt.OnConfirm += () => confirmed++;
             GenericPrompt.Pop(GenericPrompt.ECannedMessage.UNEXPECTED_ERROR);
-            GenericPrompt prompt = Shown<GenericPrompt>();
+            GenericPrompt prompt = Harness.Shown<GenericPrompt>();
             Assert.Equal("ERROR", Harness.Field<TMPro.TextMeshProUGUI>(prompt, "displayedTitle").text);
             Assert.Equal("An unexpected error has been encountered.", Harness.Field<TMPro.TextMeshProUGUI>(prompt, "displayedMessage").text);
             Assert.True(DeviceConsole.Execute("click ConfirmButton"));
@@ -75,14 +69,14 @@ public class AccountPromptTests
             Assert.Equal(1, confirmed);
 
             UIManager.ShowView<LegacyInfoPrompt>(ViewLayers.Modal);
-            Shown<LegacyInfoPrompt>().OnCloseClicked();
+            Harness.Shown<LegacyInfoPrompt>().OnCloseClicked();
             Closed<LegacyInfoPrompt>();
             Assert.True(DeviceConsole.Execute("call UIManager.ShowView InformPrompt Prompt"));
-            Shown<InformPrompt>();
+            Harness.Shown<InformPrompt>();
             Assert.True(DeviceConsole.Execute("click CloseButton"));
             Closed<InformPrompt>();
             Assert.True(DeviceConsole.Execute("call UIManager.ShowView InformSuccessPrompt Prompt"));
-            Shown<InformSuccessPrompt>();
+            Harness.Shown<InformSuccessPrompt>();
             Assert.True(DeviceConsole.Execute("click CloseButton"));
             Closed<InformSuccessPrompt>();
         }

@@ -11,12 +11,6 @@ using Xunit;
 
 public class AccountTests
 {
-    private static T Shown<T>() where T : View
-    {
-        Assert.True(Harness.StepUntil(() => UIManager.GetInstance<T>() != null && !UIManager.Transitioning), typeof(T).Name + " not shown");
-        return UIManager.GetInstance<T>();
-    }
-
     private static bool On(GameObject dot)
     {
         return dot.GetComponent<PageDot>().transform.Find("onState").gameObject.activeSelf;
@@ -28,7 +22,7 @@ public class AccountTests
         using (WebApplication server = Harness.StartServer())
         {
             Harness.Boot(server.Urls.First());
-            OnboardingScreen screen = Shown<OnboardingScreen>();
+            OnboardingScreen screen = Harness.Shown<OnboardingScreen>();
             var dots = Harness.Field<System.Collections.Generic.List<GameObject>>(screen, "PageDotsList");
             Assert.Equal(4, screen.onboardingPages.Count);
 
@@ -47,7 +41,7 @@ public class AccountTests
             Assert.False(Harness.Field<GameObject>(screen, "NextButton").activeSelf);
 
             screen.Register();
-            Shown<RegistrationScreen>();
+            Harness.Shown<RegistrationScreen>();
             Assert.True(Preference.ActiveProfile.HasKey("INITIAL_ONBOARDING"));
         }
     }
@@ -74,8 +68,8 @@ public class AccountTests
     private static SignInScreen SignInScreenAfterOnboarding(WebApplication server)
     {
         Harness.Boot(server.Urls.First());
-        Shown<OnboardingScreen>().SignIn();
-        return Shown<SignInScreen>();
+        Harness.Shown<OnboardingScreen>().SignIn();
+        return Harness.Shown<SignInScreen>();
     }
 
     [Fact]
@@ -104,7 +98,7 @@ public class AccountTests
             Harness.Enter(email, "new@example.com");
             Harness.Enter(password, "secret2");
             screen.LogIn();
-            Shown<RegistrationConfirmationScreen>();
+            Harness.Shown<RegistrationConfirmationScreen>();
         }
     }
 
@@ -136,7 +130,7 @@ public class AccountTests
         using (WebApplication server = Harness.StartServer())
         {
             Harness.Boot(server.Urls.First());
-            Shown<OnboardingScreen>();
+            Harness.Shown<OnboardingScreen>();
             Server.Store store = (Server.Store)server.Services.GetService(typeof(Server.Store));
 
             Assert.Equal("account_not_activated", Run(a => a.GetAccountStatus("new@example.com"), h => AccountManager.OnGetAccountStatus += h));
@@ -173,13 +167,13 @@ public class AccountTests
         using (WebApplication server = Harness.StartServer())
         {
             Harness.Boot(server.Urls.First());
-            Shown<OnboardingScreen>().Register();
-            RegistrationScreen screen = Fill(Shown<RegistrationScreen>(), "Ann", "Lee", "ann@example.com", "hello5", "hello5");
+            Harness.Shown<OnboardingScreen>().Register();
+            RegistrationScreen screen = Fill(Harness.Shown<RegistrationScreen>(), "Ann", "Lee", "ann@example.com", "hello5", "hello5");
             Assert.True(Harness.Field<UButton>(screen, "registerButton").Interactable);
             Harness.Tap(Harness.Field<UToggleButton>(screen, "subscribeToggle"));
             screen.Register();
 
-            Shown<RegistrationConfirmationScreen>().Explore();
+            Harness.Shown<RegistrationConfirmationScreen>().Explore();
             Assert.True(Harness.StepUntil(() => UIManager.GetInstance<HomeScreen>() != null && UIManager.GetInstance<HomeScreen>().GetComponentsInChildren<ProductDisplay>().Length > 0));
             Assert.Equal("Ann", Manager<ProfileInfoManager>.Instance.cachedProfile.firstName);
             Server.Account account = ((Server.Store)server.Services.GetService(typeof(Server.Store))).FindAccount("ann@example.com");
@@ -195,8 +189,8 @@ public class AccountTests
         using (WebApplication server = Harness.StartServer())
         {
             Harness.Boot(server.Urls.First());
-            Shown<OnboardingScreen>().Register();
-            RegistrationScreen screen = Shown<RegistrationScreen>();
+            Harness.Shown<OnboardingScreen>().Register();
+            RegistrationScreen screen = Harness.Shown<RegistrationScreen>();
             UInputField confirm = Harness.Field<UInputField>(screen, "confirmPasswordField");
 
             Fill(screen, "Ann", "Lee", "player@example.com", "abc", "abd");
@@ -212,7 +206,7 @@ public class AccountTests
             typeof(Localization.LocalizationManager).GetField("current", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, "fr");
             Fill(screen, "Bo", "Ng", "bo@example.com", "secret7", "secret7");
             screen.Register();
-            Shown<RegistrationConfirmationScreen>();
+            Harness.Shown<RegistrationConfirmationScreen>();
             Server.Account account = ((Server.Store)server.Services.GetService(typeof(Server.Store))).FindAccount("bo@example.com");
             Assert.Equal("secret7", account.Password);
             Assert.Equal("en", account.Locale);
@@ -227,7 +221,7 @@ public class AccountTests
             SignInScreen signIn = SignInScreenAfterOnboarding(server);
             Harness.Enter(Harness.Field<UInputField>(signIn, "emailField"), "nobody@example.com");
             signIn.ForgotPassword();
-            ForgotPasswordPrompt prompt = Shown<ForgotPasswordPrompt>();
+            ForgotPasswordPrompt prompt = Harness.Shown<ForgotPasswordPrompt>();
             UInputField email = Harness.Field<UInputField>(prompt, "emailField");
             Assert.Equal("nobody@example.com", email.CurrentText);
 
@@ -249,8 +243,8 @@ public class AccountTests
         {
             FB.LocalUserId = "tester-" + Guid.NewGuid().ToString("N");
             Harness.Boot(server.Urls.First());
-            Shown<OnboardingScreen>().Register();
-            Shown<RegistrationScreen>().RegisterWithFacebook();
+            Harness.Shown<OnboardingScreen>().Register();
+            Harness.Shown<RegistrationScreen>().RegisterWithFacebook();
             Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(HomeScreen)));
             string first = FB.LocalUserId;
             Assert.NotNull(((Server.Store)server.Services.GetService(typeof(Server.Store))).FindSocialAccount(first));
@@ -264,7 +258,7 @@ public class AccountTests
             Assert.False(FB.IsLoggedIn);
             FB.LocalUserId = "second-" + Guid.NewGuid().ToString("N");
             UIManager.ShowView<SignInScreen>();
-            Shown<SignInScreen>().ConnectWithFacebook();
+            Harness.Shown<SignInScreen>().ConnectWithFacebook();
             Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(HomeScreen) && !UIManager.Transitioning));
             Assert.Equal(FB.LocalUserId, Manager<ProfileInfoManager>.Instance.cachedProfile.firstName);
         }

@@ -16,18 +16,6 @@ public class CatalogueTests
 {
     private const string User = "player@example.com";
 
-    // Harness.Boot with a PlayerPrefs file that outlives the app, so that a second boot is a restart.
-    private static void Boot(string server, string prefs)
-    {
-        Engine.Reset();
-        typeof(Harness).GetMethod("ResetStatics", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { typeof(Universe).Assembly });
-        PlayerPrefs.Use(prefs);
-        Application.SetReachable(true);
-        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-        new GameObject("Universe").AddComponent<Universe>();
-        typeof(WebService).GetField("server", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Manager<WebService>.Instance, server);
-    }
-
     private static WebApplication SignedIn()
     {
         WebApplication server = Harness.StartServer();
@@ -99,10 +87,9 @@ public class CatalogueTests
     [Fact]
     public void OneBrandFilterShowsOnlyThatBrandAndIsKeptAfterARestart()
     {
-        string prefs = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
         using (WebApplication server = Harness.StartServer())
         {
-            Boot(server.Urls.First(), prefs);
+            Harness.Boot(server.Urls.First());
             Harness.SignIn();
             Assert.True(Harness.StepUntil(() => Titles().Count > 0));
             Click("clickn 5 filterCategory(Clone)/checkBox", 0);
@@ -110,7 +97,7 @@ public class CatalogueTests
             Assert.Equal(18, Titles().Count);
             Assert.All(UIManager.GetInstance<HomeScreen>().GetComponentsInChildren<ProductDisplay>(), d => Assert.Equal(EBrand.STAR_WARS, d.GetProduct().brand));
 
-            Boot(server.Urls.First(), prefs);
+            Harness.Boot(server.Urls.First(), Harness.Prefs);
             Assert.True(Harness.StepUntil(() => UIManager.GetInstance<HomeScreen>() != null && Titles().Count > 0));
             Assert.All(UIManager.GetInstance<HomeScreen>().GetComponentsInChildren<ProductDisplay>(), d => Assert.Equal(EBrand.STAR_WARS, d.GetProduct().brand));
             Click("filterTab");

@@ -38,22 +38,16 @@ public class PromoTests
         Assert.True(Harness.StepUntil(() => !ProcessingModal.ForceDisplay && !WebCallManager.IsProcessingRequest));
     }
 
-    private static T Shown<T>() where T : Component, IView
-    {
-        Assert.True(Harness.StepUntil(() => UIManager.GetInstance<T>() != null && !UIManager.Transitioning));
-        return UIManager.GetInstance<T>();
-    }
-
     // From HomeScreen's campaign interstitial: the call to action, a brand, then the questions, each answered right or wrong.
     private static void Play(EBrand brand, params bool[] answers)
     {
-        Tap(Harness.Field<UButton>(Shown<DRAVAVELInterstitialScreen>(), "ctaBtn"));
-        DRAVAVELTriviaSelectionScreen selection = Shown<DRAVAVELTriviaSelectionScreen>();
+        Tap(Harness.Field<UButton>(Harness.Shown<DRAVAVELInterstitialScreen>(), "ctaBtn"));
+        DRAVAVELTriviaSelectionScreen selection = Harness.Shown<DRAVAVELTriviaSelectionScreen>();
         Tap(selection.GetComponentsInChildren<UButton>().First(b => b.name == brand.ToString() switch
         {
             "MARVEL" => "marvelButton", "STAR_WARS" => "starWarsButton", "TRANSFORMERS" => "transformersButton", _ => "myLittlePonyButton"
         }));
-        DRAVAVELTriviaQuestionScreen questions = Shown<DRAVAVELTriviaQuestionScreen>();
+        DRAVAVELTriviaQuestionScreen questions = Harness.Shown<DRAVAVELTriviaQuestionScreen>();
         foreach (bool right in answers)
         {
             Assert.True(Harness.StepUntil(() => questions.GetComponentsInChildren<DRAVAVELTriviaAnswerItem>().Length == 3));
@@ -88,12 +82,12 @@ public class PromoTests
             Harness.Boot(server.Urls.First());
             Harness.SignIn();
             string prefs = Harness.Prefs;
-            DRAVAVELInterstitialScreen screen = Shown<DRAVAVELInterstitialScreen>();
+            DRAVAVELInterstitialScreen screen = Harness.Shown<DRAVAVELInterstitialScreen>();
             Assert.Equal("Win an exclusive pass\nBrand trivia", Text(screen, "titleTmp"));
             Assert.Equal("Limited passes.\nOne play per account.", Text(screen, "noteTmp"));
             Assert.True(Harness.StepUntil(() => Harness.Field<UnityEngine.UI.RawImage>(screen, "exclusiveImg").texture?.width == 8));
             Tap(Harness.Field<UButton>(screen, "rulesBtn"));
-            DRAVAVELRulesPopup rules = Shown<DRAVAVELRulesPopup>();
+            DRAVAVELRulesPopup rules = Harness.Shown<DRAVAVELRulesPopup>();
             Assert.StartsWith("1. One play per account.\n2. ", Text(rules, "ruleTmp"));
             Assert.False(Harness.Field<UButton>(screen, "ctaBtn").enabled);
             Tap(rules.GetComponentsInChildren<UButton>().Single(b => b.name == "closeRulesButton"));
@@ -121,14 +115,14 @@ public class PromoTests
             Harness.Boot(server.Urls.First());
             Harness.SignIn();
             Play(EBrand.STAR_WARS, true, true, true);
-            DRAVAVELCompletedScreen completed = Shown<DRAVAVELCompletedScreen>();
+            DRAVAVELCompletedScreen completed = Harness.Shown<DRAVAVELCompletedScreen>();
             Assert.True(Harness.StepUntil(() => !string.IsNullOrEmpty(Account(server).PromoCode) && Text(completed, "codeTmp") == Account(server).PromoCode));
             Assert.Equal("won", Account(server).Trivia["7"]);
             Assert.Equal(Account(server).PromoCode, Manager<ProfileInfoManager>.Instance.cachedProfile.promocode);
 
             // The way to the profile warns first; "no" stays here.
             Tap(Harness.Field<UButton>(completed, "profileBtn"));
-            DRAVAVELGenericPopup warning = Shown<DRAVAVELGenericPopup>();
+            DRAVAVELGenericPopup warning = Harness.Shown<DRAVAVELGenericPopup>();
             Assert.Equal("Leave this screen?", Text(warning, "titleTmp"));
             Tap(warning.GetComponentsInChildren<UButton>().Single(b => b.name == "popupCloseButton"));
             Assert.Null(UIManager.GetInstance<DRAVAVELGenericPopup>());
@@ -158,7 +152,7 @@ public class PromoTests
             Harness.Boot(server.Urls.First());
             Harness.SignIn();
             Play(EBrand.MARVEL, true, false);
-            DRAVAVELFailedScreen failed = Shown<DRAVAVELFailedScreen>();
+            DRAVAVELFailedScreen failed = Harness.Shown<DRAVAVELFailedScreen>();
             Assert.Equal("So close!", Text(failed, "titleTmp"));
             Assert.Equal(Resources.Load<Texture2D>("Brands/Logos/MarvelLogo"), Harness.Field<UnityEngine.UI.RawImage>(failed, "logoImg").texture);
             Assert.Equal("lost", Account(server).Trivia["7"]);
@@ -171,7 +165,7 @@ public class PromoTests
             Harness.Boot(server.Urls.First());
             Harness.SignIn("third@example.com", "secret3");
             Play(EBrand.TRANSFORMERS);
-            DRAVAVELTriviaQuestionScreen questions = Shown<DRAVAVELTriviaQuestionScreen>();
+            DRAVAVELTriviaQuestionScreen questions = Harness.Shown<DRAVAVELTriviaQuestionScreen>();
             Assert.True(Harness.StepUntil(() => questions.GetComponentsInChildren<DRAVAVELTriviaAnswerItem>().Length == 3));
             Assert.Equal("Question 1", Text(questions, "questionIdTmp"));
             Assert.Equal("10", Text(questions, "timerTmp"));
@@ -182,7 +176,7 @@ public class PromoTests
             DRAVAVELTriviaAnswerItem[] items = questions.GetComponentsInChildren<DRAVAVELTriviaAnswerItem>();
             Assert.All(items, i => Assert.Equal(i.IsRight ? "right" : "notSelected", i.GetComponentsInChildren<DRAVAVELTriviaAnswerItemState>().Single().name));
             Assert.All(items, i => Assert.False(Harness.Field<UButton>(i, "btn").enabled));
-            Shown<DRAVAVELFailedScreen>();
+            Harness.Shown<DRAVAVELFailedScreen>();
             Assert.Equal("lost", Account(server, "third@example.com").Trivia["7"]);
         }
     }
@@ -194,13 +188,13 @@ public class PromoTests
         {
             Harness.Boot(server.Urls.First());
             Harness.SignIn();
-            DRAVAVELInterstitialScreen screen = Shown<DRAVAVELInterstitialScreen>();
+            DRAVAVELInterstitialScreen screen = Harness.Shown<DRAVAVELInterstitialScreen>();
             // Meanwhile another player pre-reserves the last pass.
             Server.Campaign campaign = Promo(server).Campaigns[0];
             campaign.Passes = 1;
             Assert.True(Promo(server).Move(campaign, Account(server, "new@example.com"), new[] { Account(server, "new@example.com") }, Server.Promo.Reserved));
             Tap(Harness.Field<UButton>(screen, "ctaBtn"));
-            DRAVAVELGenericPopup popup = Shown<DRAVAVELGenericPopup>();
+            DRAVAVELGenericPopup popup = Harness.Shown<DRAVAVELGenericPopup>();
             Assert.Equal(new[] { "No passes left", "All passes are taken, or you already played.", "OK" }, new[] { "titleTmp", "msgTmp", "ctaTmp" }.Select(f => Text(popup, f)));
             Tap(popup.GetComponentsInChildren<UButton>().Single(b => b.name == "popupCtaButton"));
             Assert.Null(UIManager.GetInstance<DRAVAVELGenericPopup>());
@@ -217,7 +211,7 @@ public class PromoTests
             Harness.Boot(server.Urls.First());
             Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(OnboardingScreen)));
             Assert.True(DeviceConsole.Execute("call UIManager.ShowView BackendTestingScreen"));
-            BackendTestingScreen screen = Shown<BackendTestingScreen>();
+            BackendTestingScreen screen = Harness.Shown<BackendTestingScreen>();
             Func<string, UButton> button = name => screen.GetComponentsInChildren<UButton>().Single(b => b.name == name);
             Tap(button("logInButton"));
             Assert.Equal("invalid_credentials", Text(screen, "logField"));
