@@ -117,8 +117,7 @@ namespace Server
         // The signed-in user's profile: the asked fields (all when none are named) that have a value.
         private static IResult GetProfile(HttpRequest request, Store store, Tokens tokens)
         {
-            Token token = tokens.Authenticate(request);
-            Account account = token != null && token.IsUser ? store.FindByKey(token.Owner) : null;
+            Account account = store.FindByToken(tokens.Authenticate(request));
             if (account == null)
             {
                 return ServerApp.InvalidToken();

@@ -32,8 +32,7 @@ namespace Server
         // The signed-in user's key, or null when the token is not a live user token.
         private static string User(HttpRequest request, Store store, Tokens tokens)
         {
-            Token token = tokens.Authenticate(request);
-            Account account = token != null && token.IsUser ? store.FindByKey(token.Owner) : null;
+            Account account = store.FindByToken(tokens.Authenticate(request));
             return account == null ? null : account.Key;
         }
 

@@ -38,8 +38,7 @@ namespace Server
         // One form changes one thing: the picture (a base64 PNG), the password (the current one checked) or the country and state.
         private static async Task<IResult> EditProfile(HttpRequest request, Store store, Tokens tokens)
         {
-            Token token = tokens.Authenticate(request);
-            Account account = token != null && token.IsUser ? store.FindByKey(token.Owner) : null;
+            Account account = store.FindByToken(tokens.Authenticate(request));
             if (account == null)
             {
                 return ServerApp.InvalidToken();

@@ -24,8 +24,7 @@ namespace Server
 
         private static Account User(HttpRequest request, Store store, Tokens tokens)
         {
-            Token token = tokens.Authenticate(request);
-            return token != null && token.IsUser ? store.FindByKey(token.Owner) : null;
+            return store.FindByToken(tokens.Authenticate(request));
         }
 
         // A picture path of the seed as an address on this server.

@@ -50,6 +50,12 @@ namespace Server
             return key != null && key.StartsWith("social:") ? FindSocialAccount(key.Substring(7)) : FindAccount(key);
         }
 
+        // The account of a signed-in user's token; null for none or an app (client) token.
+        public Account FindByToken(Token token)
+        {
+            return token != null && token.IsUser ? FindByKey(token.Owner) : null;
+        }
+
         public Account FindSocialAccount(string socialId)
         {
             lock (gate)
