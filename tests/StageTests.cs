@@ -135,6 +135,7 @@ public class StageTests
 
         StageClip clip = (StageClip)Clip<EmptyAction>(stage, track, 0).Owner;
         Assert.Null(stage.CreateClip(typeof(EmptyAction), track, 30));
+        Assert.Null(stage.CreateClip(typeof(EmptyAction), track, 0));
         Assert.Equal(new[] { 0f, 75f }, System.Array.ConvertAll(stage.Checkpoints, c => c.position));
         Assert.True(clip.Move(200));
         Assert.Equal(new[] { 0f, 200f, 275f }, System.Array.ConvertAll(stage.Checkpoints, c => c.position));
@@ -164,8 +165,12 @@ public class StageTests
         stage.CreateTrack(second);
         stage.DeleteTrack(second.tracks[0]);
         Assert.Equal(4, stage.TrackCount);
+        StageTrack last = second.tracks[0];
+        EmptyAction onLast = Clip<EmptyAction>(stage, last, 0);
         stage.DeleteActor(second);
         Assert.Single(stage.Actors);
+        Assert.True(last == null);
+        Assert.True(onLast == null);
     }
 
     [Fact]
@@ -192,6 +197,11 @@ public class StageTests
         Frames(14);
         Assert.Equal(0.5f, Time.timeScale);
         Assert.Equal(SceneState.Resolved, stage.State);
+
+        // Played again, the action plays the scene again.
+        stage.Play();
+        Frames(2);
+        Assert.Equal(SceneState.Play, cutscene.State);
     }
 
     [Fact]
@@ -262,6 +272,8 @@ public class StageTests
         Assert.Equal(2, sequence.TrackCount);
         actor.open = false;
         Assert.Equal(1, sequence.TrackCount);
+        sequence.CreateTrack(actor);
+        Assert.Equal(3, sequence.TrackCount);
 
         sequence.Length = 0.1f;
         Assert.Equal(0.5f, sequence.Length);

@@ -14,6 +14,11 @@ namespace Logic
 
 		bool playing;
 		
+		public override void Enable()
+		{
+			playing = false;
+		}
+		
 		public override bool Play()
 		{
 			if(scene == null)

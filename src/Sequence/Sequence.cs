@@ -186,6 +186,7 @@ namespace Sequence {
 		}
 
 		public void CreateTrack (SequenceActor actor) {
+			actor.open = true;
 			actor.TrackCount++;
 		}
 	}

@@ -359,7 +359,7 @@ namespace Stage {
       if (actor.scene != this || actors.Count == 1) return;
 
       for (int i = actor.tracks.Count - 1; i >= 0; i--)
-        DeleteTrack(actor.tracks[i]);
+        DeleteTrack(actor.tracks[i], true);
 
       actors.Remove(actor);
       DestroyImmediate(actor);
@@ -384,8 +384,8 @@ namespace Stage {
       return rtn;
     }
 
-    public void DeleteTrack(StageTrack track) {
-      if (track.actor.TrackCount <= 2)
+    public void DeleteTrack(StageTrack track, bool withActor = false) {
+      if (!withActor && track.actor.TrackCount <= 2)
         return;
 
       if (track.scene != this) return;
@@ -590,7 +590,7 @@ namespace Stage {
             clip.endCheckpoint.position < end)
           return false;
 
-        if (position < clip.startCheckpoint.position && end > clip.endCheckpoint.position)
+        if (position >= clip.startCheckpoint.position && end <= clip.endCheckpoint.position)
           return false;
       }
 
