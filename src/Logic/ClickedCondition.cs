@@ -19,13 +19,15 @@ namespace Logic
       {
           base.Enable();
           clicked = false;
-          target.MouseUpAsButton += this.Click;
+          if (target != null)
+              target.MouseUpAsButton += this.Click;
       }
 
       public override void Disable()
       {
           base.Disable();
-          target.MouseUpAsButton -= this.Click;
+          if (target != null)
+              target.MouseUpAsButton -= this.Click;
       }
 
       public override bool Play()

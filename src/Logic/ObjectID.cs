@@ -45,7 +45,7 @@ namespace Logic
 					continue;
 				}
 				Guid id = GetID(obj);
-				if (id == Guid.Empty)
+				if (id == Guid.Empty || objects.ContainsKey(id))
 				{
 					continue;
 				}

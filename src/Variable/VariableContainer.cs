@@ -109,6 +109,8 @@ namespace Variable
         {
             if (obj is VariableContainer)
                 return Equal(this, (VariableContainer)obj);
+            if (obj == null)
+                return false;
 
             Type t = obj.GetType();
 
@@ -137,6 +139,8 @@ namespace Variable
         }
         public static bool Equal(VariableContainer a, VariableContainer b)
         {
+            if ((object)a == null || (object)b == null)
+                return (object)a == (object)b;
             switch(b.type)
             {
                 case VariableType.Boolean: return Equal(a, (bool)b.Value);
