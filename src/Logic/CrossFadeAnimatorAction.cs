@@ -36,6 +36,7 @@ namespace Logic
           if (!playing) {
               animator.CrossFade(stateName, crossTime);
               playing = true;
+              return resolveOnStart;
           }
           return resolveOnStart || !animator.GetNextAnimatorStateInfo(0).IsName(stateName);
       }

@@ -22,7 +22,7 @@ namespace Logic
 		[Inspector.Inspect]
 		public bool useStyle;
 		
-		[Inspector.Inspect("IsUsingStyle", false)]
+		[Inspector.Inspect("IsUsingStyle", false)][SerializeField]
 		Color color = Color.white;
 		
 		[Inspector.Inspect("IsUsingStyle")][Inspector.CreateDerived][Inspector.Expandable][Inspector.Bypass]

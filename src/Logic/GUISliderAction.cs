@@ -26,10 +26,10 @@ namespace Logic
 		[Inspector.Inspect("IsUsingStyle",false)]
 		public Color color = Color.white;
 		
-		[Inspector.Inspect("IsUsingStyle",true)][Inspector.CreateDerived][Inspector.Expandable][Inspector.Bypass]
+		[Inspector.Inspect("IsUsingStyle",true)][Inspector.CreateDerived][Inspector.Expandable][Inspector.Bypass][SerializeField]
 		private GUIStyle styleSlider = new GUIStyle();
 		
-		[Inspector.Inspect("IsUsingStyle",true)][Inspector.CreateDerived][Inspector.Expandable][Inspector.Bypass]
+		[Inspector.Inspect("IsUsingStyle",true)][Inspector.CreateDerived][Inspector.Expandable][Inspector.Bypass][SerializeField]
 		private GUIStyle styleThumb= new GUIStyle();
 		
 		public Inspector.HelpAttribute VariableValueType()

@@ -34,10 +34,11 @@ namespace Logic
 				else
 				{
 					Transform child = target.Find(pathParts[i]);
-					if (child != null)
+					if (child == null)
 					{
-						target = child;
+						return;
 					}
+					target = child;
 				}
 			}
 

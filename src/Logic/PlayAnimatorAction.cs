@@ -40,9 +40,11 @@ namespace Logic
 			{
 				animator.Play(stateName);
 				playing = true;
+				return resolveOnStart;
 			}
 			
-			return resolveOnStart || !animator.GetNextAnimatorStateInfo(0).IsName(stateName);
+			AnimatorStateInfo state = animator.GetCurrentAnimatorStateInfo(0);
+			return resolveOnStart || !state.IsName(stateName) || state.normalizedTime >= 1f;
 		}
 	}
 }
