@@ -102,6 +102,35 @@ public class CameraTests
     }
 
     [Fact]
+    public void ABlendFromTheHeldPoseStartsWhereTheCameraIs()
+    {
+        Engine.Reset();
+        NewRig(go => At(go, new Vector3(10, 0, 0)));
+        rig.Transition(At(rig.gameObject, new Vector3(10, 0, 10)), 1f, false);
+        Frames(10);
+        SplineTests.Near(new Vector3(10, 0, 5), Position, 0.05f);
+        Frames(11);
+        // Back the same way, from where the first blend ended.
+        rig.TransitionToPrevious(1f);
+        Frames(10);
+        SplineTests.Near(new Vector3(10, 0, 5), Position, 0.05f);
+    }
+
+    [Fact]
+    public void AnAdditiveLayerRemovedWithoutFadeGoesOnTheNextFrame()
+    {
+        Engine.Reset();
+        NewRig(go => At(go, Vector3.zero));
+        rig.AdditiveTransition(At(rig.gameObject, Vector3.up), 0f);
+        Frames(1);
+        SplineTests.Near(Vector3.up, Position);
+        rig.RemoveAdditive(0f);
+        Frames(1);
+        Assert.Null(rig.AdditiveContext);
+        SplineTests.Near(Vector3.zero, Position);
+    }
+
+    [Fact]
     public void TransitionsFollowTheirConditionAndTheLogicAction()
     {
         Engine.Reset();

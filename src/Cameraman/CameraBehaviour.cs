@@ -54,7 +54,7 @@ namespace Cameraman
         private bool           activeTransition = true;
         private float          time = 0.0f;
         /// <summary>
-        /// Pose the non-active blend starts from; it is captured on a jump cut in Transition.
+        /// Pose the non-active blend starts from; it is captured when a transition starts.
         /// </summary>
         private CameraTransform  previousTransform;
 
@@ -150,11 +150,11 @@ namespace Cameraman
             this.transitionTime = transitionTime;
             time = 0.0f;
             
-            // Zero time cuts immediately, and the pose captured here is also stored as
-            // previousTransform for a later non-active blend.
+            // The pose captured here is where a non-active blend starts; zero time cuts
+            // immediately.
+            previousTransform = new CameraTransform(camera.fieldOfView, gameObject.transform.position, gameObject.transform.rotation);
             if (transitionTime == 0.0f)
             {
-                previousTransform = new CameraTransform(camera.fieldOfView, gameObject.transform.position, gameObject.transform.rotation);
                 UpdateCamera(currentContext.JumpCut(previousTransform));
             }
         }
@@ -172,11 +172,10 @@ namespace Cameraman
             this.transitionTime = transitionTime;
             time = 0.0f;
             
+            previousTransform = new CameraTransform(camera.fieldOfView, gameObject.transform.position, gameObject.transform.rotation);
             if (transitionTime == 0.0f)
             {
-                CameraTransform   transform = new CameraTransform(camera.fieldOfView, gameObject.transform.position, gameObject.transform.rotation);
-                
-                UpdateCamera(currentContext.JumpCut(transform));
+                UpdateCamera(currentContext.JumpCut(previousTransform));
             }
         }
         
@@ -213,8 +212,8 @@ namespace Cameraman
         {
             // A negative length marks a fade-out; AddLayer counts additiveTime down from zero past
             // this value and then drops the layer. Example: 2 s gives -2, and after 0.5 s the raw
-            // weight is 1 - (-0.5 / -2) = 0.75 before easing.
-            additiveTransitionTime = -transitionTime;
+            // weight is 1 - (-0.5 / -2) = 0.75 before easing. A zero length drops it on the next update.
+            additiveTransitionTime = -Mathf.Max(transitionTime, float.Epsilon);
             additiveTime = 0.0f;            
         }
 #endregion
