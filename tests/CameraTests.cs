@@ -244,18 +244,46 @@ public class CameraTests
         Engine.Reset();
         GameObject host = new GameObject("Rig");
         CameraTransform pose = new CameraTransform(60f, Vector3.zero, Quaternion.identity);
-        // Framing two points 8 apart at a 60 degree field of view backs off until they fill it: 4 / tan(30).
+        // Framing two points 8 apart at a 60 degree field of view backs off from them until they fill it: 4 / tan(30).
         CameraFramePositioner frame = host.AddComponent<CameraFramePositioner>();
-        frame.frameTargets = new CameraTarget[] { Value<CameraValueTarget>(host, new Vector3(-4, 0, 0)), Value<CameraValueTarget>(host, new Vector3(4, 0, 0)) };
+        frame.frameTargets = new CameraTarget[] { Value<CameraValueTarget>(host, new Vector3(-4, 0, 10)), Value<CameraValueTarget>(host, new Vector3(4, 0, 10)) };
         frame.direction = Value<CameraValueTarget>(host, Vector3.zero);
         frame.offset = 0f;
-        SplineTests.Near(new Vector3(0, 0, -4f / Mathf.Tan(30f * Mathf.Deg2Rad)), frame.Process(pose).position);
+        SplineTests.Near(new Vector3(0, 0, 10f - 4f / Mathf.Tan(30f * Mathf.Deg2Rad)), frame.Process(pose).position);
         // A target projected on a plane (through the origin, facing +z) gets its offset once.
         CameraPlanarTarget planar = host.AddComponent<CameraPlanarTarget>();
         planar.target = Value<CameraValueTarget>(host, new Vector3(1, 2, 5));
         planar.planeReference = Value<CameraValueTarget>(host, Vector3.zero);
         planar.offset = new Vector3(0, 0, 1);
         SplineTests.Near(new Vector3(1, 2, 1), planar.GetPosition());
+        // Offsets move targets without turning them: 5 behind and 2 above a player turned 90 degrees, in its own space,
+        // is 5 to its left; a plane facing +x takes its offset along x.
+        GameObject player = new GameObject("Player");
+        player.transform.rotation = Quaternion.Euler(0, 90, 0);
+        CameraTransformTarget behind = host.AddComponent<CameraTransformTarget>();
+        behind.target = player.transform;
+        behind.space = Space.Self;
+        behind.offset = new Vector3(0, 2, -5);
+        SplineTests.Near(new Vector3(-5, 2, 0), behind.GetPosition());
+        SplineTests.Near(new Vector3(0, 90, 0), behind.GetOrientation().eulerAngles);
+        CameraOffsetTarget above = host.AddComponent<CameraOffsetTarget>();
+        above.target = Value<CameraValueTarget>(host, new Vector3(0, 90, 0));
+        above.offset = new Vector3(0, 2, -5);
+        SplineTests.Near(new Vector3(0, 90, 0), above.GetOrientation().eulerAngles);
+        planar.planeReference = Value<CameraValueTarget>(host, new Vector3(0, 90, 0));
+        planar.space = Space.Self;
+        planar.offset = new Vector3(0, 0, 4);
+        SplineTests.Near(new Vector3(4, 2, 5), planar.GetPosition());
+        // Without what they follow, targets stay at the origin facing forward.
+        Assert.True(host.AddComponent<CameraOffsetTarget>().GetOrientation() == Quaternion.identity);
+        Assert.True(host.AddComponent<CameraPlanarTarget>().GetOrientation() == Quaternion.identity);
+        // A turn clamped to -30..30 degrees keeps a turn of -10.
+        CameraClampTarget clamp = host.AddComponent<CameraClampTarget>();
+        clamp.target = Value<CameraValueTarget>(host, new Vector3(0, -10, 0));
+        clamp.axis = Axis.Y;
+        clamp.minY = -30f;
+        clamp.maxY = 30f;
+        Assert.Equal(350f, clamp.GetOrientation().eulerAngles.y, 1);
         // Orbiting without a target leaves the pose; with one it turns about the axis at its speed.
         CameraRotationPositioner orbit = host.AddComponent<CameraRotationPositioner>();
         orbit.axis = Vector3.up;

@@ -97,16 +97,16 @@ namespace Cameraman
 			if (target == null)
 				return Quaternion.identity;
 			
-			// eulerAngles returns values in 0 to 360, and the same limits serve here as degrees;
-			// for example, a yaw of -10 degrees reads as 350, and clamping it to -30..30 yields
-			// 30.
+			// eulerAngles returns values in 0 to 360, so each is read as -180 to 180 before the same
+			// limits serve here as degrees; for example, a yaw of -10 degrees reads as 350, and
+			// clamping it to -30..30 keeps -10.
 			Vector3 euler = target.GetOrientation().eulerAngles;
 			if (HasX())
-				euler.x = Mathf.Clamp(euler.x, minX, maxX);
+				euler.x = Mathf.Clamp(Mathf.DeltaAngle(0f, euler.x), minX, maxX);
 			if (HasY())
-				euler.y = Mathf.Clamp(euler.y, minY, maxY);
+				euler.y = Mathf.Clamp(Mathf.DeltaAngle(0f, euler.y), minY, maxY);
 			if (HasZ())
-				euler.z = Mathf.Clamp(euler.z, minZ, maxZ);
+				euler.z = Mathf.Clamp(Mathf.DeltaAngle(0f, euler.z), minZ, maxZ);
 			
 			return Quaternion.Euler(euler);
 		}

@@ -90,9 +90,9 @@ namespace Cameraman
 			else
 				distance = Mathf.Abs(xMax);
 				
-			// The midpoint of the extents, with its depth set to zero, is rotated back to world
-			// orientation.
-			Vector3 center = ori * new Vector3((xMin + xMax) * .5f, (yMin + yMax) * .5f, 0f);
+			// The midpoint of the extents, at the depth of the targets' average, is rotated back to
+			// world orientation.
+			Vector3 center = ori * new Vector3((xMin + xMax) * .5f, (yMin + yMax) * .5f, (oriInv * middle).z);
 				
 			// Find the depth based on the camera FOV.
 			transform.position = center - forward * (distance / Mathf.Tan(transform.fieldOfView * 0.5f * Mathf.Deg2Rad) + offset);

@@ -1,6 +1,6 @@
 /*
  * Shifts another target by offset, either along world axes or, in Self space, rotated into the
- * target's orientation. Its orientation is turned by the same offset read as Euler degrees.
+ * target's orientation. Its orientation is the target's.
  */
 using UnityEngine;
 using Inspector;
@@ -48,7 +48,10 @@ namespace Cameraman
 		
 		public override Quaternion GetOrientation()
 		{
-			return Quaternion.Euler(offset) * target.GetOrientation();
+			if (target == null)
+				return Quaternion.identity;
+			
+			return target.GetOrientation();
 		}
 	}
 }

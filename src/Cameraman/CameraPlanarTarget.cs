@@ -1,7 +1,7 @@
 /*
  * Projects a target onto the plane through planeReference's position whose normal is that
  * reference's forward axis. Offset is then applied in world space or rotated by this target's
- * orientation. Orientation is the reference's orientation with offset applied as Euler degrees.
+ * orientation. Orientation is the reference's orientation.
  */
 using UnityEngine;
 using Inspector;
@@ -77,7 +77,10 @@ namespace Cameraman
 		
 		public override Quaternion GetOrientation()
 		{
-			return Quaternion.Euler(offset) * planeReference.GetOrientation();
+			if (planeReference == null)
+				return Quaternion.identity;
+			
+			return planeReference.GetOrientation();
 		}
 	}
 }

@@ -40,7 +40,7 @@ namespace Cameraman
             if (target == null)
                 return Quaternion.identity;
 
-            return Quaternion.Euler(this.offset) * target.rotation;
+            return target.rotation;
         }
     }
 }
