@@ -441,4 +441,30 @@ public class DebugToolsTests
         FileUtils.DeleteDirectoryWithPermissions(root);
         Assert.False(Directory.Exists(root));
     }
+
+    [Fact]
+    public void Recorder_FlushWithoutLimitPoint_StartsTheNextRecording()
+    {
+        Fresh();
+        Recorder recorder = Add<Recorder>("Recorder", r => { r.presyncSingletonNames = new string[0]; });
+        Engine.Step(Frame);
+        recorder.FlushRecord();
+        List<string> log = Logged(() => Engine.Step(Frame));
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+        Assert.Equal(1, recorder.GetRecordingIndex());
+    }
+
+    [Fact]
+    public void Recorder_StockSaveWithoutCompress_KeepsRecordingAndLoadsTheStockedOne()
+    {
+        Fresh();
+        Recorder recorder = Add<Recorder>("Recorder", r => { r.presyncSingletonNames = new string[0]; });
+        Engine.Step(Frame);
+        recorder.StockSaveGame(false);
+        List<string> log = Logged(() => Engine.Step(Frame));
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+        recorder.CompressLastRecord();
+        recorder.LoadLastRecord();
+        Assert.Equal(0, recorder.GetRecordingIndex());
+    }
 }

@@ -231,9 +231,14 @@ namespace AlleTo.DataRecorder.FrontEnd {
                 }
             }
 
-            currentRecording.RemoveAt(0);
-            objectsToRecord.RemoveAt(0);
-            nextPropertiesToRecord.RemoveAt(0);
+            if (currentIndex + 1 < currentRecording.Count) {
+                currentRecording.RemoveAt(0);
+                objectsToRecord.RemoveAt(0);
+                nextPropertiesToRecord.RemoveAt(0);
+            }
+            else {
+                currentRecording[currentIndex] = new Recording(this, ++currentRecord);
+            }
 
             realRecordingTime = 0.0f;
             currentFrame = 0;
@@ -259,9 +264,14 @@ namespace AlleTo.DataRecorder.FrontEnd {
                 }
             }
             if (!compress) {
-                currentRecording.RemoveAt(0);
-                objectsToRecord.RemoveAt(0);
-                nextPropertiesToRecord.RemoveAt(0);
+                if (currentIndex + 1 < currentRecording.Count) {
+                    currentRecording.RemoveAt(0);
+                    objectsToRecord.RemoveAt(0);
+                    nextPropertiesToRecord.RemoveAt(0);
+                }
+                else {
+                    currentRecording[currentIndex] = new Recording(this, ++currentRecord);
+                }
 
                 realRecordingTime = 0.0f;
                 currentFrame = 0;
