@@ -443,6 +443,20 @@ public class DebugToolsTests
     }
 
     [Fact]
+    public void Recorder_AwakeBeforeItsSceneHelpers_RegistersThemAndReservesPresyncSlots()
+    {
+        Fresh();
+        GameObject scene = new GameObject("Scene");
+        scene.SetActive(false);
+        Recorder recorder = Add<Recorder>("Recorder", r => { r.presyncSingletonNames = new[] { "Hero" }; }, scene.transform);
+        ObjectRecorderHelper prop = Add<ObjectRecorderHelper>("Prop", h => h.childHelpers = new ObjectRecorderHelper[0], scene.transform);
+        List<string> log = Logged(() => scene.SetActive(true));
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+        Assert.Same(prop.transform, recorder.GetRecordedObject(0));
+        Assert.True(recorder.ValidIndex(1));
+    }
+
+    [Fact]
     public void Recorder_FlushWithoutLimitPoint_StartsTheNextRecording()
     {
         Fresh();

@@ -76,7 +76,7 @@ namespace AlleTo.DataRecorder.FrontEnd {
                 childHelpers[i].ChangeOnNewRecord(onNewRecord);
                 childHelpers[i].SetIndex(recordIndex - 1 - i, autoDestroy);
             }
-            recorder.AddObjectAtPosition(recordIndex, selfTransform, onNewRecord);
+            Recorder.Instance.AddObjectAtPosition(recordIndex, transform, onNewRecord);
             if (autoDestroy) {
                 Destroy(this);
             }
