@@ -443,6 +443,32 @@ public class DebugToolsTests
     }
 
     [Fact]
+    public void Console_SelectingAnObject_LeavesItsTransformAsItIs()
+    {
+        Fresh();
+        new GameObject("Console").AddComponent<DebugConsole>().Activate();
+        GameObject target = new GameObject("Target");
+        target.transform.position = new Vector3(1.234f, 0, 0);
+        Press("GameObjects");
+        Press("Target:0");
+        Assert.Equal(new Vector3(1.234f, 0, 0), target.transform.position);
+    }
+
+    [Fact]
+    public void Console_EditingOneAxis_MovesTheObject()
+    {
+        Fresh();
+        new GameObject("Console").AddComponent<DebugConsole>().Activate();
+        GameObject target = new GameObject("Target");
+        Press("GameObjects");
+        Press("Target:0");
+        GUIScreen.Set(GUIScreen.IndexOf("label 'Position:'") + 2, "5");
+        Engine.Step(Frame);
+        Engine.Step(Frame);
+        Assert.Equal(new Vector3(0, 5, 0), target.transform.position);
+    }
+
+    [Fact]
     public void Recorder_AwakeBeforeItsSceneHelpers_RegistersThemAndReservesPresyncSlots()
     {
         Fresh();

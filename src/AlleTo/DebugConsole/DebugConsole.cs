@@ -670,6 +670,8 @@ namespace AlleTo.DebugConsole
             GUILayout.EndScrollView();
             if (parents.Count > 0)
             {
+                SetText(parents[parents.Count - 1]);
+
                 string oP = posX;
                 string oP1 = posY;
                 string oP2 = posZ;
@@ -685,8 +687,6 @@ namespace AlleTo.DebugConsole
                 string oL = localScaleX;
                 string oL1 = localScaleY;
                 string oL2 = localScaleZ;
-
-                SetText(parents[parents.Count - 1]);
 
                 GUILayout.BeginHorizontal();
                 GUILayout.Label("Position:");
@@ -722,23 +722,23 @@ namespace AlleTo.DebugConsole
                 GUILayout.Label("Layer: " + LayerMask.LayerToName(parents[parents.Count - 1].layer));
                 GUILayout.EndHorizontal();
                 GUILayout.Space(10.0f);
-                if (!string.IsNullOrEmpty(posX) && posX != oP && !string.IsNullOrEmpty(posY) && posY != oP1 && !string.IsNullOrEmpty(posZ) && posZ != oP2)
+                if (!string.IsNullOrEmpty(posX) && !string.IsNullOrEmpty(posY) && !string.IsNullOrEmpty(posZ) && (posX != oP || posY != oP1 || posZ != oP2))
                 {
                     SetPosition(parents[parents.Count - 1], posX, posY, posZ);
                 }
-                if (!string.IsNullOrEmpty(localPosX) && localPosX != oLP && !string.IsNullOrEmpty(localPosY) && localPosY != oLP1 && !string.IsNullOrEmpty(localPosZ) && localPosZ != oLP2)
+                if (!string.IsNullOrEmpty(localPosX) && !string.IsNullOrEmpty(localPosY) && !string.IsNullOrEmpty(localPosZ) && (localPosX != oLP || localPosY != oLP1 || localPosZ != oLP2))
                 {
                     SetLocalPosition(parents[parents.Count - 1], localPosX, localPosY, localPosZ);
                 }
-                if (!string.IsNullOrEmpty(rotX) && rotX != oR && !string.IsNullOrEmpty(rotY) && rotY != oR1 && !string.IsNullOrEmpty(rotZ) && rotZ != oR2)
+                if (!string.IsNullOrEmpty(rotX) && !string.IsNullOrEmpty(rotY) && !string.IsNullOrEmpty(rotZ) && (rotX != oR || rotY != oR1 || rotZ != oR2))
                 {
                     SetRotation(parents[parents.Count - 1], rotX, rotY, rotZ);
                 }
-                if (!string.IsNullOrEmpty(localRotX) && localRotX != oLR && !string.IsNullOrEmpty(localRotY) && localRotY != oLR1 && !string.IsNullOrEmpty(localRotZ) && localRotZ != oLR2)
+                if (!string.IsNullOrEmpty(localRotX) && !string.IsNullOrEmpty(localRotY) && !string.IsNullOrEmpty(localRotZ) && (localRotX != oLR || localRotY != oLR1 || localRotZ != oLR2))
                 {
                     SetLocalRotation(parents[parents.Count - 1], localRotX, localRotY, localRotZ);
                 }
-                if (!string.IsNullOrEmpty(localScaleX) && localScaleX != oL && !string.IsNullOrEmpty(localScaleY) && localScaleY != oL1 && !string.IsNullOrEmpty(localScaleZ) && localScaleZ != oL2)
+                if (!string.IsNullOrEmpty(localScaleX) && !string.IsNullOrEmpty(localScaleY) && !string.IsNullOrEmpty(localScaleZ) && (localScaleX != oL || localScaleY != oL1 || localScaleZ != oL2))
                 {
                     SetScale(parents[parents.Count - 1], localScaleX, localScaleY, localScaleZ);
                 }
