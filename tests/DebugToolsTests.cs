@@ -469,6 +469,22 @@ public class DebugToolsTests
     }
 
     [Fact]
+    public void Console_SelectedObjectDestroyed_IsNoLongerShown()
+    {
+        Fresh();
+        new GameObject("Console").AddComponent<DebugConsole>().Activate();
+        GameObject target = new GameObject("Target");
+        new GameObject("Child").transform.SetParent(target.transform, false);
+        Press("GameObjects");
+        Press("Target:1");
+        UnityEngine.Object.Destroy(target);
+        Engine.Step(Frame);
+        Engine.Step(Frame);
+        Assert.DoesNotContain("button 'Child:0'", GUIScreen.Controls);
+        Assert.Equal(-1, GUIScreen.IndexOf("label 'Position:'"));
+    }
+
+    [Fact]
     public void Recorder_AwakeBeforeItsSceneHelpers_RegistersThemAndReservesPresyncSlots()
     {
         Fresh();

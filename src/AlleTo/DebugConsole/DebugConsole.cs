@@ -647,6 +647,7 @@ namespace AlleTo.DebugConsole
             }
             GUILayout.EndVertical();
 
+            parents.RemoveAll(p => p == null);
             for (int i = 0; i < parents.Count; i++)
             {
                 int count = parents[i].transform.GetChildCount();
