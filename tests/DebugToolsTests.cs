@@ -307,6 +307,34 @@ public class DebugToolsTests
     }
 
     [Fact]
+    public void Recorder_PlayedAgainAfterItsEnd_AppliesItsFirstFrameAgain()
+    {
+        Fresh();
+        Recorder recorder = Add<Recorder>("Recorder", r => { r.frameRate = 20; r.presyncSingletonNames = new string[0]; });
+        Add<ObjectRecorderHelper>("Ball", h =>
+        {
+            h.syncInstantiation = true;
+            h.resourcesPath = "Recorded/ReplayBall";
+            h.childHelpers = new ObjectRecorderHelper[0];
+        });
+        Engine.Step(Frame);
+        Engine.Step(Frame);
+        recorder.StockSaveGame(true);
+        recorder.LoadLastRecord();
+        for (int run = 0; run < 2; run++)
+        {
+            UnityEngine.Object spawned = UnityEngine.Object.FindObjectOfType(typeof(ReplayBall));
+            if (spawned != null)
+                UnityEngine.Object.Destroy(((ReplayBall)spawned).gameObject);
+            recorder.Play();
+            for (int i = 0; i < 10 && Recorder.IsPlayingRecord(); i++)
+                Engine.Step(Frame);
+            Assert.True(Recorder.IsPaused());
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(ReplayBall)));
+        }
+    }
+
+    [Fact]
     public void Recorder_Thumbnail_IsA200x120Png()
     {
         Fresh();

@@ -204,6 +204,7 @@ namespace AlleTo.DataRecorder.FrontEnd {
             mode = Mode.Pause;
             currentFrame = 0;
             playbackTime = 0;
+            frameZeroDone = false;
             if (onStopListeners != null) {
                 onStopListeners();
             }
