@@ -307,6 +307,34 @@ public class DebugToolsTests
     }
 
     [Fact]
+    public void Recorder_PlayedAgainAfterItsEnd_AppliesItsFirstFrameAgain()
+    {
+        Fresh();
+        Recorder recorder = Add<Recorder>("Recorder", r => { r.frameRate = 20; r.presyncSingletonNames = new string[0]; });
+        Add<ObjectRecorderHelper>("Ball", h =>
+        {
+            h.syncInstantiation = true;
+            h.resourcesPath = "Recorded/ReplayBall";
+            h.childHelpers = new ObjectRecorderHelper[0];
+        });
+        Engine.Step(Frame);
+        Engine.Step(Frame);
+        recorder.StockSaveGame(true);
+        recorder.LoadLastRecord();
+        for (int run = 0; run < 2; run++)
+        {
+            UnityEngine.Object spawned = UnityEngine.Object.FindObjectOfType(typeof(ReplayBall));
+            if (spawned != null)
+                UnityEngine.Object.Destroy(((ReplayBall)spawned).gameObject);
+            recorder.Play();
+            for (int i = 0; i < 10 && Recorder.IsPlayingRecord(); i++)
+                Engine.Step(Frame);
+            Assert.True(Recorder.IsPaused());
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(ReplayBall)));
+        }
+    }
+
+    [Fact]
     public void Recorder_Thumbnail_IsA200x120Png()
     {
         Fresh();
@@ -440,5 +468,87 @@ public class DebugToolsTests
         File.SetAttributes(Path.Combine(dest, "sub", "b.bin"), FileAttributes.ReadOnly);
         FileUtils.DeleteDirectoryWithPermissions(root);
         Assert.False(Directory.Exists(root));
+    }
+
+    [Fact]
+    public void Console_SelectingAnObject_LeavesItsTransformAsItIs()
+    {
+        Fresh();
+        new GameObject("Console").AddComponent<DebugConsole>().Activate();
+        GameObject target = new GameObject("Target");
+        target.transform.position = new Vector3(1.234f, 0, 0);
+        Press("GameObjects");
+        Press("Target:0");
+        Assert.Equal(new Vector3(1.234f, 0, 0), target.transform.position);
+    }
+
+    [Fact]
+    public void Console_EditingOneAxis_MovesTheObject()
+    {
+        Fresh();
+        new GameObject("Console").AddComponent<DebugConsole>().Activate();
+        GameObject target = new GameObject("Target");
+        Press("GameObjects");
+        Press("Target:0");
+        GUIScreen.Set(GUIScreen.IndexOf("label 'Position:'") + 2, "5");
+        Engine.Step(Frame);
+        Engine.Step(Frame);
+        Assert.Equal(new Vector3(0, 5, 0), target.transform.position);
+    }
+
+    [Fact]
+    public void Console_SelectedObjectDestroyed_IsNoLongerShown()
+    {
+        Fresh();
+        new GameObject("Console").AddComponent<DebugConsole>().Activate();
+        GameObject target = new GameObject("Target");
+        new GameObject("Child").transform.SetParent(target.transform, false);
+        Press("GameObjects");
+        Press("Target:1");
+        UnityEngine.Object.Destroy(target);
+        Engine.Step(Frame);
+        Engine.Step(Frame);
+        Assert.DoesNotContain("button 'Child:0'", GUIScreen.Controls);
+        Assert.Equal(-1, GUIScreen.IndexOf("label 'Position:'"));
+    }
+
+    [Fact]
+    public void Recorder_AwakeBeforeItsSceneHelpers_RegistersThemAndReservesPresyncSlots()
+    {
+        Fresh();
+        GameObject scene = new GameObject("Scene");
+        scene.SetActive(false);
+        Recorder recorder = Add<Recorder>("Recorder", r => { r.presyncSingletonNames = new[] { "Hero" }; }, scene.transform);
+        ObjectRecorderHelper prop = Add<ObjectRecorderHelper>("Prop", h => h.childHelpers = new ObjectRecorderHelper[0], scene.transform);
+        List<string> log = Logged(() => scene.SetActive(true));
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+        Assert.Same(prop.transform, recorder.GetRecordedObject(0));
+        Assert.True(recorder.ValidIndex(1));
+    }
+
+    [Fact]
+    public void Recorder_FlushWithoutLimitPoint_StartsTheNextRecording()
+    {
+        Fresh();
+        Recorder recorder = Add<Recorder>("Recorder", r => { r.presyncSingletonNames = new string[0]; });
+        Engine.Step(Frame);
+        recorder.FlushRecord();
+        List<string> log = Logged(() => Engine.Step(Frame));
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+        Assert.Equal(1, recorder.GetRecordingIndex());
+    }
+
+    [Fact]
+    public void Recorder_StockSaveWithoutCompress_KeepsRecordingAndLoadsTheStockedOne()
+    {
+        Fresh();
+        Recorder recorder = Add<Recorder>("Recorder", r => { r.presyncSingletonNames = new string[0]; });
+        Engine.Step(Frame);
+        recorder.StockSaveGame(false);
+        List<string> log = Logged(() => Engine.Step(Frame));
+        Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+        recorder.CompressLastRecord();
+        recorder.LoadLastRecord();
+        Assert.Equal(0, recorder.GetRecordingIndex());
     }
 }
