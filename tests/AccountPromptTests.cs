@@ -158,4 +158,23 @@ public class AccountPromptTests
             Assert.Equal("Bundle Not Found", Localization.LocalizationManager.GetText("Nothing", "invalidEmail"));
         }
     }
+
+    [Fact]
+    public void LocalizationGivesNoTextureOrMetadataBeforeALanguageIsLoaded()
+    {
+        Harness.Boot("http://127.0.0.1:9");
+        Assert.False(Localization.LocalizationManager.Loaded);
+        Assert.Null(Localization.LocalizationManager.GetTexture("Account", "invalidEmail"));
+        Assert.Null(Localization.LocalizationManager.GetMetadata("Account", "invalidEmail"));
+        Assert.Null(Localization.LocalizationManager.Metadata);
+    }
+
+    [Fact]
+    public void LocalizationLooksARegionalCodeUpWholeInTheCodeTable()
+    {
+        Harness.Boot("http://127.0.0.1:9");
+        Assert.True(Harness.StepUntil(() => Localization.LocalizationManager.Loaded));
+        Localization.LocalizationManager.Load("zh_TW");
+        Assert.Equal("zh_Hant_TW", Preference.ActiveProfile.GetValue<string>("LOCALE"));
+    }
 }

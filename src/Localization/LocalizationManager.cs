@@ -128,7 +128,7 @@ namespace Localization
     /// Gets the metadata associated with the current language.
     /// </summary>
     public static LocalizationMetadata Metadata {
-      get { return language.Metadata; }
+      get { return language == null ? null : language.Metadata; }
     }
 
     /// <summary>
@@ -183,6 +183,7 @@ namespace Localization
     /// <param name="id"></param>
     /// <returns></returns>
     public static Texture2D GetTexture(string bundleID, string id) {
+      if (language == null) return null;
       LocalizationBundle bundle;
       LocalizationPair pair;
       // If the localization is found, return the appropriate texture.
@@ -211,6 +212,7 @@ namespace Localization
     /// <param name="id"></param>
     /// <returns></returns>
     public static LocalizationMetadata GetMetadata(string bundleID, string id) {
+      if (language == null) return null;
       LocalizationBundle bundle;
       LocalizationPair pair;
       if (language.TryGetBundle(bundleID, out bundle)
@@ -255,8 +257,8 @@ namespace Localization
       if (bundle != null) lang = bundle.LoadAsset(name, typeof(Language)) as Language;
       // Second, attempt to load from resources.
       if (lang == null) lang = Resources.Load(PATH + name) as Language;
-      // Third, if the title has a language type specifier, remove the extension and load from resources.
-      if (lang == null && name.Length > 2) {
+      // Third, if the title has a language type specifier the code table does not know, remove the extension and load from resources.
+      if (lang == null && name.Length > 2 && !languageCodeTable.ContainsKey(name)) {
         name = name.Substring(0, 2).ToLower();
         if (bundle != null) lang = bundle.LoadAsset(name, typeof(Language)) as Language;
         if (lang == null) lang = Resources.Load(PATH + name) as Language;
