@@ -171,4 +171,35 @@ public class FrameworkTests
         Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(NetworkUnavailableScreen) && settled()));
         Assert.Null(UIManager.GetInstance<MaintenanceScreen>());
     }
+
+    [Fact]
+    public void AMainViewWhosePrefabHasNoCanvasLeavesLaterMainViewsFreeToShow()
+    {
+        BootSettled();
+        UnityEngine.Object.DestroyImmediate(Resources.Load<GameObject>("UI/CanvaslessView/CanvaslessView").GetComponent<Canvas>());
+
+        UIManager.ShowView<CanvaslessView>(ViewLayers.Main);
+        Harness.Step(0.5f);
+        Assert.False(UIManager.Transitioning);
+        UIManager.ShowView<UnexpectedErrorScreen>(ViewLayers.Main);
+        Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(UnexpectedErrorScreen), 5f));
+    }
+
+    [Fact]
+    public void ForceCloseClosesAPromptOverTheMainViewAtOnce()
+    {
+        BootSettled();
+        UIManager.ShowView<GenericPrompt>(ViewLayers.Prompt, new GenericViewInfo("T", "text"));
+        GenericPrompt prompt = Harness.Shown<GenericPrompt>();
+
+        UIManager.ForceClose(prompt);
+        Assert.Empty(UIManager.GetInstances<GenericPrompt>());
+        Assert.False(UIManager.PromptOnScreen);
+        Assert.NotNull(UIManager.GetInstance<MaintenanceScreen>());
+    }
+}
+
+// A view whose prefab has lost its Canvas.
+public class CanvaslessView : View
+{
 }

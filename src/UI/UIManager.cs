@@ -336,7 +336,7 @@ namespace UI
         {
             if(view == null){ return; }
 
-            if(layer == ViewLayers.Main || mainView == view){ return; }
+            if(layer == ViewLayers.Main && mainView == view){ return; }
 
             ViewLoader loader = GetLoader(view);
 
@@ -459,6 +459,8 @@ namespace UI
 
                 if (loader.visual == null)
                 {
+                    viewsInTransition.Remove(type);
+                    if (layer == ViewLayers.Main) { blocking = null; }
                     yield break;
                 }
 
@@ -471,6 +473,8 @@ namespace UI
             Canvas canvas = viewInstance.GetComponent<Canvas>();
             if(canvas == null)
             {
+                viewsInTransition.Remove(type);
+                if (layer == ViewLayers.Main) { blocking = null; }
                 yield break;
             }
 
@@ -551,6 +555,7 @@ namespace UI
             }
 
             if(mainView == view) { return; }
+            Close(view, currenViewInfo);
         }
 
         private static IEnumerator CloseViewAsync(IView view, IViewInfo viewInfo)
