@@ -144,6 +144,19 @@ public class AccountPromptTests
     }
 
     [Fact]
+    public void AButtonSubmittedFromTheKeyboardPassesTheGatesOfAClick()
+    {
+        Engine.Reset();
+        UButton button = new GameObject("b").AddComponent<UButton>();
+        int clicks = 0;
+        button.onClick.AddListener(() => clicks++);
+        typeof(UButton).GetField("singleClickOnly", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(button, true);
+        DeviceConsole.Execute("click b");
+        button.OnSubmit(new UnityEngine.EventSystems.BaseEventData(null));
+        Assert.Equal(1, clicks);
+    }
+
+    [Fact]
     public void LocalizationFallsBackToEnglishAndTextIdsSayWhatIsMissing()
     {
         using (WebApplication server = Harness.StartServer())

@@ -520,8 +520,9 @@ namespace UI
         /// <summary>
         /// Whenever this UButton is enabled, the click counter is reset.
         /// </summary>
-        public void OnEnable()
+        protected override void OnEnable()
         {
+            base.OnEnable();
             ResetClick();
         }
 
@@ -626,6 +627,15 @@ namespace UI
                 // Show this view.
                 UIManager.ShowView(type, layer);
             }
+        }
+
+        /// <summary>
+        /// A submit (keyboard or gamepad) is handled as a click, through the same guards.
+        /// </summary>
+        /// <param name="eventData"></param>
+        public override void OnSubmit(BaseEventData eventData)
+        {
+            OnPointerClick(new PointerEventData(EventSystem.current));
         }
 
         /// <summary>
