@@ -27,10 +27,18 @@ namespace Social {
 
         public string ID {
             get {
+#if UNITY_IOS
+                return iPhoneID;
+#else
                 return androidID;
+#endif
             }
             set {
+#if UNITY_IOS
+                iPhoneID = value;
+#else
                 androidID = value;
+#endif
             }
         }
     }
