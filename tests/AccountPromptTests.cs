@@ -187,6 +187,7 @@ public class AccountPromptTests
     {
         Harness.Boot("http://127.0.0.1:9");
         Assert.True(Harness.StepUntil(() => Localization.LocalizationManager.Loaded));
+        // Only English is given, so the locale kept in the profile tells which code the table gave.
         Localization.LocalizationManager.Load("zh_TW");
         Assert.Equal("zh_Hant_TW", Preference.ActiveProfile.GetValue<string>("LOCALE"));
     }
