@@ -144,6 +144,19 @@ public class AccountPromptTests
     }
 
     [Fact]
+    public void AButtonSubmittedFromTheKeyboardPassesTheGatesOfAClick()
+    {
+        Engine.Reset();
+        UButton button = new GameObject("b").AddComponent<UButton>();
+        int clicks = 0;
+        button.onClick.AddListener(() => clicks++);
+        typeof(UButton).GetField("singleClickOnly", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(button, true);
+        DeviceConsole.Execute("click b");
+        button.OnSubmit(new UnityEngine.EventSystems.BaseEventData(null));
+        Assert.Equal(1, clicks);
+    }
+
+    [Fact]
     public void LocalizationFallsBackToEnglishAndTextIdsSayWhatIsMissing()
     {
         using (WebApplication server = Harness.StartServer())
@@ -157,5 +170,25 @@ public class AccountPromptTests
             Assert.Equal("Text Not Found", new Localization.TextID { bundleID = "Account", id = "nothing" }.ToString());
             Assert.Equal("Bundle Not Found", Localization.LocalizationManager.GetText("Nothing", "invalidEmail"));
         }
+    }
+
+    [Fact]
+    public void LocalizationGivesNoTextureOrMetadataBeforeALanguageIsLoaded()
+    {
+        Harness.Boot("http://127.0.0.1:9");
+        Assert.False(Localization.LocalizationManager.Loaded);
+        Assert.Null(Localization.LocalizationManager.GetTexture("Account", "invalidEmail"));
+        Assert.Null(Localization.LocalizationManager.GetMetadata("Account", "invalidEmail"));
+        Assert.Null(Localization.LocalizationManager.Metadata);
+    }
+
+    [Fact]
+    public void LocalizationLooksARegionalCodeUpWholeInTheCodeTable()
+    {
+        Harness.Boot("http://127.0.0.1:9");
+        Assert.True(Harness.StepUntil(() => Localization.LocalizationManager.Loaded));
+        // Only English is given, so the locale kept in the profile tells which code the table gave.
+        Localization.LocalizationManager.Load("zh_TW");
+        Assert.Equal("zh_Hant_TW", Preference.ActiveProfile.GetValue<string>("LOCALE"));
     }
 }
