@@ -41,6 +41,10 @@ public class NetworkUnavailableScreen : View {
 
             UIManager.CloseAllViewOfType<NetworkUnavailableScreen>();
         }
+        else
+        {
+            ProcessingModal.IsProcessingRequest = false;
+        }
     }
 
     private void OnDestroy()

@@ -91,4 +91,18 @@ public class StartTests
             Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(OnboardingScreen)));
         }
     }
+
+    [Fact]
+    public void TryAgainWhileStillOfflineTakesTheSpinnerDownAndKeepsTheScreen()
+    {
+        using (WebApplication server = Harness.StartServer())
+        {
+            Harness.Boot(server.Urls.First());
+            Application.SetReachable(false);
+            Harness.Shown<NetworkUnavailableScreen>().TryAgain();
+            Assert.True(Harness.StepUntil(() => UIManager.GetInstance<ProcessingModal>() != null));
+            Assert.True(Harness.StepUntil(() => UIManager.GetInstance<ProcessingModal>() == null, 5f));
+            Assert.NotNull(UIManager.GetInstance<NetworkUnavailableScreen>());
+        }
+    }
 }
