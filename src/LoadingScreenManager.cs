@@ -143,7 +143,8 @@ public class LoadingScreenManager : Manager<LoadingScreenManager>
     {
         // Stopping first keeps the transition coroutine from running its remaining steps after the
         // view closes.
-        StopCoroutine(activeLoadingCoroutine);
+        if (activeLoadingCoroutine != null)
+            StopCoroutine(activeLoadingCoroutine);
         UI.View result = UIManager.GetInstance(LoadingScreen) as View;
 
         if (result != null)

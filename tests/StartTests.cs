@@ -105,4 +105,19 @@ public class StartTests
             Assert.NotNull(UIManager.GetInstance<NetworkUnavailableScreen>());
         }
     }
+
+    [Fact]
+    public void EndLoadingClosesALoadingViewWhoseTransitionStartedNoCoroutine()
+    {
+        using (WebApplication server = Harness.StartServer())
+        {
+            Harness.Boot(server.Urls.First());
+            Application.SetReachable(false);
+            Harness.Shown<NetworkUnavailableScreen>();
+            LoadingScreenManager.CoroutineTransition(typeof(HomeLoadingScreen), null, new HomeLoadingScreenInfo(HomeLoadingScreenInfo.EHomeLoading.NONE));
+            Harness.Shown<HomeLoadingScreen>();
+            Manager<LoadingScreenManager>.Instance.EndLoading();
+            Assert.True(Harness.StepUntil(() => UIManager.GetInstance<HomeLoadingScreen>() == null));
+        }
+    }
 }

@@ -29,10 +29,11 @@ namespace UnityEngine
 
         internal static void Stop(Coroutine co)
         {
-            if (co != null)
+            if (co == null)
             {
-                co.done = true;
+                throw new NullReferenceException("routine is null");
             }
+            co.done = true;
         }
 
         internal static void Stop(MonoBehaviour owner, IEnumerator routine)
