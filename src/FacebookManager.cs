@@ -131,8 +131,11 @@ public class FacebookManager : Manager<FacebookManager>
 
     protected void OnRefreshCurrentAccessTokenCallback(IAccessTokenRefreshResult result)
     {
-        userId = result.AccessToken.UserId;
-        accessToken = result.AccessToken.TokenString;
+        if (result != null && result.AccessToken != null)
+        {
+            userId = result.AccessToken.UserId;
+            accessToken = result.AccessToken.TokenString;
+        }
     }
 
     /// <summary>

@@ -292,4 +292,20 @@ public class AccountTests
             Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(SignInScreen)));
         }
     }
+
+    [Fact]
+    public void ASocialTokenRefreshThatFailsOfflineKeepsTheSignedInUser()
+    {
+        using (WebApplication server = Harness.StartServer())
+        {
+            FB.LocalUserId = "tester-" + Guid.NewGuid().ToString("N");
+            Harness.Boot(server.Urls.First());
+            Harness.Shown<OnboardingScreen>().Register();
+            Harness.Shown<RegistrationScreen>().RegisterWithFacebook();
+            Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(HomeScreen)));
+            Application.SetReachable(false);
+            Manager<FacebookManager>.Instance.RefreshToken();
+            Assert.Equal(FB.LocalUserId, Manager<FacebookManager>.Instance.UserId);
+        }
+    }
 }

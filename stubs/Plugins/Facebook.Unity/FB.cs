@@ -73,9 +73,11 @@ namespace Facebook.Unity
         {
             public static void RefreshCurrentAccessToken(FacebookDelegate<IAccessTokenRefreshResult> callback = null)
             {
+                // Without the device's network the refresh fails as the SDK's does: an error and no token.
+                bool offline = Application.internetReachability == NetworkReachability.NotReachable;
                 if (callback != null)
                 {
-                    callback(new Result(AccessToken.CurrentAccessToken, IsLoggedIn ? null : "No active session"));
+                    callback(new Result(offline ? null : AccessToken.CurrentAccessToken, offline ? "Network error" : IsLoggedIn ? null : "No active session"));
                 }
             }
         }
