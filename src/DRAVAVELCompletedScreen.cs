@@ -315,7 +315,7 @@ public class DRAVAVELCompletedScreen : View {
     System.Collections.IEnumerator SaveToDevice () {
         yield return new WaitForEndOfFrame();
 
-        Texture2D tex = GetTexture2D(Camera.current, new Vector2(Screen.width, Screen.height));
+        Texture2D tex = GetTexture2D(Camera.main, new Vector2(Screen.width, Screen.height));
         byte[] bytes = tex.EncodeToPNG();
         Destroy(tex);
 

@@ -24,10 +24,10 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Nothing renders, so no camera is ever "the one rendering"; this gives Camera.main.</summary>
+        /// <summary>Nothing renders, so no camera is ever "the one rendering": null, as outside a camera's render callbacks.</summary>
         public static Camera current
         {
-            get { return main; }
+            get { return null; }
         }
 
         /// <summary>Width over height of the target, or of the screen.</summary>
