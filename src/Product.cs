@@ -187,9 +187,9 @@ public class Product
 
             if (Uri.IsWellFormedUriString(url, UriKind.RelativeOrAbsolute))
             {
-                if (cachedImages.Where(x => x.url == url).ToList().Count == 0 && thumbnailImages.Count > 0)
+                if (cachedImages.Where(x => x.url == url).ToList().Count == 0)
                 {
-                    cachedImages.Add(new CachedImage(url, url == thumbnailImages[0]));
+                    cachedImages.Add(new CachedImage(url, thumbnailImages.Count > 0 && url == thumbnailImages[0]));
                 }
             }
         }

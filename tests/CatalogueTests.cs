@@ -273,4 +273,13 @@ public class CatalogueTests
             Assert.Null(ProductsManager.filterInfos);
         }
     }
+
+    [Fact]
+    public void AProductWithoutThumbnailStillCachesItsMainAndPackagePictures()
+    {
+        Product product = new Product { mainImage = "http://x/main.png" };
+        product.packageImages.Add("http://x/box.png");
+        product.PrepareCachedImages();
+        Assert.Equal(new[] { "http://x/main.png", "http://x/box.png" }, product.cachedImages.Select(c => c.url));
+    }
 }
