@@ -98,6 +98,8 @@ public class AddAToyResultsScreen : View
 
         LocalyticsManager.TagEvent(localyticsTag, argument);
 
+        ProductsManager.OnSearchToys += AttemptSearchToys;
+
         toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), selectedBrand, string.Empty, new List<string>() { Manager<BrandManager>.Instance.GetBrand(selectedBrand).BrandSearchId}));
 
 		searchField.Reset();

@@ -223,4 +223,25 @@ public class CollectionTests
             Assert.Same(dropdown.Find("marvel", true), dropdown.Find("MARVEL", false));
         }
     }
+
+    [Fact]
+    public void AddAToyResultsHideTheNoToyNoticeWhenAChosenBrandHasToys()
+    {
+        using (WebApplication server = SignedIn())
+        {
+            Click("tabs/collection");
+            Click("addAToyButton");
+            Click("brandDropdown/button");
+            Click("clickn 6 dropdownItem(Clone)");
+            AddAToyResultsScreen results = UIManager.GetInstance<AddAToyResultsScreen>();
+            Harness.Enter(Harness.Field<UInputField>(results, "searchField"), "zzz");
+            Click("nothing");
+            Assert.True(Harness.Field<GameObject>(results, "noToyFound").activeSelf);
+
+            Click("brandDropdown/button");
+            Click("clickn 1 dropdownItem(Clone)");
+            Assert.Equal(3, Titles<AddAToyResultsScreen>().Count);
+            Assert.False(Harness.Field<GameObject>(results, "noToyFound").activeSelf);
+        }
+    }
 }
