@@ -25,7 +25,7 @@ public class TriviaManager : Manager<TriviaManager>
 		}
 
 		List<TriviaQuestion> triviaSetup = new List<TriviaQuestion>();
-		for(int i = 0; i < numQuestion; i++)
+		for(int i = 0; i < numQuestion && questionList.Count > 0; i++)
 		{
 			int randomIndex = Random.Range(0, questionList.Count);
 			triviaSetup.Add(questionList[randomIndex]);

@@ -251,4 +251,25 @@ public class PromoTests
             Assert.Equal(4, trivia.GetQuestionList().Count);
         }
     }
+
+    [Fact]
+    public void ABrandWithFewerQuestionsThanConfiguredAsksEachOfThemOnce()
+    {
+        using (WebApplication server = Harness.StartServer())
+        {
+            Harness.Boot(server.Urls.First());
+            TriviaManager trivia = Manager<TriviaManager>.Instance;
+            trivia.SelectedBrand = EBrand.MY_LITTLE_PONY;
+            int asked = trivia.config.numQuestionAsked;
+            trivia.config.numQuestionAsked = 6;
+            try
+            {
+                Assert.Equal(4, trivia.GetQuestionList().Select(q => q.question.id).Distinct().Count());
+            }
+            finally
+            {
+                trivia.config.numQuestionAsked = asked;
+            }
+        }
+    }
 }
