@@ -272,4 +272,19 @@ public class PromoTests
             }
         }
     }
+
+    [Fact]
+    public void ACampaignAnswerWithoutItsCampaignStillAnswersThePromoRequest()
+    {
+        using (WebApplication server = Harness.StartServer())
+        {
+            Harness.Boot(server.Urls.First());
+            string answered = "none";
+            PromoManager.OnGetPromo += error => answered = error;
+            typeof(PromoManager).GetMethod("GetCampaignProcessed", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Manager<PromoManager>.Instance, new object[] { "", Serialization.Json.JsonMapper.ToObject(new Serialization.Json.JsonReader("{}")) });
+            Assert.Equal("", answered);
+            Assert.Null(Manager<PromoManager>.Instance.ActiveTriviaCampaign);
+        }
+    }
 }
