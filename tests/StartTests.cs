@@ -91,4 +91,33 @@ public class StartTests
             Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(OnboardingScreen)));
         }
     }
+
+    [Fact]
+    public void TryAgainWhileStillOfflineTakesTheSpinnerDownAndKeepsTheScreen()
+    {
+        using (WebApplication server = Harness.StartServer())
+        {
+            Harness.Boot(server.Urls.First());
+            Application.SetReachable(false);
+            Harness.Shown<NetworkUnavailableScreen>().TryAgain();
+            Assert.True(Harness.StepUntil(() => UIManager.GetInstance<ProcessingModal>() != null));
+            Assert.True(Harness.StepUntil(() => UIManager.GetInstance<ProcessingModal>() == null, 5f));
+            Assert.NotNull(UIManager.GetInstance<NetworkUnavailableScreen>());
+        }
+    }
+
+    [Fact]
+    public void EndLoadingClosesALoadingViewWhoseTransitionStartedNoCoroutine()
+    {
+        using (WebApplication server = Harness.StartServer())
+        {
+            Harness.Boot(server.Urls.First());
+            Application.SetReachable(false);
+            Harness.Shown<NetworkUnavailableScreen>();
+            LoadingScreenManager.CoroutineTransition(typeof(HomeLoadingScreen), null, new HomeLoadingScreenInfo(HomeLoadingScreenInfo.EHomeLoading.NONE));
+            Harness.Shown<HomeLoadingScreen>();
+            Manager<LoadingScreenManager>.Instance.EndLoading();
+            Assert.True(Harness.StepUntil(() => UIManager.GetInstance<HomeLoadingScreen>() == null));
+        }
+    }
 }
