@@ -47,7 +47,7 @@ public static class Math3D {
         Vector3 line = linePointB - linePointA;
         Vector3 fromLine = point - linePointA;
         float cohesion = 1.0f - Mathf.Abs(Vector3.Dot(line.normalized, fromLine.normalized));
-        return cohesion <= float.Epsilon;
+        return Vector3.SqrMagnitude(fromLine.normalized) <= THRESHOLD || cohesion <= THRESHOLD;
     }
 
     /// <summary>
@@ -94,7 +94,7 @@ public static class Math3D {
         Vector3 lineB = lineBPointB - lineBPointA;
         Vector3 lineC = lineBPointA - lineAPointA;
         Vector3 cross = Vector3.Cross(lineA, lineB);
-        Vector3 cross1 = Vector3.Cross(lineB, lineC);
+        Vector3 cross1 = Vector3.Cross(lineC, lineB);
         return lineAPointA + lineA * (Vector3.Dot(cross1, cross) / Mathf.Pow(cross.magnitude, 2));
     }
 
@@ -114,6 +114,9 @@ public static class Math3D {
         Vector3 lineB = lineBPointB - lineBPointA;
         Vector3 lineC = lineBPointA - lineAPointA;
         Vector3 cross = Vector3.Cross(lineA, lineB);
+        if (cross == Vector3.zero) {
+            return PointLineDistance(lineAPointA, lineAPointB, lineBPointA);
+        }
         return Mathf.Abs(Vector3.Dot(lineC, cross)/cross.magnitude);
     }
 

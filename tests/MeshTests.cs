@@ -68,6 +68,17 @@ public class MeshTests
     }
 
     [Fact]
+    public void LinesMeetWhereTheyCrossAndParallelLinesKeepTheirDistance()
+    {
+        // The x axis and the vertical line through x = 2 cross at (2, 0, 0).
+        SplineTests.Near(new Vector3(2, 0, 0), Math3D.LineLineIntersection(Vector3.zero, Vector3.right, new Vector3(2, -1, 0), new Vector3(2, 1, 0)));
+        Assert.Equal(3f, Math3D.LineLineDistance(Vector3.zero, Vector3.right, new Vector3(0, 3, 0), new Vector3(1, 3, 0)), 3);
+        // A point of the line, its first point included, is on it.
+        Assert.True(Math3D.IsPointOnLine(new Vector3(1, 0, 0), new Vector3(2, 1, 1), new Vector3(3, 2, 2)));
+        Assert.True(Math3D.IsPointOnLine(new Vector3(1, 0, 0), new Vector3(2, 1, 1), new Vector3(1, 0, 0)));
+    }
+
+    [Fact]
     public void LoftMakesAClosedTubeWithOutwardCapsAndClipsAConcaveOutline()
     {
         Engine.Reset();
