@@ -20,8 +20,10 @@ public class ModifiableMesh
 			ColorBuffer.Clear();
 		}
 		
+		int vertexOffset = VertexBuffer.Count;
 		VertexBuffer.AddRange(mesh.vertices);
-		IndexBuffer.AddRange(mesh.triangles);
+		foreach (int index in mesh.triangles)
+			IndexBuffer.Add(index + vertexOffset);
 		ColorBuffer.AddRange(mesh.colors);
 		NormalBuffer.AddRange(mesh.normals);
 		UvBuffer.AddRange(mesh.uv);
@@ -42,6 +44,8 @@ public class ModifiableMesh
 		{ 
 			vertices = VertexBuffer.ToArray(), 
 			triangles = IndexBuffer.ToArray(), 
+			normals = NormalBuffer.ToArray(),
+			colors = ColorBuffer.ToArray(),
 			uv = UvBuffer.ToArray() };
 		return mesh;
 	}

@@ -68,6 +68,23 @@ public class MeshTests
     }
 
     [Fact]
+    public void AnotherMeshAppendsAfterTheFirstAndNormalsAndColorsReachTheMesh()
+    {
+        ModifiableMesh m = new ModifiableMesh();
+        m.AquireMesh(Cube());
+        m.AquireMesh(Cube(), false);
+        Assert.Equal(new[] { 8, 10, 9 }, m.IndexBuffer.Skip(6).Take(3));
+
+        Mesh lit = Cube();
+        lit.normals = lit.vertices.Select(p => p.normalized).ToArray();
+        lit.colors = lit.vertices.Select(p => Color.red).ToArray();
+        m.AquireMesh(lit);
+        Mesh made = m.ToMesh();
+        Assert.Equal(lit.normals, made.normals);
+        Assert.Equal(lit.colors, made.colors);
+    }
+
+    [Fact]
     public void LinesMeetWhereTheyCrossAndParallelLinesKeepTheirDistance()
     {
         // The x axis and the vertical line through x = 2 cross at (2, 0, 0).
