@@ -141,8 +141,8 @@ public class Loft : Modifier {
             j++;
 
             // Stops after 100 passes so an outline that never loses a corner cannot loop forever;
-            // returning here also skips the index and UV loop below.
-            if (j > 100) return;
+            // the triangles cut so far still get their indices and UVs below.
+            if (j > 100) break;
 
             for (int i = 0; i < ToRemoveFrom.Count; i++) {
 

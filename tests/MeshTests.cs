@@ -137,6 +137,11 @@ public class MeshTests
             }
             Assert.Equal(3f, area, 3);
         }
+
+        // Drawn clockwise, the outline loses its notch and then no corner is cut; the cut triangle keeps its UVs.
+        outline.Nodes.Reverse();
+        loft.Modify(ref m);
+        Assert.Equal(m.VertexBuffer.Count, m.UvBuffer.Count);
     }
 
     static GameObject Part(string name, Transform parent, Vector3 position, Material material)
