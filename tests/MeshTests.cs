@@ -195,5 +195,14 @@ public class MeshTests
         Assert.All(rocks.vertices, p => Assert.InRange(p.x + p.z, -1.5f, 5.5f));
         Assert.Null(field.transform.Find("Scatter_Field"));
         Assert.Empty(scatter.objects);
+
+        // A surface without tangents takes the prefabs too.
+        GameObject bare = new GameObject("Bare");
+        bare.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = field.GetComponent<MeshFilter>().sharedMesh.vertices, triangles = new[] { 0, 2, 1 }, normals = new[] { Vector3.up, Vector3.up, Vector3.up } };
+        procedural.Scatter plain = bare.AddComponent<procedural.Scatter>();
+        plain.objects.Add(Part("Rock", null, Vector3.zero, stone));
+        plain.Generate(2, bare.GetComponent<MeshFilter>());
+        Engine.Step(Harness.Frame);
+        Assert.Equal(2 * 8, bare.transform.Find("CombinedScatter_Bare/Combined_Stone").GetComponent<MeshFilter>().sharedMesh.vertices.Length);
     }
 }

@@ -57,9 +57,9 @@ namespace procedural
                 Vector3 normalB = normals[idxB];
                 Vector3 normalC = normals[idxC];
 
-                Vector3 tangentA = tangents[idxA];
-                Vector3 tangentB = tangents[idxB];
-                Vector3 tangentC = tangents[idxC];
+                Vector3 tangentA = tangents.Length > 0 ? (Vector3)tangents[idxA] : vertexB - vertexA;
+                Vector3 tangentB = tangents.Length > 0 ? (Vector3)tangents[idxB] : vertexB - vertexA;
+                Vector3 tangentC = tangents.Length > 0 ? (Vector3)tangents[idxC] : vertexB - vertexA;
 
                 Vector3 position = Vector3.Lerp(Vector3.Lerp(vertexA, vertexB, UnityEngine.Random.value), vertexC, UnityEngine.Random.value);
                 Vector3 normal = Vector3.Lerp(Vector3.Lerp(normalA, normalB, UnityEngine.Random.value), normalC, UnityEngine.Random.value);
