@@ -85,6 +85,11 @@ public class SplineTests
         Near(new Vector3(4, 0, 1), square.Project(new Vector3(6, 0, 1), out d));
         Assert.Equal(5f, d, 2);
         Near(new Vector3(4, 0, 3), square.Project(new Vector3(6, 0, 1), 2f, out d));
+        // Reduced to its first node, the spline has no length left and its one orientation holds everywhere.
+        square.Nodes.RemoveRange(1, 3);
+        square.DataChanged();
+        Assert.Equal(0f, square.TotalLength);
+        Assert.True(square.GetOrientation(1f) == Quaternion.identity);
     }
 
     [Fact]

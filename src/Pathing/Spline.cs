@@ -361,6 +361,8 @@ namespace Pathing
                     cachedLength[i] = Vector3.Distance(cachedPosition[i], cachedPosition[i+1]);
                 }
             }
+            else
+                cachedLength = new float[0];
 
             totalLength = GetTotalLength();
         }
