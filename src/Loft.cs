@@ -118,11 +118,8 @@ public class Loft : Modifier {
 
         Vector3[] bezVec3ds = Curve.Points;
 
-        for (int i = 0; i < bezVec3ds.Length; i++) {
-            bezVec3ds[i] = matrixCap.MultiplyPoint(bezVec3ds[i]);
-        }
-
-        // Keeps the full transformed outline for the containment test while ToRemoveFrom shrinks.
+        // Keeps the full outline for the containment test while ToRemoveFrom shrinks; corners are
+        // clipped in the outline's own plane and placed by matrixCap as they are appended.
         List<Vector3> vectors = new List<Vector3>();
         vectors.AddRange(bezVec3ds);
 
@@ -184,9 +181,9 @@ public class Loft : Modifier {
                 if (inTriangle == false) {
                     // Each cut triangle gets three new unshared vertices; counter tracks how many
                     // were appended.
-                    modifiableMesh.VertexBuffer.Add(cur);
-                    modifiableMesh.VertexBuffer.Add(left);
-                    modifiableMesh.VertexBuffer.Add(right);
+                    modifiableMesh.VertexBuffer.Add(matrixCap.MultiplyPoint(cur));
+                    modifiableMesh.VertexBuffer.Add(matrixCap.MultiplyPoint(left));
+                    modifiableMesh.VertexBuffer.Add(matrixCap.MultiplyPoint(right));
                     counter += 3;
                     ToRemoveFrom.RemoveAt(i);
                 }
@@ -195,9 +192,9 @@ public class Loft : Modifier {
 
         if (ToRemoveFrom.Count == 3) {
             // The last three corners are appended in reverse order, 2, 1, 0.
-            modifiableMesh.VertexBuffer.Add(ToRemoveFrom[2]);
-            modifiableMesh.VertexBuffer.Add(ToRemoveFrom[1]);
-            modifiableMesh.VertexBuffer.Add(ToRemoveFrom[0]);
+            modifiableMesh.VertexBuffer.Add(matrixCap.MultiplyPoint(ToRemoveFrom[2]));
+            modifiableMesh.VertexBuffer.Add(matrixCap.MultiplyPoint(ToRemoveFrom[1]));
+            modifiableMesh.VertexBuffer.Add(matrixCap.MultiplyPoint(ToRemoveFrom[0]));
             counter += 3;
             ToRemoveFrom.RemoveAt(0);
             ToRemoveFrom.RemoveAt(0);

@@ -138,6 +138,11 @@ public class MeshTests
             Assert.Equal(3f, area, 3);
         }
 
+        // Along a spline that runs the other way the caps are cut the same.
+        loft.Spline = SplineTests.NewSpline(Spline.PathType.Linear, false, new Vector3(0, 0, 10), Vector3.zero);
+        loft.Modify(ref m);
+        Assert.Equal(sides + 2 * 3 * 4, m.IndexBuffer.Count);
+
         // Drawn clockwise, the outline loses its notch and then no corner is cut; the cut triangle keeps its UVs.
         outline.Nodes.Reverse();
         loft.Modify(ref m);
