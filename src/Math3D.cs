@@ -95,6 +95,9 @@ public static class Math3D {
         Vector3 lineC = lineBPointA - lineAPointA;
         Vector3 cross = Vector3.Cross(lineA, lineB);
         Vector3 cross1 = Vector3.Cross(lineC, lineB);
+        if (cross == Vector3.zero) {
+            return PointLineProjection(lineAPointA, lineAPointB, lineBPointA);
+        }
         return lineAPointA + lineA * (Vector3.Dot(cross1, cross) / Mathf.Pow(cross.magnitude, 2));
     }
 
@@ -134,7 +137,7 @@ public static class Math3D {
     {
         Vector3 lineA = lineAPointB - lineAPointA;
         Vector3 lineB = lineBPointB - lineBPointA;
-        float angleBetween = Mathf.Acos(Vector3.Dot(lineA.normalized, lineB.normalized)) * Mathf.Rad2Deg;
+        float angleBetween = Mathf.Acos(Mathf.Clamp(Vector3.Dot(lineA.normalized, lineB.normalized), -1f, 1f)) * Mathf.Rad2Deg;
         if (angleBetween < 90f) {
             return angleBetween;
         }

@@ -90,6 +90,9 @@ public class MeshTests
         // The x axis and the vertical line through x = 2 cross at (2, 0, 0).
         SplineTests.Near(new Vector3(2, 0, 0), Math3D.LineLineIntersection(Vector3.zero, Vector3.right, new Vector3(2, -1, 0), new Vector3(2, 1, 0)));
         Assert.Equal(3f, Math3D.LineLineDistance(Vector3.zero, Vector3.right, new Vector3(0, 3, 0), new Vector3(1, 3, 0)), 3);
+        // Parallel lines: line A's point nearest line B's first point, and no angle between them.
+        SplineTests.Near(new Vector3(1, 0, 0), Math3D.LineLineIntersection(Vector3.zero, Vector3.right, new Vector3(1, 3, 0), new Vector3(2, 3, 0)));
+        Assert.Equal(0f, Math3D.LineLineAngle(Vector3.zero, new Vector3(3, 3, 0), new Vector3(0, 1, 0), new Vector3(3, 4, 0)), 3);
         // A point of the line, its first point included, is on it.
         Assert.True(Math3D.IsPointOnLine(new Vector3(1, 0, 0), new Vector3(2, 1, 1), new Vector3(3, 2, 2)));
         Assert.True(Math3D.IsPointOnLine(new Vector3(1, 0, 0), new Vector3(2, 1, 1), new Vector3(1, 0, 0)));
