@@ -68,6 +68,37 @@ public class MeshTests
     }
 
     [Fact]
+    public void AnotherMeshAppendsAfterTheFirstAndNormalsAndColorsReachTheMesh()
+    {
+        ModifiableMesh m = new ModifiableMesh();
+        m.AquireMesh(Cube());
+        m.AquireMesh(Cube(), false);
+        Assert.Equal(new[] { 8, 10, 9 }, m.IndexBuffer.Skip(6).Take(3));
+
+        Mesh lit = Cube();
+        lit.normals = lit.vertices.Select(p => p.normalized).ToArray();
+        lit.colors = lit.vertices.Select(p => Color.red).ToArray();
+        m.AquireMesh(lit);
+        Mesh made = m.ToMesh();
+        Assert.Equal(lit.normals, made.normals);
+        Assert.Equal(lit.colors, made.colors);
+    }
+
+    [Fact]
+    public void LinesMeetWhereTheyCrossAndParallelLinesKeepTheirDistance()
+    {
+        // The x axis and the vertical line through x = 2 cross at (2, 0, 0).
+        SplineTests.Near(new Vector3(2, 0, 0), Math3D.LineLineIntersection(Vector3.zero, Vector3.right, new Vector3(2, -1, 0), new Vector3(2, 1, 0)));
+        Assert.Equal(3f, Math3D.LineLineDistance(Vector3.zero, Vector3.right, new Vector3(0, 3, 0), new Vector3(1, 3, 0)), 3);
+        // Parallel lines: line A's point nearest line B's first point, and no angle between them.
+        SplineTests.Near(new Vector3(1, 0, 0), Math3D.LineLineIntersection(Vector3.zero, Vector3.right, new Vector3(1, 3, 0), new Vector3(2, 3, 0)));
+        Assert.Equal(0f, Math3D.LineLineAngle(Vector3.zero, new Vector3(3, 3, 0), new Vector3(0, 1, 0), new Vector3(3, 4, 0)), 3);
+        // A point of the line, its first point included, is on it.
+        Assert.True(Math3D.IsPointOnLine(new Vector3(1, 0, 0), new Vector3(2, 1, 1), new Vector3(3, 2, 2)));
+        Assert.True(Math3D.IsPointOnLine(new Vector3(1, 0, 0), new Vector3(2, 1, 1), new Vector3(1, 0, 0)));
+    }
+
+    [Fact]
     public void LoftMakesAClosedTubeWithOutwardCapsAndClipsAConcaveOutline()
     {
         Engine.Reset();
@@ -109,6 +140,16 @@ public class MeshTests
             }
             Assert.Equal(3f, area, 3);
         }
+
+        // Along a spline that runs the other way the caps are cut the same.
+        loft.Spline = SplineTests.NewSpline(Spline.PathType.Linear, false, new Vector3(0, 0, 10), Vector3.zero);
+        loft.Modify(ref m);
+        Assert.Equal(sides + 2 * 3 * 4, m.IndexBuffer.Count);
+
+        // Drawn clockwise, the outline loses its notch and then no corner is cut; the cut triangle keeps its UVs.
+        outline.Nodes.Reverse();
+        loft.Modify(ref m);
+        Assert.Equal(m.VertexBuffer.Count, m.UvBuffer.Count);
     }
 
     static GameObject Part(string name, Transform parent, Vector3 position, Material material)
@@ -162,5 +203,14 @@ public class MeshTests
         Assert.All(rocks.vertices, p => Assert.InRange(p.x + p.z, -1.5f, 5.5f));
         Assert.Null(field.transform.Find("Scatter_Field"));
         Assert.Empty(scatter.objects);
+
+        // A surface without tangents takes the prefabs too.
+        GameObject bare = new GameObject("Bare");
+        bare.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = field.GetComponent<MeshFilter>().sharedMesh.vertices, triangles = new[] { 0, 2, 1 }, normals = new[] { Vector3.up, Vector3.up, Vector3.up } };
+        procedural.Scatter plain = bare.AddComponent<procedural.Scatter>();
+        plain.objects.Add(Part("Rock", null, Vector3.zero, stone));
+        plain.Generate(2, bare.GetComponent<MeshFilter>());
+        Engine.Step(Harness.Frame);
+        Assert.Equal(2 * 8, bare.transform.Find("CombinedScatter_Bare/Combined_Stone").GetComponent<MeshFilter>().sharedMesh.vertices.Length);
     }
 }
