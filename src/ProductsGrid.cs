@@ -72,6 +72,10 @@ public class ProductsGrid : MonoBehaviour {
     }
 
     public void OnDestroy() {
+        ProductsManager.OnGetCollection -= AttemptGetProducts;
+        ProductsManager.OnSearchToys -= AttemptGetProducts;
+        ProductsManager.OnGetWishlist -= AttemptGetProducts;
+        ProductsManager.OnMergedSearchToys -= AttempsGetMergedProducts;
         ProductsManager.StopImagesLoading();
         Clear();
     }
@@ -358,6 +362,7 @@ public class ProductsGrid : MonoBehaviour {
     public void InitializeGrid(List<Product> products, int totalCount = 0, SearchRequest searchRequest = null) {
         useWave = false;
         Clear();
+        searchRequest = searchRequest ?? new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, TOYS_PER_PAGE));
         searchRequest.totalCount = totalCount;
         requestsToLoad.Add(SEARCH_ALL);
         searchRequests[SEARCH_ALL] = searchRequest;

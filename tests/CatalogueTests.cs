@@ -273,4 +273,51 @@ public class CatalogueTests
             Assert.Null(ProductsManager.filterInfos);
         }
     }
+
+    // A grid given toys with neither a count nor a search request lists them.
+    [Fact]
+    public void GridGivenToysWithoutASearchRequestListsThem()
+    {
+        using (WebApplication server = SignedIn())
+        {
+            ProductsGrid grid = Harness.Field<ProductsGrid>(UIManager.GetInstance<HomeScreen>(), "toysGrid");
+            List<Product> toys = grid.GetComponentsInChildren<ProductDisplay>().Take(2).Select(d => d.GetProduct()).ToList();
+            grid.InitializeGrid(toys);
+            Harness.Step(0.2f);
+            Assert.Equal(toys.Select(p => p.title), Titles());
+        }
+    }
+
+    // A grid destroyed while its search runs: the answer reaches the other listeners as it came, with no unexpected error after it.
+    [Fact]
+    public void AGridDestroyedWhileItsSearchRunsLeavesTheAnswerToTheOthers()
+    {
+        using (WebApplication server = SignedIn())
+        {
+            ProductsGrid grid = Harness.Field<ProductsGrid>(UIManager.GetInstance<HomeScreen>(), "toysGrid");
+            List<string> errors = new List<string>();
+            ProductsManager.OnSearchToys += (products, count, error) => errors.Add(error);
+            grid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18)));
+            UnityEngine.Object.DestroyImmediate(grid.gameObject);
+            Assert.True(Harness.StepUntil(() => errors.Count > 0 && !WebCallManager.IsProcessingRequest));
+            Harness.Step(0.5f);
+            Assert.Equal(new[] { "" }, errors);
+        }
+    }
+
+    // Brand waves loaded again over their pages (content and page cleared): the new tiles' pictures still load.
+    [Fact]
+    public void WavesLoadedAgainOverTheirPagesGetTheirPictures()
+    {
+        using (WebApplication server = SignedIn())
+        {
+            ProductsGrid grid = Harness.Field<ProductsGrid>(UIManager.GetInstance<HomeScreen>(), "toysGrid");
+            List<string> brands = new List<string> { "gijoe", "starwars" };
+            grid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), EBrand.NONE, "", brands), true, null, true, false, true);
+            Assert.True(Harness.StepUntil(() => Titles().Count == 21 && !ProcessingModal.ForceDisplay && !WebCallManager.IsProcessingRequest));
+            grid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), EBrand.NONE, "", brands), true, null, true, true, true);
+            Assert.True(Harness.StepUntil(() => Titles().Count == 21 && !ProcessingModal.ForceDisplay && !WebCallManager.IsProcessingRequest));
+            Assert.True(Harness.StepUntil(() => grid.GetComponentsInChildren<ProductDisplay>().All(d => d.GetProduct().IsMainImageLoaded()), 20f));
+        }
+    }
 }
