@@ -52,6 +52,8 @@ public class ScannerController : MonoBehaviour
 	private void InitScanner()
 	{
 		// create a scanner, it will automatically play WebCamTexture
+		if (BarcodeScanner != null)
+			BarcodeScanner.Destroy();
 		BarcodeScanner = new Scanner();
 		
 		BarcodeScanner.Camera.Play();
@@ -135,5 +137,10 @@ public class ScannerController : MonoBehaviour
 	{
 		OnCodeReceived = null;
 		OnInitialized = null;
+		if (BarcodeScanner != null)
+		{
+			BarcodeScanner.Destroy();
+			BarcodeScanner = null;
+		}
 	}
 }

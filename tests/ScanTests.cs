@@ -164,4 +164,27 @@ public class ScanTests
         Harness.Step(1.5f);
         Assert.Equal(new[] { "111", "333" }, codes);
     }
+
+    // The controller destroyed without StopScanner, or started a second time, stops the camera it started.
+    [Fact]
+    public void ScannerDestroyedOrStartedAgainStopsItsCamera()
+    {
+        Harness.Boot("http://127.0.0.1:9");
+        Harness.Step(1f);
+        ScannerController scanner = new GameObject("Scanner").AddComponent<ScannerController>();
+        GameObject view = new GameObject("scanTexture");
+        view.AddComponent<RectTransform>();
+        view.AddComponent<AspectRatioFitter>();
+        scanner.Image = view.AddComponent<RawImage>();
+        scanner.Init();
+        Harness.Step(0.2f);
+        BarcodeScanner.IScanner first = scanner.BarcodeScanner;
+        scanner.Init();
+        Assert.False(first.Camera.IsPlaying);
+
+        BarcodeScanner.IScanner second = scanner.BarcodeScanner;
+        Object.Destroy(scanner.gameObject);
+        Harness.Step(0.1f);
+        Assert.False(second.Camera.IsPlaying);
+    }
 }
