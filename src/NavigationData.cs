@@ -49,7 +49,7 @@ public class NavigationData : ScriptableObject
         }
     }
 
-    [Inspect(2), Restrict("GetScreenTypesAsStrings"), Expandable(false)]
+    [SerializeField, Inspect(2), Restrict("GetScreenTypesAsStrings"), Expandable(false)]
     List<string> screensFromThisCategory = new List<string>();
     public List<string> ScreensFromThisCategory
     {
