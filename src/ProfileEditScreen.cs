@@ -180,6 +180,7 @@ public class ProfileEditScreen : View
 		{
 			if (profile != null)
 			{
+				InitProfileInfo(profile);
 				Manager<ProfileInfoManager>.Instance.cachedProfile = profile;
 				Manager<ProfileInfoManager>.Instance.SaveCachedProfile();
 			}

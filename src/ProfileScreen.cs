@@ -70,6 +70,7 @@ public class ProfileScreen : View
 	private GameObject errorPanel;
 
 	IViewInfo info;
+	ProfileInfo profile;
 	#region View implementation
 
 	public override void Init(IViewInfo info)
@@ -86,10 +87,7 @@ public class ProfileScreen : View
 		AccountManager.OnGetCountryStates -= AttemptGetCountryStates;
 		WebCallManager.IsProcessingRequest = false;
 
-		if (String.IsNullOrEmpty(error))
-		{
-			FinishInit();
-		}
+		FinishInit();
 	}
 
 	private void FinishInit()
@@ -327,6 +325,7 @@ public class ProfileScreen : View
 
 	private void InitProfileInfo(ProfileInfo profile)
 	{
+		this.profile = profile;
 		DisplayIfNotNull(nameField, profile.firstName+" "+profile.lastName);
 		if (Manager<AccountManager>.Instance.CountriesInfo.Count > 0)
 		{
@@ -399,10 +398,11 @@ public class ProfileScreen : View
 	{
 		if (call.WWW.texture != null)
 		{
-			Manager<ProfileInfoManager>.Instance.cachedProfile.profilePictureTexture = call.WWW.texture;
-			Manager<ProfileInfoManager>.Instance.SaveCachedProfile();
+			profile.profilePictureTexture = call.WWW.texture;
+			if (profile == Manager<ProfileInfoManager>.Instance.cachedProfile)
+				Manager<ProfileInfoManager>.Instance.SaveCachedProfile();
 
-			InitProfileInfo(Manager<ProfileInfoManager>.Instance.cachedProfile);
+			InitProfileInfo(profile);
 		}
 	}
 
@@ -421,6 +421,7 @@ public class ProfileScreen : View
 
 	private void AttemptLogOut(string error)
 	{
+		AccountManager.OnLogout -= AttemptLogOut;
 		if (String.IsNullOrEmpty(error))
 		{
 			Preference.ActiveProfile.DeleteKey("ACCOUNT_REFRESH_TOKEN");

@@ -349,4 +349,75 @@ public class ProfileTests
             Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(SignInScreen)));
         }
     }
+
+    // The screen given a profile to show: its picture arrives for that profile, not for the signed-in one.
+    [Fact]
+    public void AProfileGivenToTheScreenKeepsItsNameWhenItsPictureArrives()
+    {
+        using (WebApplication server = Harness.StartServer())
+        {
+            SignIn(server);
+            ProfileInfo us = new ProfileInfo { firstName = "Al", lastName = "Bo", email = "al@example.com", country = "US", encodedProfilePicture = "/api/profile/picture/default.png" };
+            UIManager.ShowView(typeof(ProfileScreen), ViewLayers.Main, new ProfileViewInfo(us));
+            ProfileScreen screen = Shown<ProfileScreen>();
+            UnityEngine.UI.RawImage picture = Harness.Field<UnityEngine.UI.RawImage>(screen, "profilePicture");
+            Assert.True(Harness.StepUntil(() => picture.texture != null));
+            Assert.Equal("Al Bo", Text(screen, "nameField").text);
+        }
+    }
+
+    // The country list cannot be fetched (the server is gone): the profile still shows the account it has.
+    [Fact]
+    public void WithoutTheCountryListTheProfileStillShowsTheAccount()
+    {
+        using (WebApplication server = Harness.StartServer())
+        {
+            SignIn(server);
+            server.StopAsync().Wait();
+            UIManager.ShowView(typeof(ProfileScreen));
+            ProfileScreen screen = Shown<ProfileScreen>();
+            Assert.True(Harness.StepUntil(() => Text(screen, "nameField").gameObject.activeSelf, 20f));
+            Assert.Equal("Pat Player", Text(screen, "nameField").text);
+            Assert.Empty(Manager<AccountManager>.Instance.CountriesInfo);
+        }
+    }
+
+    // The edit screen opened with no profile at hand shows the fetched profile's country and state.
+    [Fact]
+    public void EditOpenedWithoutACachedProfileShowsTheFetchedCountryAndState()
+    {
+        using (WebApplication server = Harness.StartServer())
+        {
+            SignIn(server);
+            Account(server).Country = "CA";
+            Account(server).State = "QC";
+            ProfileScreen screen = OpenProfile();
+            Manager<ProfileInfoManager>.Instance.cachedProfile = null;
+            screen.EditProfile();
+            ProfileEditScreen edit = Shown<ProfileEditScreen>();
+            Assert.Equal("Canada", Harness.Field<UDropdown>(edit, "countryDropdown").Input.text);
+            Assert.Equal("Quebec", Harness.Field<UDropdown>(edit, "countrySubdivisionDropdown").Input.text);
+        }
+    }
+
+    // After a log out from the profile and a new sign-in, a log out made elsewhere does not take the way to sign-in again.
+    [Fact]
+    public void ALaterLogOutElsewhereDoesNotRepeatTheProfilesWayToSignIn()
+    {
+        using (WebApplication server = Harness.StartServer())
+        {
+            SignIn(server);
+            OpenProfile().LogOut();
+            SignInScreen signIn = Shown<SignInScreen>();
+            Harness.Enter(Harness.Field<UInputField>(signIn, "emailField"), "player@example.com");
+            Harness.Enter(Harness.Field<UInputField>(signIn, "passwordField"), "secret1");
+            signIn.LogIn();
+            Assert.True(Harness.StepUntil(() => UIManager.CurrentMainViewType == typeof(HomeScreen)));
+            Settle();
+
+            Manager<AccountManager>.Instance.LogOut();
+            Harness.Step(1f);
+            Assert.Equal(typeof(HomeScreen), UIManager.CurrentMainViewType);
+        }
+    }
 }
