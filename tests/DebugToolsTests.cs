@@ -399,13 +399,38 @@ public class DebugToolsTests
     public void IntelHex_RecordChecksumsAndTypes()
     {
         List<string> log = Logged(() => new IntelHexParser(
-            ":020000040001F9\r\n:0400000500000100F6\r\n:02000000AABB00\r\n:020000040001F8\r\n:00000001FE\r\n:00000001FF\r\n:02000000AABB99\r\n"));
+            ":020000040001F9\r\n:0400000500000100F6\r\n:02000000AABB00\r\n:02000000AABB99\r\n:020000040001F8\r\n:00000001FE\r\n:00000001FF\r\n:02000000AABB99\r\n"));
         Assert.Contains("Log Start address: 0x100", log);
         Assert.Contains(log, l => l.StartsWith("Error HexFile Data Record line checksum error"));
         Assert.Contains("Error HexFile Extended Linear Address line checksum error", log);
         Assert.Contains("Error Illegal End-Of-Line record received", log);
         Assert.Contains("Log  Address: 0x10000", log);
         Assert.Equal(3, log.Count(l => l.StartsWith("Error")));
+    }
+
+    [Fact]
+    public void IntelHex_LfLinesWithoutAFinalNewline_ReadLikeCrlf()
+    {
+        IntelHexParser hex = null;
+        List<string> log = Logged(() => hex = new IntelHexParser(Hex.Replace("\r\n", "\n").TrimEnd('\n')));
+        Assert.Equal("101112131415161718191A1B1C1D1E1F202122232425262728292A2B2C2D2E2F", hex.GetData(0));
+        Assert.Equal("313233343536373839", hex.GetData(1));
+        Assert.DoesNotContain(log, l => l.StartsWith("Error"));
+    }
+
+    [Fact]
+    public void IntelHex_RecordInsideARow_LandsAtItsOwnAddress()
+    {
+        IntelHexParser hex = new IntelHexParser(":04020000A0A1A2A374\r\n:04020400B0B1B2B330\r\n:00000001FF\r\n");
+        Assert.Equal("A0A1A2A3B0B1B2B3", hex.GetData(0));
+    }
+
+    [Fact]
+    public void IntelHex_RecordWithABadChecksum_StaysOutOfTheImage()
+    {
+        IntelHexParser hex = new IntelHexParser(
+            ":10010000101112131415161718191A1B1C1D1E1F77\r\n:10011000202122232425262728292A2B2C2D2EFF67\r\n:040120003031323315\r\n:00000001FF\r\n");
+        Assert.Equal("101112131415161718191A1B1C1D1E1F" + string.Concat(Enumerable.Repeat("FF", 16)) + "30313233", hex.GetData(0));
     }
 
     [Fact]

@@ -124,9 +124,8 @@ namespace AlleTo.Utils
                 if (lineSplitter[i].Length <= 0)
                     continue;
 
-                // Drops the final character of each line, which for CRLF text is the carriage
-                // return before '\n'.
-                ProcessLine(lineSplitter[i].Substring(0, lineSplitter[i].Length - 1));
+                // Drops the carriage return that ends each line of CRLF text.
+                ProcessLine(lineSplitter[i].TrimEnd('\r'));
             }
 
             for (int i = 0; i < this.memorySegments.Count; i++)
@@ -306,14 +305,14 @@ namespace AlleTo.Utils
             checkSum += (byte)ConversionUtils.FromByteString(line.Substring(9 + (2 * t), 2), ConversionUtils.ConversionType.UINT_8);
 
             if (checkSum != 0)
+            {
                 Debug.LogError("HexFile Data Record line checksum error: " + (checkSum) + " ::: "+ absoluteAddress + " ::: " + data.Length);
+                return null;
+            }
 
-            // Halves the row size until it divides the address: 0x208 gives 8, 0x204 gives 4, and
-            // a 16-aligned address keeps 16.
-            int remainingBytes = MAX_DATABYTE_PER_LINE;
-
-            while (absoluteAddress % remainingBytes != 0)
-                remainingBytes /= 2;
+            // The bytes from the record's address to the end of its row: 0x208 gives 8, 0x204
+            // gives 12, and a 16-aligned address keeps 16.
+            int remainingBytes = MAX_DATABYTE_PER_LINE - absoluteAddress % MAX_DATABYTE_PER_LINE;
 
             // A record at a row start is padded to 16 bytes and becomes a new MemoryBinary.
             if (absoluteAddress % MAX_DATABYTE_PER_LINE == 0)
