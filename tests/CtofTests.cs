@@ -33,6 +33,34 @@ public class CtofTests
         public int[] Values { get { return values; } set { values = value; } }
     }
 
+    public class CtofBase
+    {
+        public int level;
+    }
+
+    public class CtofDerived : CtofBase
+    {
+        public string name;
+    }
+
+    public class CtofMarks
+    {
+        public char mark;
+        public List<char> marks;
+    }
+
+    public struct CtofSpot
+    {
+        public int x;
+        public int y;
+    }
+
+    public class CtofPath
+    {
+        public CtofSpot from;
+        public CtofSpot to;
+    }
+
     private static CtofNode Graph()
     {
         CtofLeaf leaf = new CtofLeaf { label = "leaf", colour = CtofColour.Green };
@@ -75,5 +103,44 @@ public class CtofTests
         Assert.Null(node.leaf);
         Assert.Null(node.byName["first"]);
         Assert.Equal("tag", node.tag.text);
+    }
+
+    [Fact]
+    public void ThePublicFieldsOfABaseClassComeBack()
+    {
+        string text = new CTOF(new CtofDerived { level = 3, name = "d" }).ToString();
+        CtofDerived back = (CtofDerived)Assert.Single(new CTOF(text).Root);
+
+        Assert.Equal(3, back.level);
+        Assert.Equal("d", back.name);
+    }
+
+    [Fact]
+    public void AStringWithLineBreaksComesBackWhole()
+    {
+        string text = new CTOF(new CtofTag { text = "first line\nsecond line" }).ToString();
+        CtofTag back = (CtofTag)Assert.Single(new CTOF(text).Root);
+
+        Assert.Equal("first line\nsecond line", back.text);
+    }
+
+    [Fact]
+    public void CharsThatAreMarksOfTheFormatComeBack()
+    {
+        string text = new CTOF(new CtofMarks { mark = 'N', marks = new List<char> { '"', ',', 'O' } }).ToString();
+        CtofMarks back = (CtofMarks)Assert.Single(new CTOF(text).Root);
+
+        Assert.Equal('N', back.mark);
+        Assert.Equal(new[] { '"', ',', 'O' }, back.marks);
+    }
+
+    [Fact]
+    public void StructFieldsComeBackWithTheirValues()
+    {
+        string text = new CTOF(new CtofPath { from = new CtofSpot { x = 1, y = 2 }, to = new CtofSpot { x = 3, y = 4 } }).ToString();
+        CtofPath back = (CtofPath)Assert.Single(new CTOF(text).Root);
+
+        Assert.Equal(2, back.from.y);
+        Assert.Equal(3, back.to.x);
     }
 }

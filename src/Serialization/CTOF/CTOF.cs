@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace Serialization.CTOF
@@ -60,6 +61,7 @@ namespace Serialization.CTOF
 
         private Dictionary<Type, FieldInfo[]> types = new Dictionary<Type, FieldInfo[]>();
         private HashSet<object> unwrapped = new HashSet<object>();
+        private Dictionary<object, List<Binding>> linked = new Dictionary<object, List<Binding>>(ReferenceEqualityComparer.Instance);
 
         public CTOF(object value)
         {
@@ -127,7 +129,6 @@ namespace Serialization.CTOF
             List<Binding> bindings = new List<Binding>();
             Type type = null;
             FieldInfo[] fields = null;
-            Dictionary<object, List<Binding>> linked = new Dictionary<object, List<Binding>>();
             List<object> values = new List<object>();
             root = new List<object>();
             object value = null;
@@ -217,8 +218,10 @@ namespace Serialization.CTOF
             }
 
             sortedValues = values.ToArray();
-            foreach (var tuple in linked)
+            foreach (var tuple in linked.ToArray())
             {
+                // A struct that an object bound before it holds has its fields already (see StringToValue).
+                if (!linked.Remove(tuple.Key)) continue;
                 for (int i = 0; i < tuple.Value.Count; i++)
                 {
                     var binding = tuple.Value[i];
@@ -295,8 +298,8 @@ namespace Serialization.CTOF
             if (value == null)
                 return new string(new char[] { Null });
 
-            if (value is string)
-                return String + (string)value + String;
+            if (value is string || value is char)
+                return String + value.ToString().Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "\\r").Replace("\"", "\\\"") + String;
 
             Type type = value.GetType();
             if (type.IsPrimitive)
@@ -369,7 +372,11 @@ namespace Serialization.CTOF
         {
             if (data.Length == 0) return null;
             if (data[0] == Null) return null;
-            if (data[0] == String) return data.Substring(1, data.Length - 2);
+            if (data[0] == String)
+            {
+                string text = Regex.Unescape(data.Substring(1, data.Length - 2));
+                return type == typeof(char) ? (object)text[0] : text;
+            }
             if (data[0] == ArrayOpen)
             {
                 Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
@@ -417,6 +424,10 @@ namespace Serialization.CTOF
                     throw new SerializationException(string.Format("Fail to read an object index at \"{0}\".", data), e);
                 }
                 if (index == -1 || index >= sortedValues.Length) throw new SerializationException("Object index is out of range.");
+                // A struct is copied where it is stored, so it takes its own fields first.
+                if (sortedValues[index] is ValueType && linked.Remove(sortedValues[index], out List<Binding> own))
+                    foreach (var binding in own)
+                        binding.field.SetValue(sortedValues[index], StringToValue(binding.value, binding.field.FieldType));
                 return sortedValues[index];
             }
             else if (type.IsEnum)
@@ -451,7 +462,9 @@ namespace Serialization.CTOF
             for (int i = 0; i < data.Length; i++)
             {
                 char c = data[i];
-                if (c == String) quoted = !quoted;
+                // An escaped character inside a string is passed over with its backslash.
+                if (quoted && c == '\\') i++;
+                else if (c == String) quoted = !quoted;
                 else if (quoted) continue;
                 else if (c == ArrayOpen || c == DictionaryOpen) depth++;
                 else if (c == ArrayClose || c == DictionaryClose) depth--;
@@ -500,7 +513,7 @@ namespace Serialization.CTOF
                 return new FieldInfo[0];
             List<FieldInfo> fields;
             if (recursive)
-                fields = type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic).ToList();
+                fields = type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).ToList();
             else
                 fields = type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly).ToList();
             if (type.BaseType != null && type.BaseType != typeof(object))
