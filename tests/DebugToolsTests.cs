@@ -426,6 +426,15 @@ public class DebugToolsTests
     }
 
     [Fact]
+    public void IntelHex_RecordRunningPastItsRow_GoesOnIntoTheNextRow()
+    {
+        IntelHexParser hex = new IntelHexParser(
+            ":080200004041424344454647DA\r\n:1002080048494A4B4C4D4E4F5051525354555657EE\r\n:0802180058595A5B5C5D5E5F02\r\n:00000001FF\r\n");
+        Assert.Equal("404142434445464748494A4B4C4D4E4F505152535455565758595A5B5C5D5E5F", hex.GetData(0));
+        Assert.Equal(32u, hex.GetByteSizeOfSegment(0));
+    }
+
+    [Fact]
     public void IntelHex_RecordWithABadChecksum_StaysOutOfTheImage()
     {
         IntelHexParser hex = new IntelHexParser(

@@ -333,6 +333,14 @@ namespace AlleTo.Utils
                 
                 lastString = lastString.Substring(0, lastStringLength - (remainingBytes * 2));
 
+                // A record that runs past the end of its row goes on into the next row, which is
+                // padded and becomes the last row.
+                if (byteCount > remainingBytes)
+                {
+                    remainingBytes += MAX_DATABYTE_PER_LINE;
+                    this.lastAddress = absoluteAddress - (absoluteAddress % MAX_DATABYTE_PER_LINE) + MAX_DATABYTE_PER_LINE;
+                }
+
                 for (int i = byteCount; i < remainingBytes; i++)
                     data += PADDING;
 
