@@ -135,6 +135,15 @@ public class CtofTests
     }
 
     [Fact]
+    public void ANotANumberComesBack()
+    {
+        string text = new CTOF(new CtofNode { ratio = double.NaN }).ToString();
+        CtofNode back = (CtofNode)Assert.Single(new CTOF(text).Root);
+
+        Assert.True(double.IsNaN(back.ratio));
+    }
+
+    [Fact]
     public void StructFieldsComeBackWithTheirValues()
     {
         string text = new CTOF(new CtofPath { from = new CtofSpot { x = 1, y = 2 }, to = new CtofSpot { x = 3, y = 4 } }).ToString();

@@ -371,7 +371,8 @@ namespace Serialization.CTOF
         private object StringToValue(string data, Type type)
         {
             if (data.Length == 0) return null;
-            if (data[0] == Null) return null;
+            // Only the lone mark is null; a primitive such as NaN may start with it.
+            if (data.Length == 1 && data[0] == Null) return null;
             if (data[0] == String)
             {
                 string text = Regex.Unescape(data.Substring(1, data.Length - 2));
