@@ -117,7 +117,7 @@ public static class Preference
         Profile remote = null;
         if (call.CheckCall())
         {
-            WWW data = (WWW)call.WWW;
+            WWW data = call.WWW;
             remote = Profile.FromJSon(data.text);
         }
 
