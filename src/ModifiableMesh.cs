@@ -40,13 +40,12 @@ public class ModifiableMesh
 	
 	public Mesh ToMesh()
 	{
-		Mesh mesh = new Mesh() 
+		return new Mesh() 
 		{ 
 			vertices = VertexBuffer.ToArray(), 
 			triangles = IndexBuffer.ToArray(), 
 			normals = NormalBuffer.ToArray(),
 			colors = ColorBuffer.ToArray(),
 			uv = UvBuffer.ToArray() };
-		return mesh;
 	}
 }

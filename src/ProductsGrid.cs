@@ -485,7 +485,6 @@ public class ProductsGrid : MonoBehaviour {
     }
     
     public void LoadMore(string hierarchy, bool clearPage) {
-        bool useWave = this.useWave;
         Load(searchRequests[hierarchy], false, null, useWave, clearPage, false);
     }
 
