@@ -73,7 +73,7 @@ namespace Logic
 		{
 			base.Draw();
 
-			Color color = GUI.color;
+			Color oldColor = GUI.color;
 			GUI.color = this.color;
 			
 			string text;
@@ -115,7 +115,7 @@ namespace Logic
 				internalValue = value;
 			}
 			
-			GUI.color = color;
+			GUI.color = oldColor;
 		}
 	}
 }

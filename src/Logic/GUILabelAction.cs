@@ -136,7 +136,7 @@ namespace Logic
 		{
 			base.Draw();	
 
-			Color color = GUI.color;
+			Color oldColor = GUI.color;
 			GUI.color = Color;
 
 			string text;
@@ -159,7 +159,7 @@ namespace Logic
 				GUI.Label(position, text);
 			}
 			
-			GUI.color = color;
+			GUI.color = oldColor;
 		}
 	}
 }

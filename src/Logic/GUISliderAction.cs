@@ -60,7 +60,7 @@ namespace Logic
 		{
 			base.Draw();
 
-			Color color = GUI.color;
+			Color oldColor = GUI.color;
 			GUI.color = this.color;
 			
 			float value = minValue;
@@ -89,7 +89,7 @@ namespace Logic
 			}
 			
 			GUI.enabled=true;
-			GUI.color = color;
+			GUI.color = oldColor;
 		}
 	}
 }

@@ -116,7 +116,7 @@ namespace Logic
 		{
 			base.Draw();	
 
-			Color color = GUI.color;
+			Color oldColor = GUI.color;
 			GUI.color = Color;
 			
 			string text;
@@ -148,7 +148,7 @@ namespace Logic
 				internalValue = text;
 			}
 			
-			GUI.color = color;
+			GUI.color = oldColor;
 		}
 	}
 }
