@@ -17,8 +17,8 @@ namespace Logic
 
       public override bool Play()
       {
-          foreach (var go in targets) {
-              var target = (GameObject)go;
+          foreach (var reference in targets) {
+              var target = (GameObject)reference;
               if (target == null) continue;
               target.SetActive(activate);
           }

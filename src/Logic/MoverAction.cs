@@ -26,9 +26,9 @@ namespace Logic
 
 		public override bool Play()
 		{
-			GameObject deco = (GameObject)target;
+			GameObject go = (GameObject)target;
 			
-			if(deco == null)
+			if(go == null)
 			{
 				return true;
 			}
@@ -41,12 +41,12 @@ namespace Logic
 
 				if(translation != Vector3.zero)
 				{
-					deco.transform.position += motionTime > 0f ? translation / motionTime * remaining : translation;
+					go.transform.position += motionTime > 0f ? translation / motionTime * remaining : translation;
 				}
 				
 				if(rotation != Vector3.zero)
 				{
-					deco.transform.eulerAngles += motionTime > 0f ? rotation / motionTime * remaining : rotation;
+					go.transform.eulerAngles += motionTime > 0f ? rotation / motionTime * remaining : rotation;
 				}
 				
 				return true;
@@ -55,12 +55,12 @@ namespace Logic
 			{
 				if(translation != Vector3.zero)
 				{
-					deco.transform.position += translation / motionTime * Time.deltaTime;
+					go.transform.position += translation / motionTime * Time.deltaTime;
 				}
 				
 				if(rotation != Vector3.zero)
 				{
-					deco.transform.eulerAngles += rotation /motionTime * Time.deltaTime;
+					go.transform.eulerAngles += rotation /motionTime * Time.deltaTime;
 				}
 			}
 			

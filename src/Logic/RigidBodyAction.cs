@@ -19,14 +19,14 @@ namespace Logic
 			
 			for(int i=0; i<rigidBodies.Length; i++)
 			{
-				GameObject game = (GameObject)rigidBodies[i];
+				GameObject go = (GameObject)rigidBodies[i];
 				
-				if(game == null)
+				if(go == null)
 				{
 					continue;
 				}
 				
-				Rigidbody rb = game.GetComponent<Rigidbody>();
+				Rigidbody rb = go.GetComponent<Rigidbody>();
 				
 				if(rb)
 				{

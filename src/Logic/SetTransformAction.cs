@@ -32,25 +32,25 @@ namespace Logic
 
 		public override bool Play()
 		{
-			GameObject g1 = (GameObject)reference;
-			GameObject g2 = (GameObject)destination;
+			GameObject referenceObject = (GameObject)reference;
+			GameObject destinationObject = (GameObject)destination;
 			
-			if(!g1)
+			if(!referenceObject)
 			{
 				return true;
 			}
 
 			
-			if(!g2)
+			if(!destinationObject)
 			{
 				if(setPosition)
 				{
-					g1.transform.position = position;
+					referenceObject.transform.position = position;
 				}
 				
 				if(setRotation)
 				{
-					g1.transform.rotation = rotation;
+					referenceObject.transform.rotation = rotation;
 				}
 			}	
 			else
@@ -58,12 +58,12 @@ namespace Logic
 				
 				if(setPosition)
 				{
-					g1.transform.position = g2.transform.TransformPoint(position);
+					referenceObject.transform.position = destinationObject.transform.TransformPoint(position);
 				}
 				
 				if(setRotation)
 				{
-					g1.transform.rotation = g2.transform.rotation * rotation;
+					referenceObject.transform.rotation = destinationObject.transform.rotation * rotation;
 				}
 			}
 			

@@ -42,8 +42,8 @@ namespace Logic
 
         protected void TriggerStayed(object sender, Collider collider)
         {
-            GameObject gameObject = target;
-            if (gameObject != null && gameObject == collider.gameObject)
+            GameObject targetObject = target;
+            if (targetObject != null && targetObject == collider.gameObject)
             {
                 collided = true;
             }
