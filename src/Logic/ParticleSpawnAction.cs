@@ -31,7 +31,7 @@ namespace Logic
 				return true;
 			}
 			
-			GameObject fx = (GameObject)GameObject.Instantiate(template,tgt.transform.TransformPoint(offset),tgt.transform.rotation);
+			GameObject fx = GameObject.Instantiate(template,tgt.transform.TransformPoint(offset),tgt.transform.rotation);
 			
 			if(parentToTarget)
 			{

@@ -33,7 +33,7 @@ namespace Logic
 
             if (actor.Instance == null && actor.Template != null)
             {
-                actor.Instance = GameObject.Instantiate(actor.Template) as GameObject;
+                actor.Instance = GameObject.Instantiate(actor.Template);
 
                 GameObject reference = target;
                 if (reference != null)

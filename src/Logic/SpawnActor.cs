@@ -65,7 +65,7 @@ namespace Logic
         {
             if (!instance)
             {
-                instance = GameObject.Instantiate(template) as GameObject;
+                instance = GameObject.Instantiate(template);
             }
         }
 
