@@ -605,10 +605,10 @@ namespace Stage {
         checkpoints[i].position += move;
     }
 
-    public void SnapClipPosition(StageClip clip, float position, float lenght, out float snappedPosition, out float snappedLenght) {
-      float end = position + lenght;
+    public void SnapClipPosition(StageClip clip, float position, float length, out float snappedPosition, out float snappedEnd) {
+      float end = position + length;
       snappedPosition = position;
-      snappedLenght = end;
+      snappedEnd = end;
 
       for (int i = 0; i < checkpoints.Count; i++) {
         if (Mathf.Abs(position - checkpoints[i].position) < Snap) {
@@ -616,7 +616,7 @@ namespace Stage {
         }
 
         if (Mathf.Abs(end - checkpoints[i].position) < Snap) {
-          snappedLenght = checkpoints[i].position;
+          snappedEnd = checkpoints[i].position;
         }
       }
     }
