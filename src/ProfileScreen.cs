@@ -180,11 +180,11 @@ public class ProfileScreen : View
 		RenderTexture.ReleaseTemporary(rt);
 		
 		// crop picture to square
-		int x = Mathf.FloorToInt((originalCopyPic.height - croppedSquare) / 2);
-		int y = Mathf.FloorToInt((originalCopyPic.width - croppedSquare) / 2);
+		int y = Mathf.FloorToInt((originalCopyPic.height - croppedSquare) / 2);
+		int x = Mathf.FloorToInt((originalCopyPic.width - croppedSquare) / 2);
 		
 		Texture2D croppedSquarePic = new Texture2D(croppedSquare, croppedSquare);
-		croppedSquarePic.SetPixels(originalCopyPic.GetPixels(y, x, croppedSquare, croppedSquare));
+		croppedSquarePic.SetPixels(originalCopyPic.GetPixels(x, y, croppedSquare, croppedSquare));
 		croppedSquarePic.Apply();
 
 		// scale picture
