@@ -106,8 +106,8 @@ public class SignInScreen : View
 
 	public void ForgotPassword()
 	{
-		ForgotPasswordViewInfo fpvi = new ForgotPasswordViewInfo(emailField.CurrentText);
-		UIManager.ShowView<ForgotPasswordPrompt>(ViewLayers.Prompt, fpvi);
+		ForgotPasswordViewInfo viewInfo = new ForgotPasswordViewInfo(emailField.CurrentText);
+		UIManager.ShowView<ForgotPasswordPrompt>(ViewLayers.Prompt, viewInfo);
 	}
 
 	public void OnHideError()
