@@ -24,7 +24,7 @@ public class Stretch : Modifier {
                 modifiableMesh.VertexBuffer[i].z * a * a
                 );
 
-            modifiableMesh.VertexBuffer[i] = Vector3.LerpUnclamped(modifiableMesh.VertexBuffer[i], tmpStretch, Amount); ;
+            modifiableMesh.VertexBuffer[i] = Vector3.LerpUnclamped(modifiableMesh.VertexBuffer[i], tmpStretch, Amount);
         }
     }
 
