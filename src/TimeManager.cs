@@ -177,7 +177,7 @@ public class TimeManager : Manager<TimeManager>
     /// <summary>
     /// Set the Time.timeScale value instantly on the next update.
     /// </summary>
-    /// <param target="scale">target Time.timeScale value.</param>
+    /// <param name="scale">target Time.timeScale value.</param>
     public static void Set(float scale)
     {
         // Asking for the scale already targeted keeps any running ease.
@@ -190,8 +190,8 @@ public class TimeManager : Manager<TimeManager>
     /// <summary>
     /// Set the Time.timeScale value, lerp the timeScale to this targetScale in the given delay.
     /// </summary>
-    /// <param target="scale">target Time.timeScale value.</param>
-    /// <param target="time">time needed to reach the target Time.timeScale value.</param>
+    /// <param name="scale">target Time.timeScale value.</param>
+    /// <param name="time">time needed to reach the target Time.timeScale value.</param>
     public static void SetTarget(float scale, float time)
     {
         // An equal target leaves the running timer alone, so repeated calls do not restart the
