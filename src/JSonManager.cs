@@ -15,9 +15,7 @@ public class JSonManager
         reader.AllowSingleQuotedStrings = true;
         reader.SkipNonMembers = true;
 
-        var data = JsonMapper.ToObject<T>(reader);
-
-        return data;
+        return JsonMapper.ToObject<T>(reader);
     }
 
     public static object ToObject(Type type, string json)
@@ -27,9 +25,7 @@ public class JSonManager
         reader.AllowSingleQuotedStrings = true;
         reader.SkipNonMembers = true;
 
-        var data = JsonMapper.ToObject(type, reader);
-
-        return data;
+        return JsonMapper.ToObject(type, reader);
     }
 
     public static JsonData ToData(string json)
@@ -38,9 +34,7 @@ public class JSonManager
         reader.AllowComments = true;
         reader.AllowSingleQuotedStrings = true;
 
-        var data = JsonMapper.ToObject(reader);
-
-        return data;
+        return JsonMapper.ToObject(reader);
     }   
 
     public static string ToJSon(object obj)
