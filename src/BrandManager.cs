@@ -38,10 +38,10 @@ public class BrandManager : Manager<BrandManager>
     {
         // Only the text before the first colon is compared, so "abc:def" matches BrandSearchId
         // "abc".
-        string[] hierarchy_strSplit = hierarchy.Split(':');
+        string[] hierarchyParts = hierarchy.Split(':');
         foreach(Brand b in brands)
         {
-            if(hierarchy_strSplit[0] == b.BrandSearchId)
+            if(hierarchyParts[0] == b.BrandSearchId)
             {
                 return b.BrandType;
             }

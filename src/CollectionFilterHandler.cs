@@ -75,13 +75,13 @@ public class CollectionFilterHandler : MonoBehaviour
                 GameObject filterObject = Instantiate(filterSubcategoryPrefab, Vector3.zero, Quaternion.identity, this.filterPanel.transform) as GameObject;
 
                 FilterSubcategory filter = filterObject.GetComponent<FilterSubcategory>();
-                bool flag = false;
+                bool isOn = false;
                 if (Preference.ActiveProfile.HasKey(COLLECTION + item.Key))
                 {
-                    flag = Preference.ActiveProfile.GetValue<bool>(COLLECTION + item.Key);
+                    isOn = Preference.ActiveProfile.GetValue<bool>(COLLECTION + item.Key);
                 }
                     
-                filter.SetInfo(item.Value, flag, null);
+                filter.SetInfo(item.Value, isOn, null);
                 filterObject.transform.localPosition = Vector3.zero;
                 this.subCategoryDico[COLLECTION + item.Key] = filter;
             }

@@ -194,18 +194,18 @@ public class HomeScreen : View
 
 	public void GetToys()
 	{
-		List<string> s = new List<string>();
+		List<string> selectedFilters = new List<string>();
 		foreach (KeyValuePair<string, FilterInfo> pair in ProductsManager.filterInfos)
 		{
 			if(Preference.ActiveProfile.GetValue<bool>(Manager<AccountManager>.Instance.GetUserID() + pair.Key))
-				s.Add(pair.Key);
+				selectedFilters.Add(pair.Key);
 		}
-		s = ProductsManager.ReplaceByMainBrand(s);
-		filteredList = s.Count > 0;
+		selectedFilters = ProductsManager.ReplaceByMainBrand(selectedFilters);
+		filteredList = selectedFilters.Count > 0;
 		Brand selectedBrand = brandFilter.CurrentBrandFilter;
 		EBrand brandType = selectedBrand != null ? selectedBrand.BrandType : EBrand.NONE;
-		bool sort = s.Count > 1;
-		toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), brandType, string.Empty, s), true, new System.Action(OnCloseWave), sort, false, s.Count > 1);
+		bool sort = selectedFilters.Count > 1;
+		toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), brandType, string.Empty, selectedFilters), true, new System.Action(OnCloseWave), sort, false, selectedFilters.Count > 1);
 	}
 
 	public void OnFilter(Brand brand)
