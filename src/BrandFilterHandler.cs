@@ -167,7 +167,7 @@ public class BrandFilterHandler : MonoBehaviour
     {
         GameObject filterCategoryObject = Instantiate(filterCategoryPrefab, Vector3.zero, Quaternion.identity, this.filterPanel.transform) as GameObject;
         FilterCategory category = filterCategoryObject.GetComponent<FilterCategory>();
-        category.SetInfo(filter, Preference.ActiveProfile.GetValue<bool>(AccountManager.Instance.GetUserID() + filter.Hierarchy), new Action(this.OnCategoryClosed));
+        category.SetInfo(filter, Preference.ActiveProfile.GetValue<bool>(AccountManager.Instance.GetUserID() + filter.Hierarchy), this.OnCategoryClosed);
         filterCategoryObject.transform.localPosition = Vector3.zero;
 
         this.categoryContainerDico[brandId] = category.GetSubCategoryPanel();

@@ -205,7 +205,7 @@ public class HomeScreen : View
 		Brand selectedBrand = brandFilter.CurrentBrandFilter;
 		EBrand brandType = selectedBrand != null ? selectedBrand.BrandType : EBrand.NONE;
 		bool sort = selectedFilters.Count > 1;
-		toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), brandType, string.Empty, selectedFilters), true, new System.Action(OnCloseWave), sort, false, selectedFilters.Count > 1);
+		toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), brandType, string.Empty, selectedFilters), true, OnCloseWave, sort, false, selectedFilters.Count > 1);
 	}
 
 	public void OnFilter(Brand brand)

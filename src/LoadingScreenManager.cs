@@ -248,7 +248,7 @@ public class LoadingScreenManager : Manager<LoadingScreenManager>
         percentage = 0f;
         // Subscribed before ShowView, so a notification raised during that call still reaches
         // StartLoading.
-        UIManager.OnShowedView += new UIManager.UIEventViewInfoHandler(Instance.StartLoading);
+        UIManager.OnShowedView += Instance.StartLoading;
         UIManager.ShowView(loadingScreen, ViewLayers.Modal, loadingScreenViewInfo);
     }
 
@@ -261,7 +261,7 @@ public class LoadingScreenManager : Manager<LoadingScreenManager>
 
         // Removing a fresh delegate works because delegates compare by target and method.
         // Unsubscribing here makes each transition start only once.
-        UIManager.OnShowedView -= new UIManager.UIEventViewInfoHandler(StartLoading);
+        UIManager.OnShowedView -= StartLoading;
 
         switch (mode)
         {
