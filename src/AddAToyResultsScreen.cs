@@ -68,7 +68,7 @@ public class AddAToyResultsScreen : View
 			AddAToyResultsViewInfo viewInfo = info as AddAToyResultsViewInfo;
 			sourceScreen = viewInfo.AddAToyInfo.SourceScreen;
 
-			SearchRequest request = new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), EBrand.NONE, viewInfo.SearchText, viewInfo.FilterList);
+			SearchRequest request = new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE), EBrand.NONE, viewInfo.SearchText, viewInfo.FilterList);
 			ProductsManager.OnSearchToys += AttemptSearchToys;
 			toysGrid.Load(request, true, OnCloseWave, viewInfo.FilterList.Count > 1, false, viewInfo.FilterList.Count > 1);
 		}
@@ -100,7 +100,7 @@ public class AddAToyResultsScreen : View
 
         ProductsManager.OnSearchToys += AttemptSearchToys;
 
-        toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), selectedBrand, string.Empty, new List<string>() { Manager<BrandManager>.Instance.GetBrand(selectedBrand).BrandSearchId}));
+        toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE), selectedBrand, string.Empty, new List<string>() { Manager<BrandManager>.Instance.GetBrand(selectedBrand).BrandSearchId}));
 
 		searchField.Reset();
 
@@ -120,7 +120,7 @@ public class AddAToyResultsScreen : View
 
             ProductsManager.OnSearchToys += AttemptSearchToys;
 
-            toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), EBrand.NONE, searchField.CurrentText));
+            toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE), EBrand.NONE, searchField.CurrentText));
 
             brandDropdown.Reset();
         }

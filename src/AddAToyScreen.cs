@@ -101,7 +101,7 @@ public class AddAToyScreen : View
 
             ProductsManager.OnSearchToys += AttemptSearchToys;
 
-            Manager<ProductsManager>.Instance.SearchToys(new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), null, value);
+            Manager<ProductsManager>.Instance.SearchToys(new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE), null, value);
         }
     }
 
@@ -111,7 +111,7 @@ public class AddAToyScreen : View
         selectedBrand = EBrand.NONE;
         selectedBrand = Manager<BrandManager>.Instance.GetBrandFromHierarchy(selection.HiddenValue);
 
-        SearchOffset offset = new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18);
+        SearchOffset offset = new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE);
 
 
         string localyticsTag = "select_a_brand";

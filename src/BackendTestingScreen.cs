@@ -106,7 +106,7 @@ public class BackendTestingScreen : View {
 	public void GetToys()
 	{
 		ProductsManager.OnSearchToys += AttemptGetCollection;
-		Manager<ProductsManager>.Instance.SearchToys(new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), null, string.Empty, true, 10f, "searchstring", false);
+		Manager<ProductsManager>.Instance.SearchToys(new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE), null, string.Empty, true, 10f, "searchstring", false);
 	}
 
 	public void GetWishlist()
@@ -180,7 +180,7 @@ public class BackendTestingScreen : View {
 	public void SearchToy()
 	{
 		ProductsManager.OnSearchToys += AttemptSearchToys;
-		Manager<ProductsManager>.Instance.SearchToys(new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), null, string.Empty, false, 10f, "searchstring", false);
+		Manager<ProductsManager>.Instance.SearchToys(new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE), null, string.Empty, false, 10f, "searchstring", false);
 	}
 
 	public void SendConfirmationEmail()

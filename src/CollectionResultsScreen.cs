@@ -90,7 +90,7 @@ public class CollectionResultsScreen : View
     {
         List<string> filterList = collectionFilter.GetFiltersList();
 
-        toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.COLLECTION, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), brandType, string.Empty, filterList));
+        toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.COLLECTION, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE), brandType, string.Empty, filterList));
     }
 
     public void ToggleFilterMenu()

@@ -205,7 +205,7 @@ public class HomeScreen : View
 		Brand selectedBrand = brandFilter.CurrentBrandFilter;
 		EBrand brandType = selectedBrand != null ? selectedBrand.BrandType : EBrand.NONE;
 		bool sort = selectedFilters.Count > 1;
-		toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), brandType, string.Empty, selectedFilters), true, OnCloseWave, sort, false, selectedFilters.Count > 1);
+		toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE), brandType, string.Empty, selectedFilters), true, OnCloseWave, sort, false, selectedFilters.Count > 1);
 	}
 
 	public void OnFilter(Brand brand)
@@ -305,7 +305,7 @@ public class HomeScreen : View
 
 		ProductsManager.OnSearchToys += AttemptSearchToys;
 		Manager<ProductsManager>.Instance.SearchToys(
-			new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18),
+			new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE),
 			null, searchField.CurrentText, false, 10f, "searchstring", false);
 	}
 

@@ -38,7 +38,7 @@ public class ScanProcessingPrompt : View
 		{
 			ProductsManager.OnSearchToys += AttemptSearchToys;
 
-			Manager<ProductsManager>.Instance.SearchGTINToys(new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), null, barcode, false, 10.0F);
+			Manager<ProductsManager>.Instance.SearchGTINToys(new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE), null, barcode, false, 10.0F);
 		}
 	}
 

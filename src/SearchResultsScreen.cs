@@ -35,7 +35,7 @@ public class SearchResultsScreen : View
 
 			this.sourceScreen = viewInfo.SourceScreen;
 			searchField.CurrentText = viewInfo.SearchText;
-			toysGrid.InitializeGrid(viewInfo.Products, viewInfo.Count, new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), EBrand.NONE, viewInfo.SearchText));
+			toysGrid.InitializeGrid(viewInfo.Products, viewInfo.Count, new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE), EBrand.NONE, viewInfo.SearchText));
 
 			if (sourceScreen == typeof(AddAToyScreen))
 			{
@@ -54,7 +54,7 @@ public class SearchResultsScreen : View
 		{
 			headerText.text = SearchResultTextID;
 
-			toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), EBrand.NONE, string.Empty));
+			toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE), EBrand.NONE, string.Empty));
 			sourceScreen = typeof(HomeScreen);
 		}
 	}
@@ -69,7 +69,7 @@ public class SearchResultsScreen : View
 		LocalyticsManager.TagEvent("free_search_result", new System.Collections.Generic.Dictionary<string, string> { { "free_search_result", searchField.CurrentText } });
 
 		ProductsManager.OnSearchToys += AttemptSearchToys;
-		Manager<ProductsManager>.Instance.SearchToys(new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), null, searchField.CurrentText, false, 10.0F, "searchstring");
+		Manager<ProductsManager>.Instance.SearchToys(new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE), null, searchField.CurrentText, false, 10.0F, "searchstring");
 	}
 
 	private void AttemptSearchToys(List<Product> products, int totalCount, string error)
@@ -78,7 +78,7 @@ public class SearchResultsScreen : View
 
 		if (string.IsNullOrEmpty(error))
 		{
-			toysGrid.InitializeGrid(products, totalCount, new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), EBrand.NONE, searchField.CurrentText));
+			toysGrid.InitializeGrid(products, totalCount, new SearchRequest(SearchRequest.ESearchContent.ALL, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE), EBrand.NONE, searchField.CurrentText));
 		}
 	}
 }

@@ -31,7 +31,7 @@ public class WishlistScreen : View
 		Brand currentFilter = brandFilter.CurrentBrandFilter;
 		EBrand eBrand = currentFilter != null ? currentFilter.BrandType : EBrand.NONE;
 
-		toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.WISHLIST, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, 18), eBrand, string.Empty));
+		toysGrid.Load(new SearchRequest(SearchRequest.ESearchContent.WISHLIST, new SearchOffset(0, SearchOffset.EOffsetType.ENTRY, ProductsManager.PRODUCTS_PER_PAGE), eBrand, string.Empty));
 	}
 
 	public void OnFilter(Brand brand)
