@@ -115,8 +115,6 @@ namespace AlleTo.Utils
             for (int i = 0; i < MAX_DATABYTE_PER_LINE; i++)
                 this.emptyHexLineBytes += PADDING;
 
-            // Convert.ToString and Convert.ToInt32 below take MAX_DATABYTE_PER_LINE (16) as their
-            // radix, so they read and write hexadecimal.
             string[] lineSplitter = text.Split('\n');
 
             for (int i = 0; i < lineSplitter.Length; i++)
@@ -132,14 +130,14 @@ namespace AlleTo.Utils
                 this.memorySegments[i].RemoveEndPadding();
 
             if (this.startAddress != -1)
-                Debug.Log("Start address: 0x" + Convert.ToString(this.startAddress, MAX_DATABYTE_PER_LINE));
+                Debug.Log("Start address: 0x" + Convert.ToString(this.startAddress, 16));
 
             Debug.Log("Number of segments: " + this.memorySegments.Count);
 
             for (int i = 0; i < this.memorySegments.Count; i++)
             {
                 Debug.Log("Segment[" + i + "]:");
-                Debug.Log(" Address: 0x" + Convert.ToString(this.memorySegments[i].Address, MAX_DATABYTE_PER_LINE));
+                Debug.Log(" Address: 0x" + Convert.ToString(this.memorySegments[i].Address, 16));
                 Debug.Log(" Length: " + this.memorySegments[i].Data.Length / 2 + "\n");
             }
         }
@@ -205,7 +203,7 @@ namespace AlleTo.Utils
                 return 0;
             }
 
-            int address = Convert.ToInt32(line.Substring(9, 4), MAX_DATABYTE_PER_LINE);
+            int address = Convert.ToInt32(line.Substring(9, 4), 16);
 
             // The bytes of the record must sum to zero modulo 256: byte count 0x02 plus type 0x04
             // gives 6, then the two address bytes and the checksum byte are added.
@@ -216,7 +214,7 @@ namespace AlleTo.Utils
             }
 
             // Shifts by 16 bits, so a value of 0x0001 makes later offsets start at 0x10000.
-            return address << MAX_DATABYTE_PER_LINE;
+            return address << 16;
         }
 
         int ProcessStartAddressRecord(string line)
@@ -227,7 +225,7 @@ namespace AlleTo.Utils
                 return 0;
             }
 
-            int address = Convert.ToInt32(line.Substring(9, 8), MAX_DATABYTE_PER_LINE);
+            int address = Convert.ToInt32(line.Substring(9, 8), 16);
 
             // 9 is byte count 0x04 plus type 0x05; the four address bytes and the checksum byte
             // then have to bring the sum to 0 modulo 256.
@@ -258,7 +256,7 @@ namespace AlleTo.Utils
 
             byte byteCount = (byte)ConversionUtils.FromByteString(line.Substring(1, 2), ConversionUtils.ConversionType.UINT_8);
 
-            ushort relativeAddress = Convert.ToUInt16(line.Substring(3, 4), MAX_DATABYTE_PER_LINE);
+            ushort relativeAddress = Convert.ToUInt16(line.Substring(3, 4), 16);
             string data = line.Substring(9, byteCount * 2);
             int absoluteAddress = relativeAddress + address;
 
@@ -296,7 +294,7 @@ namespace AlleTo.Utils
 
             int t = 0;
 
-            for (; t <  (byte)byteCount; t++)
+            for (; t < byteCount; t++)
             {
                 checkSum += (byte)ConversionUtils.FromByteString(data.Substring(2 * t, 2), ConversionUtils.ConversionType.UINT_8);
             }
