@@ -292,13 +292,13 @@ namespace AlleTo.Utils.Encryption
         public byte[] Digest()
         {
             Finish();
-            byte[] array = new byte[20];
+            byte[] digest = new byte[20];
             for (int i = 0; i < digestBits.Length; i++)
             {
-                array[i] = digestBits[i];
+                digest[i] = digestBits[i];
             }
             Init();
-            return array;
+            return digest;
         }
 
         /// <summary>
@@ -310,12 +310,12 @@ namespace AlleTo.Utils.Encryption
             string text = string.Empty;
             for (int i = 0; i < 20; i++)
             {
-                char c = (char) (digestBits[i] >> 4 & 15);
-                char c2 = (char) (digestBits[i] & 15);
-                c = (c > '\t') ? (char) (65 + (c - '\n')) : (char) (48 + c);
-                c2 = (c2 > '\t') ? (char) (65 + (c2 - '\n')) : (char) (48 + c2);
-                text += c;
-                text += c2;
+                char high = (char) (digestBits[i] >> 4 & 15);
+                char low = (char) (digestBits[i] & 15);
+                high = (high > 9) ? (char) ('A' + (high - 10)) : (char) ('0' + high);
+                low = (low > 9) ? (char) ('A' + (low - 10)) : (char) ('0' + low);
+                text += high;
+                text += low;
             }
             return text;
         }
@@ -328,10 +328,10 @@ namespace AlleTo.Utils.Encryption
         /// </summary>
         public void Finish()
         {
-            byte[] array = new byte[8];
+            byte[] lengthBytes = new byte[8];
             for (int i = 0; i < 8; i++)
             {
-                array[i] = (byte) (count >> (7 - i) * 8 & 255L);
+                lengthBytes[i] = (byte) (count >> (7 - i) * 8 & 255L);
             }
             Update(128);
             while (blockIndex != 56)
@@ -340,7 +340,7 @@ namespace AlleTo.Utils.Encryption
             }
             for (int i = 0; i < 8; i++)
             {
-                Update(array[i]);
+                Update(lengthBytes[i]);
             }
             for (int i = 0; i < 20; i++)
             {
