@@ -20,8 +20,8 @@ namespace AlleTo.Utils.Encryption
             string encString = Xor(unencryptedString, key);
             if (base64EncodeFlag)
             {
-                Base64Encoder encodedString = new Base64Encoder(Encoding.UTF8.GetBytes(encString));
-                encString = new string(encodedString.GetEncoded());
+                Base64Encoder encoder = new Base64Encoder(Encoding.UTF8.GetBytes(encString));
+                encString = new string(encoder.GetEncoded());
             }
             return encString;
         }
