@@ -127,7 +127,7 @@ namespace AlleTo.Utils
             FileInfo[] files = dir.GetFiles();
 
             string temppath;
-            bool isOk = false;
+            bool ignored = false;
 
             foreach (FileInfo file in files)
             {
@@ -136,17 +136,17 @@ namespace AlleTo.Utils
                 // subfolders. Existing destination files are overwritten.
                 if (ignoreContain != null)
                 {
-                    isOk = false;
+                    ignored = false;
                     for(int i = 0; i < ignoreContain.Length; i++)
                     {
                         if (file.Name.Contains(ignoreContain[i]))
                         {
-                            isOk = true;
+                            ignored = true;
                             break;
                         }
 
                     }
-                    if (isOk)
+                    if (ignored)
                     {
                         continue;
                     }
