@@ -89,11 +89,9 @@ namespace Serialization.CTOF
 
         private void Unwrap(IEnumerable wrapped)
         {
-            object value;
             Type type = null;
-            foreach (var value_ in wrapped)
+            foreach (object value in wrapped)
             {
-                value = value_;
                 if (value == null) continue;
                 if (unwrapped.Contains(value)) continue;
                 type = value.GetType();
@@ -170,7 +168,7 @@ namespace Serialization.CTOF
                         if (line[0] != ChildObject && line[0] != RootObject)
                             throw new SerializationException("Object is not root or child.");
                         int typeIndex = -1;
-                        bool root = line[0] == ChildObject;
+                        bool child = line[0] == ChildObject;
                         try
                         {
                             typeIndex = Convert.ToInt32(line.Substring(1));
@@ -198,7 +196,7 @@ namespace Serialization.CTOF
                             bindings = new List<Binding>();
                             value = Activator.CreateInstance(type);
                             values.Add(value);
-                            if (!root) this.root.Add(value);
+                            if (!child) root.Add(value);
                         }
                         catch (Exception e)
                         {
@@ -450,8 +448,6 @@ namespace Serialization.CTOF
             {
                 throw new SerializationException("A primitive property is assigned to non-primitive type.");
             }
-
-            return null;
         }
         // Splits at the separators that are outside strings and nested brackets.
         private static List<string> Split(string data, char separator)
