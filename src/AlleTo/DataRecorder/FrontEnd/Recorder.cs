@@ -301,9 +301,9 @@ namespace AlleTo.DataRecorder.FrontEnd {
             enabled = true;
         }
 
-        private bool ShouldAddToNew(Vector3 obj) {
-            bool retV = lastPoint == null ? false : obj.z - lastPoint.position.z > 0;
-            if (retV && currentIndex == currentRecording.Count - 1) {
+        private bool ShouldAddToNew(Vector3 position) {
+            bool addToNew = lastPoint == null ? false : position.z - lastPoint.position.z > 0;
+            if (addToNew && currentIndex == currentRecording.Count - 1) {
                 currentRecord++;
                 currentRecording.Add(new Recording(this, currentRecord));
                 objectsToRecord.Add(new List<Transform>());
@@ -312,7 +312,7 @@ namespace AlleTo.DataRecorder.FrontEnd {
                     objectsToRecord[currentIndex + 1].Add(objectsToRecord[currentIndex][i]);
                 }
             }
-            return retV;
+            return addToNew;
         }
 
         public void SetNextRecordLimitPoint(Transform last) {
