@@ -412,7 +412,7 @@ namespace AlleTo.DebugConsole
                 }
                 displayedString += outputs[i].Key + "\n" + stackTraces[i] + "\n\n";
             }
-            GUILayout.TextArea(displayedString.ToString(), GUILayout.ExpandWidth(false), GUILayout.ExpandHeight(true));
+            GUILayout.TextArea(displayedString, GUILayout.ExpandWidth(false), GUILayout.ExpandHeight(true));
             GUILayout.EndScrollView();
 
             GUILayout.Space(40.0f);
@@ -673,21 +673,21 @@ namespace AlleTo.DebugConsole
             {
                 SetText(parents[parents.Count - 1]);
 
-                string oP = posX;
-                string oP1 = posY;
-                string oP2 = posZ;
-                string oLP = localPosX;
-                string oLP1 = localPosY;
-                string oLP2 = localPosZ;
-                string oR = rotX;
-                string oR1 = rotY;
-                string oR2 = rotZ;
-                string oLR = localRotX;
-                string oLR1 = localRotY;
-                string oLR2 = localRotZ;
-                string oL = localScaleX;
-                string oL1 = localScaleY;
-                string oL2 = localScaleZ;
+                string oldPosX = posX;
+                string oldPosY = posY;
+                string oldPosZ = posZ;
+                string oldLocalPosX = localPosX;
+                string oldLocalPosY = localPosY;
+                string oldLocalPosZ = localPosZ;
+                string oldRotX = rotX;
+                string oldRotY = rotY;
+                string oldRotZ = rotZ;
+                string oldLocalRotX = localRotX;
+                string oldLocalRotY = localRotY;
+                string oldLocalRotZ = localRotZ;
+                string oldLocalScaleX = localScaleX;
+                string oldLocalScaleY = localScaleY;
+                string oldLocalScaleZ = localScaleZ;
 
                 GUILayout.BeginHorizontal();
                 GUILayout.Label("Position:");
@@ -723,23 +723,23 @@ namespace AlleTo.DebugConsole
                 GUILayout.Label("Layer: " + LayerMask.LayerToName(parents[parents.Count - 1].layer));
                 GUILayout.EndHorizontal();
                 GUILayout.Space(10.0f);
-                if (!string.IsNullOrEmpty(posX) && !string.IsNullOrEmpty(posY) && !string.IsNullOrEmpty(posZ) && (posX != oP || posY != oP1 || posZ != oP2))
+                if (!string.IsNullOrEmpty(posX) && !string.IsNullOrEmpty(posY) && !string.IsNullOrEmpty(posZ) && (posX != oldPosX || posY != oldPosY || posZ != oldPosZ))
                 {
                     SetPosition(parents[parents.Count - 1], posX, posY, posZ);
                 }
-                if (!string.IsNullOrEmpty(localPosX) && !string.IsNullOrEmpty(localPosY) && !string.IsNullOrEmpty(localPosZ) && (localPosX != oLP || localPosY != oLP1 || localPosZ != oLP2))
+                if (!string.IsNullOrEmpty(localPosX) && !string.IsNullOrEmpty(localPosY) && !string.IsNullOrEmpty(localPosZ) && (localPosX != oldLocalPosX || localPosY != oldLocalPosY || localPosZ != oldLocalPosZ))
                 {
                     SetLocalPosition(parents[parents.Count - 1], localPosX, localPosY, localPosZ);
                 }
-                if (!string.IsNullOrEmpty(rotX) && !string.IsNullOrEmpty(rotY) && !string.IsNullOrEmpty(rotZ) && (rotX != oR || rotY != oR1 || rotZ != oR2))
+                if (!string.IsNullOrEmpty(rotX) && !string.IsNullOrEmpty(rotY) && !string.IsNullOrEmpty(rotZ) && (rotX != oldRotX || rotY != oldRotY || rotZ != oldRotZ))
                 {
                     SetRotation(parents[parents.Count - 1], rotX, rotY, rotZ);
                 }
-                if (!string.IsNullOrEmpty(localRotX) && !string.IsNullOrEmpty(localRotY) && !string.IsNullOrEmpty(localRotZ) && (localRotX != oLR || localRotY != oLR1 || localRotZ != oLR2))
+                if (!string.IsNullOrEmpty(localRotX) && !string.IsNullOrEmpty(localRotY) && !string.IsNullOrEmpty(localRotZ) && (localRotX != oldLocalRotX || localRotY != oldLocalRotY || localRotZ != oldLocalRotZ))
                 {
                     SetLocalRotation(parents[parents.Count - 1], localRotX, localRotY, localRotZ);
                 }
-                if (!string.IsNullOrEmpty(localScaleX) && !string.IsNullOrEmpty(localScaleY) && !string.IsNullOrEmpty(localScaleZ) && (localScaleX != oL || localScaleY != oL1 || localScaleZ != oL2))
+                if (!string.IsNullOrEmpty(localScaleX) && !string.IsNullOrEmpty(localScaleY) && !string.IsNullOrEmpty(localScaleZ) && (localScaleX != oldLocalScaleX || localScaleY != oldLocalScaleY || localScaleZ != oldLocalScaleZ))
                 {
                     SetScale(parents[parents.Count - 1], localScaleX, localScaleY, localScaleZ);
                 }
