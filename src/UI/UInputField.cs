@@ -650,13 +650,13 @@ namespace UI
         private void DetectRatio()
         {
             float currentAspect = Camera.main.aspect;
-            float closestScreenRatioDifference = 1000;
+            float closestScreenRatio = 1000;
             string closestAspectRatioKey = string.Empty;
             foreach (var aspectRatio in AspectRatioAdjustments)
             {
-                if (System.Math.Abs(aspectRatio.Value.ScreenRatio - currentAspect) < System.Math.Abs(currentAspect - closestScreenRatioDifference))
+                if (System.Math.Abs(aspectRatio.Value.ScreenRatio - currentAspect) < System.Math.Abs(currentAspect - closestScreenRatio))
                 {
-                    closestScreenRatioDifference = aspectRatio.Value.ScreenRatio;
+                    closestScreenRatio = aspectRatio.Value.ScreenRatio;
                     closestAspectRatioKey = aspectRatio.Key;
                 }
             }
