@@ -645,11 +645,11 @@ namespace UI
 
             if (con.childCount > 0)
             {
-                IView[] viewAlert = con.GetComponentsInChildren<IView>();
+                IView[] layerViews = con.GetComponentsInChildren<IView>();
 
-                foreach (IView views in viewAlert)
+                foreach (IView view in layerViews)
                 {
-                    CloseView(views);
+                    CloseView(view);
                 }
             }
         }
