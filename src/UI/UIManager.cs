@@ -514,7 +514,6 @@ namespace UI
             // Play intro animation and wait
             yield return Instance.StartCoroutine(view.Intro());
 
-            IView previous = mainView;
             if (layer == ViewLayers.Main)
             {
                 mainView = view;
