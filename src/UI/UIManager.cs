@@ -184,7 +184,7 @@ namespace UI
 
             canvas.planeDistance = 7.5f;
             if(this.cameraPrefab != null){
-                cameraInstance = ((GameObject)Instantiate(this.cameraPrefab.gameObject, Vector3.zero, Quaternion.identity)).GetComponent<CameraBehaviour>();
+                cameraInstance = Instantiate(this.cameraPrefab.gameObject, Vector3.zero, Quaternion.identity).GetComponent<CameraBehaviour>();
                 DontDestroyOnLoad(cameraInstance);
 
                 canvas.renderMode = RenderMode.ScreenSpaceCamera;
@@ -464,7 +464,7 @@ namespace UI
                     yield break;
                 }
 
-                viewInstance = Instantiate(loader.visual, Vector3.zero, Quaternion.identity) as GameObject;
+                viewInstance = Instantiate(loader.visual, Vector3.zero, Quaternion.identity);
             }
 
             SetParentAndAlign(viewInstance, layers[layer].gameObject);
