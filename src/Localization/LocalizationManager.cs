@@ -277,7 +277,7 @@ namespace Localization
       // If the language exists, save the values.
       if (lang != null) {
         current = lang.name;
-        language = Object.Instantiate(lang) as Language;
+        language = Object.Instantiate(lang);
       } else {
         language = ScriptableObject.CreateInstance<Language>();
         current = "None";
