@@ -163,7 +163,7 @@ namespace Social {
             
             achievements = new AchievementBase[loadedAchievements.Count];
             for(int i = 0; i < loadedAchievements.Count; ++i) {
-                achievements[i] = Instantiate(loadedAchievements[i]) as AchievementBase;
+                achievements[i] = Instantiate(loadedAchievements[i]);
                 achievements[i].Load();
             }
 
