@@ -95,7 +95,7 @@ namespace Social {
                     if(achievement.hidden && value >= 0.0) {
                         ForceShow();
                     }
-                    if(value >= 100.0) {
+                    if(value >= Achievement.COMPLETED) {
                         ForceComplete();
                         return;
                     }
@@ -121,7 +121,7 @@ namespace Social {
         /// <value><c>true</c> if completed; otherwise, <c>false</c>.</value>
         public bool Completed {
             get {
-                return achievement.completed || achievement.percentCompleted >= 100.0;
+                return achievement.completed || achievement.percentCompleted >= Achievement.COMPLETED;
             }
         }
 
@@ -171,7 +171,7 @@ namespace Social {
         /// </summary>
         public void ForceComplete() {
             if(!Completed) {
-                achievement.percentCompleted = 100.0;
+                achievement.percentCompleted = Achievement.COMPLETED;
                 NotifyCompletion();
                 UpdateProgress(true);
                 SocialManager.AchievementCompleted(this);
