@@ -54,7 +54,7 @@ namespace UI {
 		/// <summary>
 		/// Exposes the inherited audio item, which is played on every accepted click.
 		/// </summary>
-		[Inspect] public Audio.AudioItem AudioFXX { get{ return audio; } set{ audio = value; } }
+		[Inspect] public Audio.AudioItem AudioFX { get{ return audio; } set{ audio = value; } }
 
 		/// <summary>
 		/// Navigation of the object when used with mouse or keyboard.
