@@ -184,7 +184,7 @@ namespace UI
 
             canvas.planeDistance = 7.5f;
             if(this.cameraPrefab != null){
-                cameraInstance = ((GameObject)Instantiate(this.cameraPrefab.gameObject, Vector3.zero, Quaternion.identity)).GetComponent<CameraBehaviour>();
+                cameraInstance = Instantiate(this.cameraPrefab.gameObject, Vector3.zero, Quaternion.identity).GetComponent<CameraBehaviour>();
                 DontDestroyOnLoad(cameraInstance);
 
                 canvas.renderMode = RenderMode.ScreenSpaceCamera;
@@ -464,7 +464,7 @@ namespace UI
                     yield break;
                 }
 
-                viewInstance = Instantiate(loader.visual, Vector3.zero, Quaternion.identity) as GameObject;
+                viewInstance = Instantiate(loader.visual, Vector3.zero, Quaternion.identity);
             }
 
             SetParentAndAlign(viewInstance, layers[layer].gameObject);
@@ -514,7 +514,6 @@ namespace UI
             // Play intro animation and wait
             yield return Instance.StartCoroutine(view.Intro());
 
-            IView previous = mainView;
             if (layer == ViewLayers.Main)
             {
                 mainView = view;
@@ -645,11 +644,11 @@ namespace UI
 
             if (con.childCount > 0)
             {
-                IView[] viewAlert = con.GetComponentsInChildren<IView>();
+                IView[] layerViews = con.GetComponentsInChildren<IView>();
 
-                foreach (IView views in viewAlert)
+                foreach (IView view in layerViews)
                 {
-                    CloseView(views);
+                    CloseView(view);
                 }
             }
         }
