@@ -65,23 +65,21 @@ namespace procedural
                 Vector3 normal = Vector3.Lerp(Vector3.Lerp(normalA, normalB, UnityEngine.Random.value), normalC, UnityEngine.Random.value);
                 Vector3 tangent = Vector3.Lerp(Vector3.Lerp(tangentA, tangentB, UnityEngine.Random.value), tangentC, UnityEngine.Random.value);
 
-                int objidx = UnityEngine.Random.Range(0, objects.Count);
-                var obj = Instantiate(objects[objidx]);
-                obj.name = "Scatter" + objects[objidx].name;
+                int objectIndex = UnityEngine.Random.Range(0, objects.Count);
+                var instance = Instantiate(objects[objectIndex]);
+                instance.name = "Scatter" + objects[objectIndex].name;
 
-                Vector3 scale = target.transform.localScale;
+                Vector3 worldPosition = target.transform.TransformPoint(position);
+                Vector3 worldNormal = target.transform.TransformDirection(normal);
+                Vector3 worldTangent = target.transform.TransformDirection(tangent);
+                Quaternion worldRotation = Quaternion.LookRotation(worldTangent, worldNormal);
+                Quaternion lerpedRotation = Quaternion.Lerp(instance.transform.rotation, worldRotation, UseNormals);
 
-                Vector3 localposition = target.transform.TransformPoint(position);
-                Vector3 localNormal = target.transform.TransformDirection(normal);
-                Vector3 localtangent = target.transform.TransformDirection(tangent);
-                Quaternion localRotation = Quaternion.LookRotation(localtangent, localNormal);
-                Quaternion lerpedRotation = Quaternion.Lerp(obj.transform.rotation, localRotation, UseNormals);
-
-                obj.transform.rotation = Quaternion.Lerp(lerpedRotation, RandomQuat(), RotRandomness);
-                obj.transform.position = localposition + (localNormal * PositionOffset);
-                obj.transform.localScale *= 1 + ((UnityEngine.Random.value * 2 - 1) * ScaleRandomness);
+                instance.transform.rotation = Quaternion.Lerp(lerpedRotation, RandomQuat(), RotRandomness);
+                instance.transform.position = worldPosition + (worldNormal * PositionOffset);
+                instance.transform.localScale *= 1 + ((UnityEngine.Random.value * 2 - 1) * ScaleRandomness);
                 
-                obj.transform.parent = parentContainer.transform;
+                instance.transform.parent = parentContainer.transform;
             }
 
             objects.Clear();
