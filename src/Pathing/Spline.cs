@@ -1295,7 +1295,7 @@ namespace Pathing
 				node.HandleB = new Handle(this.HandleB.Position);
                 if (this.Data != null)
                 {
-                    node.Data = (SplineData)UnityEngine.Object.Instantiate<SplineData>(this.Data);
+                    node.Data = UnityEngine.Object.Instantiate<SplineData>(this.Data);
                 }
 
 				return node;

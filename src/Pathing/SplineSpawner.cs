@@ -60,7 +60,7 @@ namespace Pathing{
 				{
 					Vector3 position = spline.Evaluate((float)i/(float)(count-1));
 				
-					instances[i] = (GameObject)Instantiate(template,position,Quaternion.identity);
+					instances[i] = Instantiate(template,position,Quaternion.identity);
 					yield return null;
 				}		
 			}
@@ -71,7 +71,7 @@ namespace Pathing{
 				{
 					Vector3 position = spline.GetPosition(i * distance);
 					
-					instances[i] = (GameObject)Instantiate(template,position,Quaternion.identity);
+					instances[i] = Instantiate(template,position,Quaternion.identity);
 					
 					yield return null;
 				}
