@@ -64,7 +64,7 @@ namespace Cameraman
 			if (mousePos.x > xEnd)
 				offset.x += ((mousePos.x - xEnd) / edgeSize) * speed * Time.deltaTime;
 			float yEnd = Screen.height - edgeSize;
-			if (mousePos.y > Screen.height - edgeSize)
+			if (mousePos.y > yEnd)
 				offset.y += ((mousePos.y - yEnd) / edgeSize) * speed * Time.deltaTime;
 
 			// The z component of offset is never changed here, so movement stays within the plane.

@@ -24,7 +24,6 @@ namespace Cameraman
 
         public override Vector3 GetPosition()
         {
-            Transform target = this.target;
             if (target == null)
                 return Vector3.zero;
 
@@ -36,7 +35,6 @@ namespace Cameraman
 
         public override Quaternion GetOrientation()
         {
-            Transform target = this.target;
             if (target == null)
                 return Quaternion.identity;
 
