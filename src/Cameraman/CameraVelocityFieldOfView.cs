@@ -52,8 +52,8 @@ namespace Cameraman
 		public override CameraTransform Process(CameraTransform transform)
 		{
 			float speed = (((Vector3.Magnitude(transform.position - previous) / Time.deltaTime) - MinVelocity) / (MaxVelocity - MinVelocity));
-			float time = Mathf.Clamp(speed, 0f, 1f);
-			transform.fieldOfView = Mathf.SmoothDamp(transform.fieldOfView, Mathf.Lerp(minFieldOfView, maxFieldOfView, time), ref velocity, smooth);
+			float blend = Mathf.Clamp(speed, 0f, 1f);
+			transform.fieldOfView = Mathf.SmoothDamp(transform.fieldOfView, Mathf.Lerp(minFieldOfView, maxFieldOfView, blend), ref velocity, smooth);
 			previous = transform.position;
 			return transform;
 		}
