@@ -123,7 +123,7 @@ public class PromoManager : Manager<PromoManager>
 
             string url_request = PATH_GET_INTERSTITIALS;
             Manager<WebCallManager>.Instance.WebServiceCall(
-                new WebServiceCallback(this.GetInterstitialsCallResponse),
+                GetInterstitialsCallResponse,
                 url_request, 
                 new Dictionary<string, string>(),
                 timeout);
@@ -255,7 +255,7 @@ public class PromoManager : Manager<PromoManager>
 
             string url_request = PATH_GET_CAMPAIGN.Replace(QUERY_ID, id);
             Manager<WebCallManager>.Instance.WebServiceCall(
-                new WebServiceCallback(this.GetCampaignCallResponse),
+                GetCampaignCallResponse,
                 url_request,
                 new Dictionary<string, string>(), 
                 timeout);
@@ -399,7 +399,7 @@ public class PromoManager : Manager<PromoManager>
 
             string url_request = PATH_GET_AVAILABILITY.Replace(QUERY_ID, this.activeTriviaCampaign.id);
             Manager<WebCallManager>.Instance.WebServiceCall(
-                new WebServiceCallback(this.GetAvailabilityCallResponse),
+                GetAvailabilityCallResponse,
                 url_request,
                 new Dictionary<string, string>(), 
                 timeout);
@@ -460,7 +460,7 @@ public class PromoManager : Manager<PromoManager>
 
             string url_request = PATH_POST_PRE_RESERVE.Replace(QUERY_ID, this.activeTriviaCampaign.id);
             Manager<WebCallManager>.Instance.WebServiceCall(
-                new WebServiceCallback(this.PostPreReserveCallResponse),
+                PostPreReserveCallResponse,
                 url_request,
                 form,
                 new Dictionary<string, string>(), 
@@ -521,7 +521,7 @@ public class PromoManager : Manager<PromoManager>
 
             string url_request = PATH_POST_TRIVIA_START.Replace(QUERY_ID, this.activeTriviaCampaign.id);
             Manager<WebCallManager>.Instance.WebServiceCall(
-                new WebServiceCallback(this.PostTriviaStartCallResponse),
+                PostTriviaStartCallResponse,
                 url_request,
                 form,
                 new Dictionary<string, string>(), 
@@ -582,7 +582,7 @@ public class PromoManager : Manager<PromoManager>
 
             string url_request = PATH_POST_TRIVIA_RESULT.Replace(QUERY_ID, this.activeTriviaCampaign.id).Replace(QUERY_RESULT, success.ToString());
             Manager<WebCallManager>.Instance.WebServiceCall(
-                new WebServiceCallback(this.PostTriviaResultCallResponse),
+                PostTriviaResultCallResponse,
                 url_request,
                 form,
                 new Dictionary<string, string>(), 
