@@ -31,7 +31,7 @@ namespace Logic
             }
             if (sender != null)
             {
-                sender.TriggerStayed += new ColliderEventHandler(TriggerStayed);
+                sender.TriggerStayed += TriggerStayed;
             }
         }
 
