@@ -128,7 +128,7 @@ public class AddAToyScreen : View
 
     private void AddCategory(string brandId, FilterInfo filter)
     {
-        GameObject newCategory = Instantiate(filterCategoryPrefab, Vector3.zero, Quaternion.identity, filterPanel.transform) as GameObject;
+        GameObject newCategory = Instantiate(filterCategoryPrefab, Vector3.zero, Quaternion.identity, filterPanel.transform);
         FilterCategory filterCategory = newCategory.GetComponent<FilterCategory>();
         newCategory.GetComponent<Image>().sprite = filterBackgroundTexture;
         filterCategory.SetInfo(filter, false, OnCategoryClosed);
@@ -143,7 +143,7 @@ public class AddAToyScreen : View
 
     private void AddSubCategory(string brandId, FilterInfo filter)
     {
-        GameObject newSubCategory = Instantiate(filterSubcategoryPrefab, Vector3.zero, Quaternion.identity, categoryContainerDico[brandId].transform) as GameObject;
+        GameObject newSubCategory = Instantiate(filterSubcategoryPrefab, Vector3.zero, Quaternion.identity, categoryContainerDico[brandId].transform);
         FilterSubcategory filterSubcategory = newSubCategory.GetComponent<FilterSubcategory>();
         filterSubcategory.SetInfo(filter, false, categoryDico[brandId]);
         newSubCategory.transform.localPosition = Vector3.zero;

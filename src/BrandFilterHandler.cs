@@ -165,7 +165,7 @@ public class BrandFilterHandler : MonoBehaviour
 
     private void AddCategory(string brandId, FilterInfo filter)
     {
-        GameObject filterCategoryObject = Instantiate(filterCategoryPrefab, Vector3.zero, Quaternion.identity, this.filterPanel.transform) as GameObject;
+        GameObject filterCategoryObject = Instantiate(filterCategoryPrefab, Vector3.zero, Quaternion.identity, this.filterPanel.transform);
         FilterCategory category = filterCategoryObject.GetComponent<FilterCategory>();
         category.SetInfo(filter, Preference.ActiveProfile.GetValue<bool>(AccountManager.Instance.GetUserID() + filter.Hierarchy), this.OnCategoryClosed);
         filterCategoryObject.transform.localPosition = Vector3.zero;
@@ -176,7 +176,7 @@ public class BrandFilterHandler : MonoBehaviour
 
     private void AddSubCategory(string brandId, FilterInfo filter)
     {
-        GameObject filterSubCategoryObject = Instantiate(filterSubcategoryPrefab, Vector3.zero, Quaternion.identity, this.categoryContainerDico[brandId].transform) as GameObject;
+        GameObject filterSubCategoryObject = Instantiate(filterSubcategoryPrefab, Vector3.zero, Quaternion.identity, this.categoryContainerDico[brandId].transform);
         FilterSubcategory subCategory = filterSubCategoryObject.GetComponent<FilterSubcategory>();
         subCategory.SetInfo(filter, Preference.ActiveProfile.GetValue<bool>(AccountManager.Instance.GetUserID() + filter.Hierarchy), this.categoryDico[brandId]);
         filterSubCategoryObject.transform.localPosition = Vector3.zero;

@@ -72,7 +72,7 @@ public class CollectionFilterHandler : MonoBehaviour
         {
             if (!item.Value.MainBrand && item.Key.Contains(brandId))
             {
-                GameObject filterObject = Instantiate(filterSubcategoryPrefab, Vector3.zero, Quaternion.identity, this.filterPanel.transform) as GameObject;
+                GameObject filterObject = Instantiate(filterSubcategoryPrefab, Vector3.zero, Quaternion.identity, this.filterPanel.transform);
 
                 FilterSubcategory filter = filterObject.GetComponent<FilterSubcategory>();
                 bool isOn = false;
